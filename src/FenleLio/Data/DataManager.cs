@@ -1,0 +1,9 @@
+using System.Security.Cryptography;
+using FenleLio.Singletons;
+
+namespace FenleLio.Data
+{
+    public class DataManager : SingletonAsset<DataManager>
+    {
+    }
+}

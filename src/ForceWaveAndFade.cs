@@ -1,0 +1,75 @@
+using UnityEngine;
+
+public class ForceWaveAndFade : MonoBehaviour
+{
+	public MeshRenderer renderer;
+
+	private Material renderersMaterial;
+
+	public float maxStrength = 15f;
+
+	public float fadeOutAfter;
+
+	public float minSize;
+
+	public float maxSize;
+
+	private float duration;
+
+	public float maxDuration = 1f;
+
+	private bool hasInited;
+
+	private void Start()
+	{
+		Init();
+	}
+
+	public void Init()
+	{
+		if (!hasInited)
+		{
+			hasInited = true;
+			if (renderer == null)
+			{
+				renderer = GetComponent<MeshRenderer>();
+			}
+			renderersMaterial = renderer.material;
+			base.transform.localScale = new Vector3(minSize, minSize, minSize);
+		}
+	}
+
+	private void Update()
+	{
+		// Runs one more frame past maxDuration, then disables itself until Play re-enables it.
+		if (duration > maxDuration)
+		{
+			base.enabled = false;
+			return;
+		}
+		duration += Time.deltaTime;
+		float num = Mathf.Lerp(minSize, maxSize, duration / maxDuration);
+		base.transform.localScale = new Vector3(num, num, num);
+		if (duration >= fadeOutAfter)
+		{
+			// Fades linearly to zero. With fadeOutAfter 0.5, maxDuration 1 and duration 0.75, the
+			// factor is 0.5, so the strength is 7.5.
+			float num2 = 1f - (duration - fadeOutAfter) / (maxDuration - fadeOutAfter);
+			renderersMaterial.SetFloat("_BumpAmt", maxStrength * num2);
+		}
+	}
+
+	public void Play()
+	{
+		base.enabled = true;
+		duration = 0f;
+		float num = Mathf.Lerp(minSize, maxSize, duration / maxDuration);
+		base.transform.localScale = new Vector3(num, num, num);
+		renderersMaterial.SetFloat("_BumpAmt", maxStrength);
+	}
+
+	public bool Done()
+	{
+		return duration >= maxDuration;
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SetCellSize : MonoBehaviour {
+
+	public float cellHeight = 400;
+
+	void OnEnable () {
+		RectTransform r = GetComponent<RectTransform>();
+		GridLayoutGroup g = GetComponent<GridLayoutGroup>();
+		// Cells span the full width of the rect at a fixed height. OnValidate reapplies this in
+		// the editor whenever values change.
+		g.cellSize = new Vector2(r.rect.width, cellHeight);
+	}
+
+	void OnValidate() {
+		OnEnable();
+	}
+}
