@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using BackendBalancing;
+using static BackendBalancing;
 using System;
 
 [System.Serializable]

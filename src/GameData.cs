@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PlayFab.ClientModels;
 using System.Text;
 using System;
-using Wardrobe;
 
 #region GAME DATA
 

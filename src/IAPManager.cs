@@ -117,7 +117,7 @@ public class IAPManager : SingletonCreate<IAPManager>
 		AndroidInit();
 	}
 
-	public static void RestorePurchases(Action<bool, string> response) {
+	public static void RestorePurchases(Action<bool, string> response = null) {
 		restorePurchaseResponse = response;
 		if (IsIABAvailable()) {
 			GoogleIAB.queryInventory( GetProductIDList() );

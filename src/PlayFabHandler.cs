@@ -465,12 +465,12 @@ public class PlayFabHandler : MonoBehaviour
         balancing.itemRarity.Add(ItemTemplate.ItemDropRate.Common);
         for(int i=0; i<tags.Count; ++i)
         {
-            if (tags[i].Compare("rare"))
+            if (tags[i].Compare("rare", false, false))
             {
                 balancing.itemRarity[balancing.itemRarity.Count-1] = ItemTemplate.ItemDropRate.Rare;
                 break;
             }
-            else if (tags[i].Compare("legendary"))
+            else if (tags[i].Compare("legendary", false, false))
             {
                 balancing.itemRarity[balancing.itemRarity.Count - 1] = ItemTemplate.ItemDropRate.Legendary;
                 break;

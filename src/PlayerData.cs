@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using EldaniaExtension;
 using System.Collections.Generic;
 using System.Linq;
 using FenleLio.Management;

@@ -177,7 +177,7 @@ public class RewardItem : MonoBehaviour {
     /// startPos is read from the current anchored position, so place the tile at its origin before
     /// calling this.
     /// </summary>
-    public void AnimateTo(Vector2 targetPos, float duration, Action callback, float delay = 0, bool showEffect = true) {
+    public void AnimateTo(Vector2 targetPos, float duration, Action callback = null, float delay = 0, bool showEffect = true) {
         this.triggerEffect = showEffect;
         this.delayTime = delay;
         this.startPos = ((RectTransform)transform).anchoredPosition;
@@ -195,7 +195,7 @@ public class RewardItem : MonoBehaviour {
     /// Amounts are fractions from 0 to 1 scaled to a bar width of 244 units; for example, 0.5 gives
     /// a width of 122.
     /// </summary>
-    public void AnimateItemProgress(float oldAmount, float newAmount, bool isFull, bool isItem) {
+    public void AnimateItemProgress(float oldAmount, float newAmount, bool isFull, bool isItem = true) {
         if (isItem && this.progressbar != null) {
             newAmount *= 244f;
             this.progressEnd = newAmount;

@@ -1,13 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Fyber;
 using PlayFab.ClientModels;
 using TMPro;
 using FenleLio;
 using FenleLio.Loading;
-using FenleLio.RemoteConfig;
-using FenleLio.ServerData;
 using FenleLio.TextLocalization;
 using FenleLio.UI;
 using UnityEngine;
@@ -183,7 +180,7 @@ public class UI_Game_Shop : UI_PanelBase
 
     public void PlayGameClicked()
     {
-        CanvasController.OpenPanel(Panels.Menu.Reward, null);
+        CanvasController.OpenPanel(Panels.Menu.Reward);
     }
 
     public void ShowHeroes()

@@ -1,5 +1,4 @@
 using PlayFab.ClientModels;
-using SimpleJSON;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,9 +5,7 @@ using FenleLio.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Fyber;
 using PlayFab.ClientModels;
-using SimpleJSON;
 
 /// <summary>
 /// Result screen. It shows the names, the winner and the heroes, logs match analytics, and moves on

@@ -104,7 +104,7 @@ public class UI_Menu_ChestOptions : UI_PanelBase
         {
             text = "Menu_ChestOptions_Loading";
         }
-        (halfTimerButton as UI_Button).textLocalizer.SetText(text);
+        (halfTimerButton as UI_Button).SetText(text);
         halfTimerButton.interactable = FyberManager.HasRewardedVideoAd;
     }
 

@@ -12,8 +12,6 @@ using FenleLio.Audio;
 using FenleLio.Loading;
 using FenleLio.TextLocalization;
 using FyberPlugin;
-using FenleLio.UI.Panels;
-using BackendBalancing;
 
 /// <summary>
 /// End-of-match panel: applies ranking points, coins and XP, updates the daily counters and

@@ -80,7 +80,7 @@ public class UI_Menu_Shop : UI_PanelBase
 
     /// <param name="reward">In Coins</param>
     /// <param name="cost">In Gems</param>
-    public void Show(ShopIconType showImage, int reward, int cost, string header, string description, Action onAccept = null, Action onDecline = null, bool closeTop = true, bool isShopScene = false)
+    public void Show(ShopIconType showImage, int reward, int cost, string header, string description, Action onAccept = null, Action onDecline = null, bool closeTop = true, bool isShopScene = false, bool showGuarantee = false, bool showDoubleGoldStackerBonus = false)
     {
         Show(showImage, ShopItemType.GemsToCoins, reward, cost, header, description, onAccept, onDecline, closeTop, isShopScene);
     }
@@ -169,18 +169,18 @@ public class UI_Menu_Shop : UI_PanelBase
     {
         if (closeTopBar && CanvasController.Instance.IsPanelActive<UI_Menu_TopBar>())
         {            
-            CanvasController.ClosePanel(Panels.Menu.TopBar, onHide: null, skipClear: false);
+            CanvasController.ClosePanel(Panels.Menu.TopBar, onClosedPanel: null);
         }
 
         // Declining runs onDeclinePayment once the panel has finished hiding.
-        CanvasController.ClosePanel(Panels.Menu.Shop, onHide: onDeclinePayment, skipClear: false);
+        CanvasController.ClosePanel(Panels.Menu.Shop, onClosedPanel: onDeclinePayment);
     }
 
     public void BuyClicked()
     {
         if (closeTopBar && CanvasController.Instance.IsPanelActive<UI_Menu_TopBar>())
         {
-            CanvasController.ClosePanel(Panels.Menu.TopBar, onHide: null, skipClear: false);
+            CanvasController.ClosePanel(Panels.Menu.TopBar, onClosedPanel: null);
         }
 
         // Checked against the balance at click time, not the balance seen when Show ran.
@@ -194,12 +194,12 @@ public class UI_Menu_Shop : UI_PanelBase
                 {
                     if (CanvasController.Instance.IsPanelActive<UI_Menu_TopBar>())
                     {
-                        CanvasController.ClosePanel(Panels.Menu.TopBar, onHide: null, skipClear: false);
+                        CanvasController.ClosePanel(Panels.Menu.TopBar, onClosedPanel: null);
                     }
 
                     // The shop opens only after every non-UI panel has finished hiding, so it is
                     // not layered over them.
-                    CanvasController.CloseAllNonUIPanels(onHide: () =>
+                    CanvasController.CloseAllNonUIPanels(onClosedPanel: () =>
                     {
                         UI_Game_Main uiGameMain = CanvasController.GetPanel<UI_Game_Main>();
 
@@ -243,7 +243,7 @@ public class UI_Menu_Shop : UI_PanelBase
 
             // onAcceptPayment runs after the hide, by which time the currency has already been
             // changed.
-            CanvasController.ClosePanel(Panels.Menu.Shop, onHide: onAcceptPayment, skipClear: false);
+            CanvasController.ClosePanel(Panels.Menu.Shop, onClosedPanel: onAcceptPayment);
         }
     }
 

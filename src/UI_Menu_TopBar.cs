@@ -61,12 +61,12 @@ public class UI_Menu_TopBar : UI_PanelBase
 
         if (CanvasController.Instance.IsPanelActive<UI_Menu_TopBar>())
         {
-            CanvasController.ClosePanel(Panels.Menu.TopBar, onHide: null, skipClear: false);
+            CanvasController.ClosePanel(Panels.Menu.TopBar, onClosedPanel: null);
         }
 
 		// The shop opens only after the non-UI panels have hidden, and is skipped if the shop
 		// panel is already active.
-		CanvasController.CloseAllNonUIPanels(onHide: () =>
+		CanvasController.CloseAllNonUIPanels(onClosedPanel: () =>
 		{
 			if (!CanvasController.Instance.IsPanelActive<UI_Game_Shop>())
 			{

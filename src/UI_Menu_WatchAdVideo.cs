@@ -129,7 +129,7 @@ public class UI_Menu_WatchAdVideo : UI_PanelBase
             }
         }
 
-        watchAdButton.textLocalizer.SetText(buttonID);
+        watchAdButton.SetText(buttonID);
         watchAdButton.interactable = GameData.GetInstance().playerData.currentAdBoost < 3 && FyberManager.HasRewardedVideoAd;
     }
 
@@ -201,7 +201,7 @@ public class UI_Menu_WatchAdVideo : UI_PanelBase
 
         if (FyberManager.HasRewardedVideoAd)
         {
-            CanvasController.OpenPanel(Panels.Menu.Loader, onShow: null, skipRequirementClose: true);
+            CanvasController.OpenPanel(Panels.Menu.Loader);
             // Started by name so that RemoveLoader can stop it by the same name. The loader closes
             // after 5 seconds even if the ad never reports back.
             StartCoroutine("RemoveLoaderTimeout");

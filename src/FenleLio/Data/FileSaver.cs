@@ -1,3 +1,4 @@
+#pragma warning disable SYSLIB0011 // BinaryFormatter keeps the local save format
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;

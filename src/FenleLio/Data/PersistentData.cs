@@ -37,7 +37,7 @@ namespace FenleLio.Data
                 else if (typeof(T) == typeof(Vector2)) { Vector2 objVector2 = (Vector2)(object)value; PlayerPrefs.SetFloat(key + ".x", objVector2.x); PlayerPrefs.SetFloat(key + ".y", objVector2.y); }
                 else if (typeof(T) == typeof(Vector3)) { Vector3 objVector3 = (Vector3)(object)value; PlayerPrefs.SetFloat(key + ".x", objVector3.x); PlayerPrefs.SetFloat(key + ".y", objVector3.y); PlayerPrefs.SetFloat(key + ".z", objVector3.z); }
                 else if (typeof(T) == typeof(Quaternion)) { Quaternion objQuaternion = (Quaternion)(object)value; PlayerPrefs.SetFloat(key + ".x", objQuaternion.x); PlayerPrefs.SetFloat(key + ".y", objQuaternion.y); PlayerPrefs.SetFloat(key + ".z", objQuaternion.z); PlayerPrefs.SetFloat(key + ".w", objQuaternion.w); }
-                else if (typeof(T) == typeof(Pos2D)) { Pos2D objPos2D = (Pos2D)(object)value; PlayerPrefs.SetFloat(key + ".x", (float)objPos2D.x); PlayerPrefs.SetFloat(key + ".y", (float)objPos2D.y); }
+                else if (typeof(T) == typeof(Pos2D)) { Pos2D objPos2D = (Pos2D)(object)value; PlayerPrefs.SetInt(key + ".x", objPos2D.x); PlayerPrefs.SetInt(key + ".y", objPos2D.y); }
                 else { PlayerPrefs.SetString(key, JsonUtility.ToJson(value)); }
             }
         }

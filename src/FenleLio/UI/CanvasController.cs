@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using FenleLio.Loading;
 using FenleLio.Management;
-using FenleLio.Panels;
+using PanelData = FenleLio.UI.Panels.PanelData;
 using FenleLio.Singletons;
 using UnityEngine;
 using UnityEngine.EventSystems;

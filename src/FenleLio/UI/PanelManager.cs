@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FenleLio.Panels;
 using FenleLio.Singletons;
 using UnityEngine;
 
@@ -43,7 +42,8 @@ namespace FenleLio.UI {
 			new PanelTypeData( PanelType.Window, hasStack: true, hasBGFade: true ),
 			new PanelTypeData( PanelType.ForegroundUI, isUIPanel: true ),
 			new PanelTypeData( PanelType.Popup, hasBGFade: true ),
-			new PanelTypeData( PanelType.Overlay )
+			new PanelTypeData( PanelType.Overlay ),
+			new PanelTypeData( PanelType.OverlayUI, isUIPanel: true )
 		};
 
 		/// <summary>

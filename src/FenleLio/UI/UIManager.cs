@@ -24,7 +24,7 @@ namespace FenleLio.UI
         public bool hasBGFade;
         public UI_Fade fadePrefab;
 
-        public PanelTypeData(PanelType panelType, bool isUIPanel, bool hasStack, bool hasBGFade)
+        public PanelTypeData(PanelType panelType, bool isUIPanel = false, bool hasStack = false, bool hasBGFade = false)
         {
             this.panelType = panelType;
             this.isUIPanel = isUIPanel;
@@ -83,6 +83,7 @@ namespace FenleLio.UI
             public static readonly PanelData WatchAdVideo = new PanelData(PanelType.Window, "Menu_WatchAdVideo");
         }
 
+        [Serializable]
         public struct PanelData
         {
             public PanelType panelType;

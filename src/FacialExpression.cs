@@ -1,0 +1,7 @@
+/// <summary>
+/// The faces a hero can make.
+/// </summary>
+public class FacialExpression
+{
+    public enum FacialExpress { Normal }
+}

@@ -1,0 +1,14 @@
+// Stand-in for Photon's ExitGames.Client.Photon.Hashtable: an object-keyed dictionary whose missing keys read as null.
+using System.Collections.Generic;
+
+namespace ExitGames.Client.Photon
+{
+    public class Hashtable : Dictionary<object, object>
+    {
+        public new object this[object key]
+        {
+            get { object value; return TryGetValue(key, out value) ? value : null; }
+            set { base[key] = value; }
+        }
+    }
+}

@@ -1,0 +1,193 @@
+// Stand-in for TextMeshPro (TMPro): TMP_Text, TextMeshProUGUI and TMP_InputField; text held as set, laid out by the headless TextGenerator.
+// Serialized: m_text, m_fontSize, m_enableAutoSizing, m_fontSizeMin, m_fontSizeMax, m_isRichText, m_enableWordWrapping (+ Graphic's m_Color).
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public enum TextAlignmentOptions
+    {
+        TopLeft = 257, Top = 258, TopRight = 260,
+        Left = 513, Center = 514, Right = 516,
+        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028,
+    }
+
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_text = string.Empty;
+        [SerializeField] protected float m_fontSize = 36f;
+        [SerializeField] protected bool m_enableAutoSizing;
+        [SerializeField] protected float m_fontSizeMin = 18f;
+        [SerializeField] protected float m_fontSizeMax = 72f;
+        [SerializeField] protected bool m_isRichText = true;
+        [SerializeField] protected bool m_enableWordWrapping = true;
+        [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
+
+        [NonSerialized] private TextGenerator m_Generator;
+
+        public virtual string text
+        {
+            get { return m_text; }
+            set
+            {
+                if (value == null) value = string.Empty;
+                if (m_text == value) return;
+                m_text = value;
+                SetVerticesDirty();
+            }
+        }
+
+        public void SetText(string text) { this.text = text; }
+
+        /// <summary>TMP's numeric format: "{0}", "{0:2}" (two decimals) are replaced by the arguments.</summary>
+        public void SetText(string text, float arg0) { SetText(text, arg0, 0f, 0f); }
+        public void SetText(string text, float arg0, float arg1) { SetText(text, arg0, arg1, 0f); }
+        public void SetText(string text, float arg0, float arg1, float arg2)
+        {
+            float[] args = { arg0, arg1, arg2 };
+            this.text = System.Text.RegularExpressions.Regex.Replace(text ?? "", @"\{(\d)(?::(\d))?\}", m =>
+            {
+                int i = m.Groups[1].Value[0] - '0';
+                int decimals = m.Groups[2].Success ? m.Groups[2].Value[0] - '0' : 0;
+                return i < args.Length ? args[i].ToString("F" + decimals, System.Globalization.CultureInfo.InvariantCulture) : m.Value;
+            });
+        }
+
+        public float fontSize { get { return m_fontSize; } set { m_fontSize = value; SetVerticesDirty(); } }
+        public bool enableAutoSizing { get { return m_enableAutoSizing; } set { m_enableAutoSizing = value; SetVerticesDirty(); } }
+        public float fontSizeMin { get { return m_fontSizeMin; } set { m_fontSizeMin = value; } }
+        public float fontSizeMax { get { return m_fontSizeMax; } set { m_fontSizeMax = value; } }
+        public bool richText { get { return m_isRichText; } set { m_isRichText = value; SetVerticesDirty(); } }
+        public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; SetVerticesDirty(); } }
+        public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; SetVerticesDirty(); } }
+
+        private TextGenerationSettings Settings(Vector2 extents)
+        {
+            return new TextGenerationSettings
+            {
+                generationExtents = extents,
+                fontSize = Mathf.RoundToInt(m_fontSize),
+                lineSpacing = 1f,
+                richText = m_isRichText,
+                horizontalOverflow = m_enableWordWrapping ? HorizontalWrapMode.Wrap : HorizontalWrapMode.Overflow,
+                verticalOverflow = VerticalWrapMode.Overflow,
+                resizeTextForBestFit = m_enableAutoSizing,
+                resizeTextMinSize = Mathf.RoundToInt(m_fontSizeMin),
+                resizeTextMaxSize = Mathf.RoundToInt(m_fontSizeMax),
+                pivot = rectTransform != null ? rectTransform.pivot : new Vector2(0.5f, 0.5f),
+                color = color,
+            };
+        }
+
+        private TextGenerator Generator { get { return m_Generator ?? (m_Generator = new TextGenerator()); } }
+
+        public float preferredWidth { get { return Generator.GetPreferredWidth(m_text, Settings(Vector2.zero)); } }
+
+        public float preferredHeight
+        {
+            get
+            {
+                float w = rectTransform != null ? rectTransform.rect.width : 0f;
+                return Generator.GetPreferredHeight(m_text, Settings(new Vector2(w, 0f)));
+            }
+        }
+
+        public void ForceMeshUpdate() { Rebuild(); }
+
+        protected override void OnPopulateMesh(VertexHelper toFill)
+        {
+            Vector2 extents = rectTransform != null ? rectTransform.rect.size : Vector2.zero;
+            TextGenerationSettings s = Settings(extents);
+            if (m_enableAutoSizing) s.verticalOverflow = VerticalWrapMode.Truncate;
+            Generator.Populate(m_text, s);
+            toFill.Clear();
+            var quad = new UIVertex[4];
+            for (int i = 0; i + 3 < Generator.verts.Count; i += 4)
+            {
+                for (int j = 0; j < 4; j++) quad[j] = Generator.verts[i + j];
+                toFill.AddUIVertexQuad(quad);
+            }
+        }
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+
+    /// <summary>
+    /// An input field: setting text fires onValueChanged (when it changes; characterLimit applies), and ending the
+    /// edit (DeactivateInputField, as when the keyboard closes) fires onEndEdit. The host types by setting text.
+    /// </summary>
+    public class TMP_InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class SelectionEvent : UnityEvent<string> { }
+
+        [SerializeField] protected TMP_Text m_TextComponent;
+        [SerializeField] protected Graphic m_Placeholder;
+        [SerializeField] protected int m_CharacterLimit;
+        [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
+        [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
+        [SerializeField] private SelectionEvent m_OnSelect = new SelectionEvent();
+
+        [NonSerialized] private bool m_Focused;
+
+        public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
+        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
+        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
+        public OnChangeEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new OnChangeEvent()); } set { m_OnValueChanged = value; } }
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit ?? (m_OnEndEdit = new SubmitEvent()); } set { m_OnEndEdit = value; } }
+        public SubmitEvent onSubmit { get { return m_OnSubmit ?? (m_OnSubmit = new SubmitEvent()); } set { m_OnSubmit = value; } }
+        public SelectionEvent onSelect { get { return m_OnSelect ?? (m_OnSelect = new SelectionEvent()); } set { m_OnSelect = value; } }
+        public bool isFocused { get { return m_Focused; } }
+
+        public string text
+        {
+            get { return m_Text; }
+            set { SetText(value, true); }
+        }
+
+        public void SetTextWithoutNotify(string input) { SetText(input, false); }
+
+        protected virtual void SetText(string value, bool sendCallback)
+        {
+            if (value == null) value = string.Empty;
+            if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
+            if (m_Text == value) return;
+            m_Text = value;
+            UpdateLabel();
+            if (sendCallback) onValueChanged.Invoke(m_Text);
+        }
+
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_Focused = true;
+            onSelect.Invoke(m_Text);
+        }
+
+        public void DeactivateInputField()
+        {
+            if (!m_Focused) return;
+            m_Focused = false;
+            onEndEdit.Invoke(m_Text);
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            UpdateLabel();
+        }
+
+        private void UpdateLabel()
+        {
+            if (m_TextComponent != null) m_TextComponent.text = m_Text;
+            if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
+        }
+    }
+}

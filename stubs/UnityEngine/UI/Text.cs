@@ -1,0 +1,120 @@
+// Stand-in for UnityEngine.UI.Text: the legacy UI text, laid out by the headless TextGenerator.
+// Serialized fields (prefab data): m_Text, m_FontSize, m_LineSpacing, m_RichText, m_Alignment, m_BestFit,
+// m_MinSize, m_MaxSize, m_HorizontalOverflow, m_VerticalOverflow (+ Graphic's m_Color, m_Material, m_RaycastTarget).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.UI
+{
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] private Font m_Font;
+        [SerializeField] private int m_FontSize = 14;
+        [SerializeField] private FontStyle m_FontStyle = FontStyle.Normal;
+        [SerializeField] private float m_LineSpacing = 1f;
+        [SerializeField] private bool m_RichText = true;
+        [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
+        [SerializeField] private bool m_BestFit;
+        [SerializeField] private int m_MinSize = 10;
+        [SerializeField] private int m_MaxSize = 40;
+        [SerializeField] private HorizontalWrapMode m_HorizontalOverflow = HorizontalWrapMode.Wrap;
+        [SerializeField] private VerticalWrapMode m_VerticalOverflow = VerticalWrapMode.Truncate;
+
+        [NonSerialized] private TextGenerator m_TextCache;
+        [NonSerialized] private TextGenerator m_TextCacheForLayout;
+
+        public virtual string text
+        {
+            get { return m_Text; }
+            set
+            {
+                if (value == null) value = string.Empty;
+                if (m_Text == value) return;
+                m_Text = value;
+                SetVerticesDirty();
+                SetLayoutDirty();
+            }
+        }
+
+        public Font font { get { return m_Font; } set { m_Font = value; SetAllDirty(); } }
+        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; SetVerticesDirty(); } }
+        public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; SetVerticesDirty(); } }
+        public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; SetVerticesDirty(); } }
+        public bool supportRichText { get { return m_RichText; } set { m_RichText = value; SetVerticesDirty(); } }
+        public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; SetVerticesDirty(); } }
+        public bool resizeTextForBestFit { get { return m_BestFit; } set { m_BestFit = value; SetVerticesDirty(); } }
+        public int resizeTextMinSize { get { return m_MinSize; } set { m_MinSize = value; SetVerticesDirty(); } }
+        public int resizeTextMaxSize { get { return m_MaxSize; } set { m_MaxSize = value; SetVerticesDirty(); } }
+        public HorizontalWrapMode horizontalOverflow { get { return m_HorizontalOverflow; } set { m_HorizontalOverflow = value; SetVerticesDirty(); } }
+        public VerticalWrapMode verticalOverflow { get { return m_VerticalOverflow; } set { m_VerticalOverflow = value; SetVerticesDirty(); } }
+
+        /// <summary>The generator of the last mesh rebuild (or of whoever populated it last).</summary>
+        public TextGenerator cachedTextGenerator
+        {
+            get { return m_TextCache ?? (m_TextCache = new TextGenerator()); }
+        }
+
+        public TextGenerator cachedTextGeneratorForLayout
+        {
+            get { return m_TextCacheForLayout ?? (m_TextCacheForLayout = new TextGenerator()); }
+        }
+
+        public float pixelsPerUnit
+        {
+            get { Canvas c = canvas; return c == null ? 1f : c.scaleFactor; }
+        }
+
+        public TextGenerationSettings GetGenerationSettings(Vector2 extents)
+        {
+            return new TextGenerationSettings
+            {
+                generationExtents = extents,
+                font = m_Font,
+                fontSize = m_FontSize,
+                fontStyle = m_FontStyle,
+                lineSpacing = m_LineSpacing,
+                richText = m_RichText,
+                textAnchor = m_Alignment,
+                resizeTextForBestFit = m_BestFit,
+                resizeTextMinSize = m_MinSize,
+                resizeTextMaxSize = m_MaxSize,
+                horizontalOverflow = m_HorizontalOverflow,
+                verticalOverflow = m_VerticalOverflow,
+                color = color,
+                scaleFactor = pixelsPerUnit,
+                pivot = rectTransform != null ? rectTransform.pivot : new Vector2(0.5f, 0.5f),
+                updateBounds = false,
+                generateOutOfBounds = true,
+            };
+        }
+
+        public virtual float preferredWidth
+        {
+            get { return cachedTextGeneratorForLayout.GetPreferredWidth(m_Text, GetGenerationSettings(Vector2.zero)); }
+        }
+
+        public virtual float preferredHeight
+        {
+            get
+            {
+                Vector2 size = rectTransform != null ? rectTransform.rect.size : Vector2.zero;
+                return cachedTextGeneratorForLayout.GetPreferredHeight(m_Text, GetGenerationSettings(new Vector2(size.x, 0f)));
+            }
+        }
+
+        protected override void OnPopulateMesh(VertexHelper toFill)
+        {
+            Vector2 extents = rectTransform != null ? rectTransform.rect.size : Vector2.zero;
+            cachedTextGenerator.PopulateWithErrors(text, GetGenerationSettings(extents), gameObject);
+            toFill.Clear();
+            IList<UIVertex> verts = cachedTextGenerator.verts;
+            var quad = new UIVertex[4];
+            for (int i = 0; i + 3 < verts.Count; i += 4)
+            {
+                for (int j = 0; j < 4; j++) quad[j] = verts[i + j];
+                toFill.AddUIVertexQuad(quad);
+            }
+        }
+    }
+}
