@@ -19,9 +19,9 @@ namespace Host
         {
             [0] = new[] { "Scenes/Preloader" },
             [1] = new string[0],
-            [2] = new[] { "Scenes/GameScene" },
+            [2] = new[] { "Scenes/GameScene", "Fight/NetworkConnection" },
             [3] = new[] { "Scenes/HeroScene" },
-            [4] = new[] { "Scenes/InGameScene" },
+            [4] = new[] { "Fight/InGameSceneManager", "Fight/NetworkConnection", "Fight/InGame" },
         };
 
         public static int Main(string[] args)

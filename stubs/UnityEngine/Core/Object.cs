@@ -201,12 +201,20 @@ namespace UnityEngine
             }
             if (!t.IsDefined(typeof(SerializableAttribute)) && t.Assembly != typeof(Object).Assembly) return v;
             if (typeof(Delegate).IsAssignableFrom(t)) return null;
-            object c = t.IsValueType ? v : Activator.CreateInstance(t, true);
+            object c = t.IsValueType ? v : New(t);
             if (!t.IsValueType) map[v] = c;
             foreach (FieldInfo f in AllFields(t))
                 if (!f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                     f.SetValue(c, CopyValue(f.GetValue(v), map));
             return c;
+        }
+
+        /// <summary>A new instance as the serializer makes one: its parameterless constructor, or none when it has none.</summary>
+        internal static object New(Type t)
+        {
+            if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return Activator.CreateInstance(t, true);
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
         }
 
         internal static IEnumerable<FieldInfo> AllFields(Type t)

@@ -45,7 +45,7 @@ namespace UnityEngine
         internal static Type FindType(string name)
         {
             if (types.TryGetValue(name, out Type t)) return t;
-            t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null);
+            t = Type.GetType(name + ", Game") ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null);
             if (t == null) throw new InvalidDataException("Resources: unknown type " + name);
             return types[name] = t;
         }
@@ -127,7 +127,7 @@ namespace UnityEngine
                     f.SetValue(target, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                 else if (!ft.IsValueType && ft != typeof(string) && Cloner.IsSerializableType(ft) && !ft.IsAbstract)
                 {
-                    if (v == null) { v = Activator.CreateInstance(ft, true); f.SetValue(target, v); }
+                    if (v == null) { v = Cloner.New(ft); f.SetValue(target, v); }
                     FillBlanks(v, null, root, depth + 1);
                 }
             }
@@ -174,7 +174,7 @@ namespace UnityEngine
             }
             if (v is JObject o && !type.IsPrimitive && type != typeof(string) && !type.IsEnum)
             {
-                object inst = Activator.CreateInstance(type, true);
+                object inst = Cloner.New(type);
                 foreach (var p in o.Properties())
                 {
                     FieldInfo f = Cloner.AllFields(type).FirstOrDefault(x => x.Name == p.Name)

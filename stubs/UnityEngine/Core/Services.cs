@@ -98,7 +98,7 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type t)
             {
                 JsonObjectContract c = base.CreateObjectContract(t);
-                if (c.DefaultCreator == null && !t.IsAbstract) c.DefaultCreator = () => Activator.CreateInstance(t, true);
+                if (c.DefaultCreator == null && !t.IsAbstract) c.DefaultCreator = () => Cloner.New(t);
                 return c;
             }
         }
