@@ -17,7 +17,7 @@ namespace Host
         /// <summary>Root prefabs (paths under src/Resources) of each scene, by build index (FenleLio.Loading.SceneName).</summary>
         public static readonly Dictionary<int, string[]> Scenes = new Dictionary<int, string[]>
         {
-            [0] = new[] { "Scenes/Preloader" },
+            [0] = new[] { "CanvasController", "Scenes/Preloader" },
             [1] = new string[0],
             [2] = new[] { "Scenes/GameScene", "Fight/NetworkConnection" },
             [3] = new[] { "Scenes/HeroScene" },
@@ -152,19 +152,28 @@ namespace Host
         public static string Screen()
         {
             var sb = new System.Text.StringBuilder();
-            var panels = Live<MonoBehaviour>().Where(IsPanel).ToList();
+            var panels = Live<MonoBehaviour>().Where(p => IsPanel(p) && Shown(p)).ToList();
             foreach (MonoBehaviour panel in panels)
             {
                 sb.AppendLine("[" + panel.name + "]");
                 foreach (Component t in panel.GetComponentsInChildren<Component>())
                 {
                     string text = t is TMPro.TMP_Text tmp ? tmp.text : t is UnityEngine.UI.Text ut ? ut.text : null;
-                    if (string.IsNullOrWhiteSpace(text) || !t.gameObject.activeInHierarchy) continue;
-                    if (t.GetComponentInParent<MonoBehaviour>() is var owner && panels.Any(p => p != panel && p.transform.IsChildOf(panel.transform) && t.transform.IsChildOf(p.transform))) continue;
+                    if (string.IsNullOrWhiteSpace(text) || !Shown(t)) continue;
+                    if (panels.Any(p => p != panel && p.transform.IsChildOf(panel.transform) && t.transform.IsChildOf(p.transform))) continue;
                     sb.AppendLine("  " + t.name + ": " + text.Replace("\n", " | "));
                 }
             }
             return sb.ToString();
+        }
+
+        /// <summary>Active and not under a switched-off Canvas.</summary>
+        static bool Shown(Component c)
+        {
+            if (!c.gameObject.activeInHierarchy) return false;
+            for (Transform t = c.transform; t != null; t = t.parent)
+                if (t.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled) return false;
+            return true;
         }
 
         static bool IsPanel(MonoBehaviour b)

@@ -1,0 +1,27 @@
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests : GameTest
+    {
+        [Fact]
+        public void FirstStartCreatesTheAccountAndOpensTheMainMenu()
+        {
+            Boot();
+            string screen = Screen();
+            Assert.Contains("[Game_Main]", screen);
+            Assert.Contains("Trophies: 1500", screen);
+        }
+
+        [Fact]
+        public void SecondStartLogsIntoTheSameAccount()
+        {
+            Boot();
+            PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.GEMS, "77");
+            Wait(1);
+            Host.Program.Quit();
+            Boot();
+            Assert.Contains("Gems: 77", Screen());
+        }
+    }
+}
