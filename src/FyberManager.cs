@@ -181,6 +181,8 @@ public class FyberManager : FenleLio.Singletons.SingletonCreate<FyberManager>
     FyberCallback.AdNotAvailable += OnAdNotAvailable;
     FyberCallback.RequestFail += OnRequestFail;
     FyberCallback.NativeError += OnNativeExceptionReceivedFromSDK;
+    FyberCallback.AdStarted += OnAdStarted;
+    FyberCallback.AdFinished += OnAdFinished;
   }
 
   void OnDisable()
@@ -189,5 +191,7 @@ public class FyberManager : FenleLio.Singletons.SingletonCreate<FyberManager>
     FyberCallback.AdNotAvailable -= OnAdNotAvailable;
     FyberCallback.RequestFail -= OnRequestFail;
     FyberCallback.NativeError -= OnNativeExceptionReceivedFromSDK;
+    FyberCallback.AdStarted -= OnAdStarted;
+    FyberCallback.AdFinished -= OnAdFinished;
   }
 }

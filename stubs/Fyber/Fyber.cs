@@ -79,6 +79,7 @@ namespace FyberPlugin
             bool replay = played;
             played = true;
             Debug.Log("[Fyber] playing " + AdFormat);
+            FyberCallback.RaiseStarted(this);
             Engine.NextFrame(() => FyberCallback.Raise(new AdResult
             {
                 AdFormat = AdFormat,
@@ -107,6 +108,9 @@ namespace FyberPlugin
         public static event Action<RequestError> RequestFail;
         public static event Action<string> NativeError;
         public static event Action<AdResult> AdFinished;
+        public static event Action<Ad> AdStarted;
+
+        internal static void RaiseStarted(Ad ad) => AdStarted?.Invoke(ad);
 
         internal static void Raise(Ad ad)
         {
