@@ -22,6 +22,12 @@ namespace Host
             [2] = new[] { "Scenes/GameScene", "Fight/NetworkConnection" },
             [3] = new[] { "Scenes/HeroScene" },
             [4] = new[] { "Fight/InGameSceneManager", "Fight/NetworkConnection", "Fight/InGame" },
+            // The developers' tool scenes (reached with `call LoadingController.LoadSceneNow N`).
+            [5] = new[] { "Tools/MainActivity" },
+            [6] = new[] { "Tools/ItemTester" },
+            [7] = new[] { "Tools/PhotoBooth" },
+            [8] = new[] { "Tools/NetworkTransportHandler" },
+            [9] = new[] { "Tools/HierarchyScaner", "Tools/MoveScaleToKids", "Tools/DuplicateTilled", "Tools/animationTweaker", "Tools/SetCellSize", "Tools/PointDrawer" },
         };
 
         public static int Main(string[] args)

@@ -30,13 +30,14 @@ public class BottomBar : MonoBehaviour
     void Start()
     {
         // The static instance is set in Start, so calling UpdateIcons before that point, or with
-        // no BottomBar in the scene, has nothing to work on.
+        // no BottomBar in the scene, does nothing.
         ourInstance = this;
     }
 
     public static void UpdateIcons()
     {
-        ourInstance._UpdateIcons();
+        if (ourInstance != null)
+            ourInstance._UpdateIcons();
     }
 
     void _UpdateIcons()
@@ -60,9 +61,12 @@ public class BottomBar : MonoBehaviour
         foreach (var hero in heroes)
         {
             int starsGained = PlayFabHandler.instance.balancing.GetHighestClaimedStar(hero.Id);
-            // A hero counts as claimable once its highest claimed star is three or more; one match
-            // is enough to show the badge.
-            if (starsGained >= 3)
+            var mission = PlayFabHandler.instance.balancing.genericInfo.GetMissionForHero(hero.Id);
+            int battlesWon = PlayFabHandler.instance.balancing.GetWonBattles(hero.Id);
+            for (int i = 0; i < starsGained && i < mission.missionUnlockedAt.Count; i++) battlesWon -= mission.missionUnlockedAt[i];
+            // A hero counts as claimable while it has an unclaimed mission chest whose wins are
+            // reached (as UI_Game_Hero.UpdateProgression); one match is enough to show the badge.
+            if (starsGained < 3 && starsGained < mission.missionUnlockedAt.Count && battlesWon >= mission.missionUnlockedAt[starsGained])
             {
                 claimableStarReward = true;
                 break;

@@ -8,6 +8,11 @@ public class DailyChallengeButton : MonoBehaviour
 {
     public TextMeshProUGUI progressText;
 
+    void Update()
+    {
+        UpdateContent();
+    }
+
     public void UpdateContent()
     {
         BackendBalancing.DailyChallenge challenge = GameData.GetInstance().playerData.dailyChallenge;

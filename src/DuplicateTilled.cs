@@ -31,6 +31,7 @@ public class DuplicateTilled : MonoBehaviour
                     // Offsets grow by one step per index: stepX 2 and duplicateX 3 give 0, 2 and
                     // 4. A count of 0 or less makes no copies.
                     temp.transform.localPosition += new Vector3(stepX * i, stepY * j, stepZ * k);
+                    Debug.Log(temp.name + " at " + temp.transform.localPosition);
 
                     DuplicateTilled tempDupl = temp.GetComponent<DuplicateTilled>();
                     if (tempDupl != null)

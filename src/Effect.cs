@@ -15,7 +15,7 @@ public class Effect : MonoBehaviour
     public EffectGroup original = null;
     private EffectManager owningManager = null;
 
-    private Transform owner;
+    internal Transform owner;
     private Vector3 ownerPos = Vector3.zero;
 
     [System.NonSerialized]

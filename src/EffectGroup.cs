@@ -63,11 +63,11 @@ public class EffectGroup
 
     private int GetSutableId(List<EffectSectionsParticles> info)
     {
-        return -1;
+        return info.Count > 0 ? Random.Range(0, info.Count) : -1;
     }
     private int GetSutableId(List<EffectSectionsForceWave> info)
     {
-        return -1;
+        return info.Count > 0 ? Random.Range(0, info.Count) : -1;
     }
 
     public Effect CreateInstance(Transform parent, EffectManager effectManager)

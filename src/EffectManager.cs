@@ -104,6 +104,7 @@ public class EffectManager : ScriptableObject
 				if (pooledEffects[effectId][i].Done())
 				{
 					pooledEffects[effectId][i].Play(parent);
+					lastPlayedEffect = pooledEffects[effectId][i];
 					return true;
 				}
 			}
@@ -113,6 +114,7 @@ public class EffectManager : ScriptableObject
 				Debug.LogError("Created Effect with name " + effect.name, effect.gameObject);
 				effect.original = allEffects[effectId];
 				effect.Play(parent);
+				lastPlayedEffect = effect;
 				pooledEffects[effectId].Add(effect);
 			}
 			else
@@ -171,10 +173,10 @@ public class EffectManager : ScriptableObject
 
 	public void StopEffect(Transform parent, int effectId)
 	{
-		// Stops every pooled instance of this id that is parented to the given transform.
+		// Stops every pooled instance of this id that was played on the given transform.
 		for (int i = 0; i < pooledEffects[effectId].Count; i++)
 		{
-			if (pooledEffects[effectId][i].transform.parent == parent)
+			if (pooledEffects[effectId][i].owner == parent)
 			{
 				pooledEffects[effectId][i].Stop();
 			}

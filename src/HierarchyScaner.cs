@@ -18,6 +18,7 @@ public class HierarchyScaner : MonoBehaviour
         diffOther.Clear();
         // compareTo must be assigned. Both lists are cleared so each run starts fresh.
         Check(transform, compareTo.transform);
+        Debug.Log("Differs here: " + string.Join(", ", diffThis.ConvertAll(g => g.name)) + "; there: " + string.Join(", ", diffOther.ConvertAll(g => g.name)));
     }
 
     void Check(Transform thisBranch, Transform otherBranch)

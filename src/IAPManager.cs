@@ -297,7 +297,7 @@ public class IAPManager : SingletonCreate<IAPManager>
 	}
 
 	void QueryInventoryFailed (String error) {
-		products = null;
+		products.Clear();
 		if (onInitCompleted != null) onInitCompleted(false);
 		onInitCompleted = null;
 	}
@@ -319,6 +319,8 @@ public class IAPManager : SingletonCreate<IAPManager>
 		
 		if (onInitCompleted != null) onInitCompleted(true);
 		onInitCompleted = null;
+		if (restorePurchaseResponse != null) restorePurchaseResponse(true, string.Empty);
+		restorePurchaseResponse = null;
 	}
 	/* END ANDROID IAP CALLBACKS */
 

@@ -283,7 +283,7 @@ public class InGameManager : MonoBehaviour
         List<ItemTemplate> player2Items = new List<ItemTemplate>();
         // Entries from index 6 onward are items, each given as "level,itemId". Null or malformed
         // entries are skipped, and an unparsable level becomes 1. Indices 0 to 5 hold the hero id,
-        // name, trophies, level, set bonus and arena id.
+        // name, trophies, level, arena id and set bonus (sent as "(x, y, z)").
         for ( int i=6; i < ids.Length; i++ )
         {
             if (ids[i] == null)
@@ -309,7 +309,7 @@ public class InGameManager : MonoBehaviour
         // The opponent's arena id falls back to the local suggestion when it does not parse or
         // lies outside stages. An id outside that range would throw in
         // Instantiate(stages[arenaId]) and in allArenas[arenaId].
-        if( !int.TryParse(ids[5],out enemyArenaId) || enemyArenaId < 0 || enemyArenaId >= stages.Count )
+        if( !int.TryParse(ids[4],out enemyArenaId) || enemyArenaId < 0 || enemyArenaId >= stages.Count )
             enemyArenaId = suggestedArenaId;
 
         int enemyTrophyCount = 0;
@@ -331,7 +331,7 @@ public class InGameManager : MonoBehaviour
         if (!int.TryParse(ids[3], out Players[1].playerLevel))
             Players[1].playerLevel = 1;
 
-        Players[1].setBonus = Players[1].setBonus.FromString(ids[4]);
+        Players[1].setBonus = Players[1].setBonus.FromString(ids[5].Trim('(', ')'));
 
         Players[1].SetCharacter(GameData.GetInstance().GetHero(ids[0]), player2Items);
         return suggestedArenaId;

@@ -12,7 +12,7 @@ public class MainActivity : MonoBehaviour
     private Symbol _targetSymbol;
     public int ForceShapeIndex = -1;
 
-    bool isSaveingMode = false;
+    bool isSaveingMode = true;
     public GameObject effect;
     public InputManager MD;
     public bool TriggeredShape = false;
@@ -121,6 +121,7 @@ public class MainActivity : MonoBehaviour
             }
 
             ResultOutput = output;
+            Debug.Log(ResultOutput + "Most likely: " + MostLikelySymbol + " " + MostLikeSymbolProcentage + "%");
             // The stroke is kept only in saving mode, so S can still store it after release.
             if (!isSaveingMode)
             {

@@ -44,6 +44,7 @@ public class MoveScaleToKids : MonoBehaviour
         // keeps each leaf where it was in the world.
         for (int i = 0; i < parentInfo.Count; i++)
             parentInfo[i].current.SetParent(parentInfo[i].parent, true);
+        Debug.Log(string.Join("; ", parentInfo.ConvertAll(p => p.current.name + " at " + p.current.position + " scale " + p.current.lossyScale)));
     }
 
     void ExtractChildInfo(Transform root)

@@ -448,10 +448,15 @@ public class PlayFabHandler : MonoBehaviour
                 {UserDataEnum.DAILY_CHALLENGE.ToString(), GetDefaultValue(UserDataEnum.DAILY_CHALLENGE)}
             }
         };
+        foreach (KeyValuePair<string, string> pair in request.Data)
+        {
+            UserData[pair.Key] = pair.Value;
+        }
 
         PlayFabClientAPI.UpdateUserData(request,
             (result) => {
                 Debug.Log("Successfully created new user data");
+                UpdateLeaderboardPosition();
             },
             (error) => {
                 Debug.Log("Got error setting user data Ancestor to Arthur");

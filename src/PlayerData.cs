@@ -636,7 +636,8 @@ public class PlayerData
   }
 
 
-  public bool IsShowingTutorial;
+  int _isShowingTutorial = -1;
+  public bool IsShowingTutorial { get { if (_isShowingTutorial == -1) { _isShowingTutorial = PlayFabHandler.instance.GetDataFor(PlayFabHandler.UserDataEnum.LAST_TUTORIAL) == "Completed" ? 0 : 1; } return _isShowingTutorial == 1; } set { _isShowingTutorial = value ? 1 : 0; } }
 
   public void AddHero(Hero hero)
   {

@@ -45,7 +45,7 @@ public class PointDrawer : MonoBehaviour {
     /// <summary>
     /// All points and targets are offsets from this object's position.
     /// </summary>
-    void OnDrawGizmos()
+    public void OnDrawGizmos()
     {
         // With exactly three points and two targets, the points form one triangle and the targets
         // one segment, which is tested against it.
@@ -115,6 +115,7 @@ public class PointDrawer : MonoBehaviour {
                     {
                         // Triangles crossed by the firstPoint–secondPoint segment are drawn red.
                         triangles[i].Draw(Color.red, transform.position);
+                        Debug.Log("Triangle " + i + " crossed at " + (transform.position + intersectionPoint));
                         if (!hit)
                             debugTriangle = tris;
                     }

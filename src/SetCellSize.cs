@@ -11,6 +11,7 @@ public class SetCellSize : MonoBehaviour {
 		// Cells span the full width of the rect at a fixed height. OnValidate reapplies this in
 		// the editor whenever values change.
 		g.cellSize = new Vector2(r.rect.width, cellHeight);
+		Debug.Log("Cell size " + g.cellSize);
 	}
 
 	void OnValidate() {

@@ -135,6 +135,12 @@ public class UI_Game_Hero : UI_PanelBase
 		{
 			tutorial.gameObject.SetActive(false);
 		}
+		// Items dragged onto an equipment slot are equipped like a Use.
+		for (int i = 0; i < EquippmentSlots.Count; i++)
+		{
+			EquippmentSlots[i].onDrop.AddListener((target, dropped) => { OnItemDrop(target, dropped.gameObject); });
+			EquippmentSlots[i].onDropSwap.AddListener(OnItemSwap);
+		}
 	}
 
 	/// <summary>
@@ -1621,7 +1627,20 @@ public class UI_Game_Hero : UI_PanelBase
 		itemSelectedButton.gameObject.SetActive(false);
 		UpdateColors();
 
-		// Equipment is rebuilt from what each slot actually holds, in slot order.
+		SaveEquipment();
+
+		SortItems();
+		UpdateStatsSummary();
+		BottomBar.UpdateIcons();
+	}
+
+	
+
+	/// <summary>
+	/// Equipment is rebuilt from what each slot actually holds, in slot order, and saved.
+	/// </summary>
+	private void SaveEquipment()
+	{
 		HeroEquipment equipment = new HeroEquipment();
 		equipment.heroName = heroTypes[selectedHero].Id;
 		for (int i = 0; i < EquippmentSlots.Count; i++)
@@ -1633,13 +1652,7 @@ public class UI_Game_Hero : UI_PanelBase
 			}
 		}
 		GameData.GetInstance().SetEquipment(equipment);
-
-		SortItems();
-		UpdateStatsSummary();
-		BottomBar.UpdateIcons();
 	}
-
-	
 
 	public void InfoItemClicked()
 	{
@@ -1654,9 +1667,9 @@ public class UI_Game_Hero : UI_PanelBase
 		if (itemPanel != null)
 		{
 			Item equipped = GetEquiped(items[selectedItem].template.type);
-			// The panel callback also ends the tutorial, asks for push permission, starts
-			// OneSignal and stores the completion in PlayFab. The order is as written.
-			itemPanel.ShowItem(items[selectedItem], equipped, GetEquipedWithout(items[selectedItem].template.type), () => { UpdateStackCounts(); if (tutorial != null) { tutorial.SetTarget(0, tutorial.transform as RectTransform, tutorial.transform as RectTransform); GameObject.Destroy(tutorial.gameObject); } GameData.GetInstance().playerData.IsShowingTutorial = false; NotificationController.GetInstance().AskForPermission();  NotificationController.GetInstance().InitOneSignal();  PlayerPrefs.SetInt("HasPromtedForPush", 1); PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.LAST_TUTORIAL, "Completed"); UpdateItems(); });
+			// The panel callback also ends the tutorial, sets the push-prompt key that OneSignal's
+			// start checks, asks for push permission, starts OneSignal and stores the completion.
+			itemPanel.ShowItem(items[selectedItem], equipped, GetEquipedWithout(items[selectedItem].template.type), () => { UpdateStackCounts(); if (tutorial != null) { tutorial.SetTarget(0, tutorial.transform as RectTransform, tutorial.transform as RectTransform); GameObject.Destroy(tutorial.gameObject); } GameData.GetInstance().playerData.IsShowingTutorial = false; PlayerPrefs.SetInt("HasPromtedForPush", 1); NotificationController.GetInstance().AskForPermission();  NotificationController.GetInstance().InitOneSignal(); PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.LAST_TUTORIAL, "Completed"); UpdateItems(); });
 			if (equipped != null)
 			{
 				itemPanel.CompareWith(equipped.template);
@@ -1761,6 +1774,7 @@ public class UI_Game_Hero : UI_PanelBase
 			{
 				RemoveFromList(droppedObj);
 				AddToSlot(target.gameObject, droppedObj);
+				SaveEquipment();
 			}
 		}
 	}
@@ -1774,6 +1788,7 @@ public class UI_Game_Hero : UI_PanelBase
 				RemoveFromList(droppedObj.gameObject);
 				AddToList(oldObject.gameObject);
 				AddToSlot(target.gameObject, droppedObj.gameObject);
+				SaveEquipment();
 			}
 		}
 	}

@@ -310,6 +310,7 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
 
     public void Update()
     {
+        UpdateNetwork();
         for(int i = 0; i < GameData.GetInstance().playerData.chestCompleted.Count; i++)
         {
             // Each chestCompleted entry is a sentinel or a time. DateTime.MinValue means the timer
@@ -615,6 +616,7 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
 
     public void AddChest(GameObject chest, int arenaLevel, int position = -1, bool isNewChest = false)
     {
+        chest.GetComponent<ChestController>().chestLevel = arenaLevel;
         //load the chest at the provided position -1 is a special command that will cause the method to find a slot for us
         if(position == -1)
         {
@@ -1097,11 +1099,6 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
     public void TappedChest2()
     {
         OpenChest(2);
-    }
-
-    public void TappedChest3()
-    {
-        OpenChest(3);
     }
 
     public void ClickedDailyChallenge()

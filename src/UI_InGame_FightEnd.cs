@@ -80,7 +80,7 @@ public class UI_InGame_FightEnd : UI_PanelBase
         // Match length is measured from startMatchTime, which the fight-begin panel set when the
         // countdown ended.
         float timeInMatch = (float)DateTime.Now.Subtract(GameData.GetInstance().startMatchTime).TotalSeconds;
-        GameAnalyticsManager.MatchEnded(GameData.GetInstance().Singelplayer, timeInMatch, InGameManager.instance.GameStatus == GameStatusEnum.Victory);
+        GameAnalyticsManager.MatchEnded(!GameData.GetInstance().Singelplayer, timeInMatch, InGameManager.instance.GameStatus == GameStatusEnum.Victory);
     }
     public override void OnShowComplete()
     {

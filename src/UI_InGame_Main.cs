@@ -86,7 +86,7 @@ public class UI_InGame_Main : UI_PanelBase
     {
         UI_Game_Hero.showItems = false;
 
-        LoadingController.LoadSceneNow(SceneName.InGameScene, null, false);
+        LoadingController.LoadSceneNow(SceneName.HeroScene, null, false);
     }
 
     public void ShowItems()

@@ -389,9 +389,8 @@ public class UI_Menu_ChestOptions : UI_PanelBase
         }
         else if(mainGame.GetActiveChest() == null)
         {
-            // When no chest is running, the full duration is priced without the one-minute
-            // reduction used in Show, so the shown price can be one gem lower than this one.
-            int gemCost = GetFullChestUnlockPrice((currentChest.secondsToUnlock / 60));
+            // When no chest is running, the full duration is priced as Show prices it.
+            int gemCost = GetFullChestUnlockPrice(currentChest.secondsToUnlock / 60 - 1);
             OnBoughtChest(gemCost);
         }
         else if(currentChest == mainGame.GetActiveChest())

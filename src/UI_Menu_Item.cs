@@ -307,7 +307,7 @@ public class UI_Menu_Item : UI_PanelBase
 		    // 50 shows +10.
 		    modifiers[0].SetModifier(template.template.GetAttackValue(), 0, (hasSetBonus) ? (setBonus.x-1)*template.template.GetAttackValue() : 0);
 		    modifiers[1].SetModifier(template.template.GetDefenceValue(), 0, (hasSetBonus) ? (setBonus.y-1)*template.template.GetDefenceValue() : 0);
-		    modifiers[2].SetModifier(template.template.GetHpValue(), 0, (hasSetBonus) ? (setBonus.y-1)*template.template.GetHpValue() : 0);
+		    modifiers[2].SetModifier(template.template.GetHpValue(), 0, (hasSetBonus) ? (setBonus.z-1)*template.template.GetHpValue() : 0);
 		    
 		    // The upgrade button stays usable when the next level changes no stat.
 		    if (template.template.CanBeUpgraded())
@@ -326,7 +326,7 @@ public class UI_Menu_Item : UI_PanelBase
 			    int hpNext = template.template.GetHpValueNextLevel();
 			    if (hp != hpNext)
 			    {
-				    modifiers[2].SetModifier(template.template.GetHpValue(), hpNext - hp, (hasSetBonus) ? (setBonus.y-1)*template.template.GetHpValue() : 0);
+				    modifiers[2].SetModifier(template.template.GetHpValue(), hpNext - hp, (hasSetBonus) ? (setBonus.z-1)*template.template.GetHpValue() : 0);
 			    }
 			    upgradeText.text = template.template.GetUpgradeCost().ToString();
 		    }

@@ -136,7 +136,7 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 		searchDuration += Time.deltaTime;
 		startSinglePLayerIn -= Time.deltaTime;
 		// playerList counts the local player, so a count of 1 or less means nobody has joined.
-		if (startSinglePLayerIn < 0f && PhotonNetwork.playerList.Length <= 1)
+		if (startSinglePLayerIn < 0f && PhotonNetwork.playerList.Length <= 1 && !_startedGame)
 		{
 			LeaveRoom();
 			ClickedSingelplayer();
@@ -168,6 +168,7 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 		SoundManager.StopSound("SearchingForOponent");
 		hideSoundName = text;
 		GameData.GetInstance().Singelplayer = true;
+		_startedGame = true;
 		TrackStartMatch(online: false);
 		StartCoroutine(DelayedAction(Random.Range(1f, 2f), delegate
 		{

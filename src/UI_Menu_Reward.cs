@@ -200,6 +200,7 @@ public class UI_Menu_Reward : UI_PanelBase
 		if(daily.year != DateTime.Now.Year || daily.day < DateTime.Now.DayOfYear)
 		{
 			daily.playedGames = 1;	
+			daily.year = DateTime.Now.Year;
 			daily.day = DateTime.Now.DayOfYear;
 		}
 		else
@@ -238,9 +239,9 @@ public class UI_Menu_Reward : UI_PanelBase
 		// Base coins are 3 per highest unlocked arena level plus 5. For example, arena 4 gives 17
 		// coins.
 		goldReward = GameData.GetInstance().GetHighestUnlockedArenaLevel() * 3 + 5;
-		// The boost part is the extra above the base. It uses the XP boost factor and is cut to a
-		// whole number. For example, 17 coins at 1.5 gives 25 - 17 = 8.
-		goldBoostReward = (int)(goldReward * PlayFabHandler.instance.balancing.GetXPBoost()) - goldReward;
+		// The boost part is the extra above the base, cut to a whole number. For example, 17 coins
+		// at 1.5 gives 25 - 17 = 8.
+		goldBoostReward = (int)(goldReward * PlayFabHandler.instance.balancing.GetGoldBoost()) - goldReward;
 
 		xpReward = GameData.GetInstance().GetXpFromArena(true);
 		xpBoostReward = (int)(xpReward * PlayFabHandler.instance.balancing.GetXPBoost()) - xpReward;
@@ -600,7 +601,7 @@ public class UI_Menu_Reward : UI_PanelBase
 		}
 		else
 		{
-			okButton.SetText("Menu_Reward_WatchAd", TextType.SwipeFighters);
+			okButton.SetText("Menu_Reward_OK", TextType.SwipeFighters);
 			okButton.interactable = true;
 		}
 	}

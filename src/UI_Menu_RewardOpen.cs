@@ -135,13 +135,13 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 			// Checked before AddItem, because after the grant the item is always owned and the new
 			// tag would never show.
 			bool shouldAddNewTag = !ListExtension.Contains(GameData.GetInstance().playerData.ownedItems, (ItemTemplate r) => r.Id == reward.rewardItem.Id);
-			GameData.GetInstance().playerData.AddItem(reward.rewardItem, reward.amount);
 			rewardItem = UnityEngine.Object.Instantiate(this.rewardItem.gameObject).GetComponent<RewardItem>();
 			// Progress is (stack + amount) / upgrade cost, capped at 1; with stack 4, amount 3 and
 			// cost 10 the bar goes from 0.4 to 0.7, and a max-upgraded item shows full.
 			float targetProgress = Mathf.Min(1f, ((!reward.rewardItem.IsMaxUpgraded()) ? (reward.rewardItem.stackCount + reward.amount) : 1f) / reward.rewardItem.GetStackUpgradeCost());
 			float currentProgress = Mathf.Min(1f, (reward.rewardItem.IsMaxUpgraded() ? 1f : ((float)reward.rewardItem.stackCount / (float)reward.rewardItem.GetStackUpgradeCost())));
 			Debug.LogError(reward.rewardItem.stackCount + reward.amount + "/" + reward.rewardItem.GetStackUpgradeCost() + " = " + (float)(reward.rewardItem.stackCount + reward.amount) / reward.rewardItem.GetStackUpgradeCost());
+			GameData.GetInstance().playerData.AddItem(reward.rewardItem, reward.amount);
 			rewardItem.AnimateItemProgress(currentProgress, targetProgress, targetProgress >= 1f);
 			if (shouldAddNewTag)
 			{
@@ -308,6 +308,7 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 			int index = UnityEngine.Random.Range(0, availableHeroIds.Count);
 			reward.rewardHero = GameData.GetInstance().GetHero(availableHeroIds[index]);
 			rewards.Add(reward);
+			totalRewards = rewards.Count - 1;
 		}
 	}
 

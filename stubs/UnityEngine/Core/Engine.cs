@@ -56,10 +56,10 @@ namespace UnityEngine
         {
             List<Action> actions = nextFrame;
             nextFrame = new List<Action>();
-            foreach (Action a in actions) a();
+            foreach (Action a in actions) Guard(a);
             Time.Advance(dt);
-            foreach (var d in delayed.Where(d => d.at <= Time.time).ToList()) { delayed.Remove(d); d.act(); }
-            OnFrame?.Invoke();
+            foreach (var d in delayed.Where(d => d.at <= Time.time).ToList()) { delayed.Remove(d); Guard(d.act); }
+            Guard(OnFrame);
             foreach (MonoBehaviour b in LiveBehaviours().Where(b => !b.started))
                 if (b.live && !b.started) { b.started = true; Call(b, "Start", new object[0], false); }
             foreach (MonoBehaviour b in LiveBehaviours()) if (b.live && b.started) Call(b, "Update", new object[0], false);
@@ -68,6 +68,15 @@ namespace UnityEngine
             foreach (MonoBehaviour b in LiveBehaviours()) if (b.live && b.started) Call(b, "LateUpdate", new object[0], false);
             FlushDestroys();
             RunSceneLoads();
+        }
+
+        /// <summary>Runs an engine callback; like Unity, an exception in it is logged and the frame goes on.</summary>
+        internal static void Guard(Action a)
+        {
+            if (a == null) return;
+            foreach (Action one in a.GetInvocationList().Cast<Action>())
+                try { one(); }
+                catch (Exception e) { Debug.LogException(e is TargetInvocationException t ? t.InnerException : e); }
         }
 
         // ---- scene graph ----

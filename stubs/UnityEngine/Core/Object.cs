@@ -103,9 +103,9 @@ namespace UnityEngine
             GameObject clone = CopyObject(go, map, pairs);
             clone.name = go.name + "(Clone)";
             foreach (var (from, to) in pairs) CopyFields(from, to, map);
+            clone.transform.CopyLocal(go.transform);
             if (parent != null) clone.transform.SetParent(parent, false);
             Engine.AddToScene(clone);
-            clone.transform.CopyLocal(go.transform);
             Engine.Activate(clone);
             return clone;
         }

@@ -217,7 +217,11 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        internal static void RaiseLoaded(Scene s) => sceneLoaded?.Invoke(s, LoadSceneMode.Single);
+        internal static void RaiseLoaded(Scene s)
+        {
+            foreach (UnityAction<Scene, LoadSceneMode> h in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
+                Engine.Guard(() => h(s, LoadSceneMode.Single));
+        }
         internal static void ClearHandlers() => sceneLoaded = null;
         public static Scene GetActiveScene() => new Scene(Engine.ActiveSceneIndex);
         public static void LoadScene(int sceneBuildIndex) => Engine.QueueSceneLoad(sceneBuildIndex, 0);
