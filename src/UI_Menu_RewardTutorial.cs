@@ -145,12 +145,11 @@ public class UI_Menu_RewardTutorial : UI_PanelBase
 		{
 			int trophyLoss = EloRating.UpdateScores(player1Trophies, otherPlayerTrophies, hasWon) - player1Trophies;
 			int lossExp = UnityEngine.Random.Range(3, 5) * ((!hasWon) ? 5 : 10);
-			// This subtracts the difference from UpdateScores, so it counts as a loss only if that
-			// difference is positive.
-			GameData.GetInstance().playerData.trophies -= trophyLoss;
+			// The difference from UpdateScores is negative on a loss, so adding it takes the trophies away.
+			GameData.GetInstance().playerData.trophies += trophyLoss;
 			GameData.GetInstance().playerData.exp += lossExp;
 			GameAnalyticsManager.ExpAcquired(lossExp, "ExpLosingTutorial");
-			GameAnalyticsManager.TrophiesSpent(trophyLoss, "TrophiesLosingTutorial");
+			GameAnalyticsManager.TrophiesSpent(Mathf.Abs(trophyLoss), "TrophiesLosingTutorial");
 			xp.text = "<b>+" + lossExp.ToString() + "</b>";
 			trophies.text = "-" + Mathf.Abs(trophyLoss);
 			gold.text = string.Empty;

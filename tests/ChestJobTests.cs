@@ -289,6 +289,16 @@ namespace Tests
         }
 
         [Fact]
+        public void J17_LosingTheTutorialFightTakesTrophies()
+        {
+            NewPlayer();
+            CanvasController.OpenPanel(Panels.Menu.RewardTutorial);
+            Panel<UI_Menu_RewardTutorial>().ShowWin(false, 1500, 1500);
+            Wait(1);
+            Assert.Equal(1484, Player.trophies);
+        }
+
+        [Fact]
         public void J18_VideoBoostsRaiseGoldAndXpUpToThree()
         {
             NewPlayer();
