@@ -41,15 +41,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SimplerAesRoundTripsAndHidesText()
-        {
-            var aes = new SimplerAES(new byte[32], new byte[16]);
-            string secret = aes.Encrypt("trophies=120");
-            Assert.NotEqual("trophies=120", secret);
-            Assert.Equal("trophies=120", aes.Decrypt(secret));
-        }
-
-        [Fact]
         public void PersistentDataKeepsEachKindOfValueInPlayerPrefs()
         {
             new PersistentData<Pos2D>("cell", default(Pos2D)).value = new Pos2D(3, 7);

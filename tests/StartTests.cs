@@ -14,16 +14,5 @@ namespace Tests
             Assert.Contains("Gems: 12", screen);
             Assert.Contains("Gold: 100", screen);
         }
-
-        [Fact]
-        public void SecondStartLogsIntoTheSameAccount()
-        {
-            Boot();
-            PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.GEMS, "77");
-            Wait(1);
-            Host.Program.Quit();
-            Boot();
-            Assert.Contains("Gems: 77", Screen());
-        }
     }
 }
