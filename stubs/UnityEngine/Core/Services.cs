@@ -226,6 +226,5 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene(Engine.ActiveSceneIndex);
         public static void LoadScene(int sceneBuildIndex) => Engine.QueueSceneLoad(sceneBuildIndex, 0);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Engine.QueueSceneLoad(sceneBuildIndex, 2);
-        public static int sceneCountInBuildSettings => 6;
     }
 }
