@@ -261,10 +261,8 @@ namespace UnityEngine
             switch (c.waitingOn)
             {
                 case WaitForSeconds _: return Time.time >= c.resumeAt;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= c.resumeAt;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine other: return other.done;
-                case CustomYieldInstruction y: return !y.keepWaiting;
                 default: return true;
             }
         }
@@ -283,7 +281,6 @@ namespace UnityEngine
                 c.waitingOn = y;
                 c.yieldedFrame = Time.frameCount;
                 if (y is WaitForSeconds w) c.resumeAt = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime wr) c.resumeAt = Time.realtimeSinceStartup + wr.seconds;
                 return;
             }
             c.done = true;
@@ -296,7 +293,6 @@ namespace UnityEngine
             invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => i.owner == owner && i.method == method);
         static void RunInvokes()
         {
             foreach (Invocation i in invokes.Where(i => i.at <= Time.time).ToList())
@@ -340,13 +336,5 @@ namespace UnityEngine
             }
             SceneManager.RaiseLoaded(new Scene(index));
         }
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public int GetInstanceID() => instanceId;
 
         internal static bool Alive(Object o) => (object)o != null && !o.destroyed;
 

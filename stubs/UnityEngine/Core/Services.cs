@@ -16,19 +16,15 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static float timeScale { get; set; } = 1;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt; unscaledTime += dt;
+            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale; time += deltaTime;
             frameCount++;
         }
-        internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = 0; timeScale = 1; frameCount = 0; }
+        internal static void Reset() { deltaTime = unscaledDeltaTime = time = 0; timeScale = 1; frameCount = 0; }
     }
 
     public static class Debug
@@ -41,9 +37,7 @@ namespace UnityEngine
         public static void LogError(object message) => Engine.Log?.Invoke("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Engine.Log?.Invoke("Exception: " + e);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
     }
 
     /// <summary>Typed keys kept in a file under Application.persistentDataPath, written on every change.</summary>
@@ -74,7 +68,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JTokenType.String);
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -117,21 +110,15 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, OSXEditor, LinuxPlayer }
-
     public static class Application
     {
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-save");
-        public static string dataPath => AppContext.BaseDirectory;
         public static bool isPlaying => true;
         public static bool isEditor => false;
         public static bool isMobilePlatform => true;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate { get; set; } = 30;
         public static string bundleIdentifier { get; set; } = "com.game.mobile";
-        public static string identifier => bundleIdentifier;
         public static string version { get; set; } = "1.0";
-        public static string unityVersion => "stand-in";
         /// <summary>The last URL the game asked the phone to open.</summary>
         public static string LastOpenedUrl { get; private set; }
         public static void OpenURL(string url) { LastOpenedUrl = url; Debug.Log("OpenURL: " + url); }
@@ -170,7 +157,6 @@ namespace UnityEngine
         internal int framesLeft;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public class UnityException : Exception
@@ -184,20 +170,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute(int lines = 3) { } }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public RequireComponent(Type t) { }
         public RequireComponent(Type t, Type t2) { }
     }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
 }
 
 namespace UnityEngine.SceneManagement
@@ -209,8 +191,6 @@ namespace UnityEngine.SceneManagement
         public Scene(int index) { buildIndex = index; }
         public int buildIndex { get; }
         public string name => "Scene" + buildIndex;
-        public bool isLoaded => buildIndex == Engine.ActiveSceneIndex;
-        public bool IsValid() => buildIndex >= 0;
     }
 
     /// <summary>Scenes by build index, as the host registers them (Engine.RegisterScene); loads happen at the end of the frame.</summary>
