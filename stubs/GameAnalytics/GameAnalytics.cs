@@ -4,9 +4,9 @@ using System.Globalization;
 
 namespace GameAnalyticsSDK
 {
-    public enum GAProgressionStatus { Undefined, Start, Complete, Fail }
+    public enum GAProgressionStatus { Start, Complete, Fail }
 
-    public enum GAResourceFlowType { Undefined, Source, Sink }
+    public enum GAResourceFlowType { Source, Sink }
 
     public static class GameAnalytics
     {

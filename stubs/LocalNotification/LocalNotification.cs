@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class LocalNotification
 {
-    public enum NotificationExecuteMode { Inexact, Exact, ExactAndAllowWhileIdle }
+    public enum NotificationExecuteMode { Inexact }
 
     public static readonly List<string> Recorded = new List<string>();
 

@@ -23,19 +23,15 @@ public class OneSignal
     public class UnityBuilder
     {
         public string appID;
-        public NotificationReceived notificationReceivedDelegate;
-        public NotificationOpened notificationOpenedDelegate;
 
         public UnityBuilder HandleNotificationReceived(NotificationReceived inNotificationReceivedDelegate)
         {
-            notificationReceivedDelegate = inNotificationReceivedDelegate;
             Record("HandleNotificationReceived set");
             return this;
         }
 
         public UnityBuilder HandleNotificationOpened(NotificationOpened inNotificationOpenedDelegate)
         {
-            notificationOpenedDelegate = inNotificationOpenedDelegate;
             Record("HandleNotificationOpened set");
             return this;
         }
@@ -49,7 +45,7 @@ public class OneSignal
 
 public class OSNotification
 {
-    public enum DisplayType { Notification, InAppAlert, None }
+    public enum DisplayType { Notification }
 
     public DisplayType displayType;
     public OSNotificationPayload payload;

@@ -13,8 +13,7 @@ public static class PhotonNetwork
     static Room currentRoom;
     static RoomInfo[] roomList = new RoomInfo[0];
     static readonly List<Room> rooms = new List<Room>();
-    static readonly PhotonPlayer localPlayer = new PhotonPlayer { ID = 1, IsLocal = true };
-    static int lastActorId = 1;
+    static readonly PhotonPlayer localPlayer = new PhotonPlayer { IsLocal = true };
 
     public static ClientState connectionStateDetailed { get { return state; } }
     public static Room room { get { return state == ClientState.Joined ? currentRoom : null; } }
@@ -222,19 +221,10 @@ public static class PhotonNetwork
         {
             return null;
         }
-        PhotonPlayer remote = new PhotonPlayer { ID = ++lastActorId, NickName = nickName ?? userId, UserId = inRoom.publishUserId ? userId : null };
+        PhotonPlayer remote = new PhotonPlayer { NickName = nickName ?? userId, UserId = inRoom.publishUserId ? userId : null };
         inRoom.players.Add(remote);
         Engine.NextFrame(() => Engine.Broadcast("OnPhotonPlayerConnected", remote));
         return remote;
-    }
-
-    // Test-only: the remote player leaves the room.
-    public static void RemoveRemotePlayerForTest(PhotonPlayer remote)
-    {
-        if (currentRoom != null && currentRoom.players.Remove(remote))
-        {
-            Engine.NextFrame(() => Engine.Broadcast("OnPhotonPlayerDisconnected", remote));
-        }
     }
 
     // Test-only: an RPC a remote player sent to this view arrives on the next frame.

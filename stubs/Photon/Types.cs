@@ -4,13 +4,13 @@ using ExitGames.Client.Photon;
 
 public enum ClientState { Uninitialized, PeerCreated, ConnectingToMasterserver, ConnectedToMaster, JoinedLobby, Joining, Joined, Leaving, ConnectedToGameserver, Disconnected }
 
-public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
+public enum ConnectionState { Disconnected, Connecting, Connected }
 
-public enum LobbyType : byte { Default = 0, SqlLobby = 2, AsyncRandomLobby = 3 }
+public enum LobbyType : byte { Default = 0, SqlLobby = 2 }
 
-public enum MatchmakingMode : byte { FillRoom = 0, SerialMatching = 1, RandomMatching = 2 }
+public enum MatchmakingMode : byte { FillRoom = 0, RandomMatching = 2 }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, Others, AllBuffered, AllViaServer, AllBufferedViaServer }
 
 public class TypedLobby
 {
@@ -41,15 +41,9 @@ public class RoomOptions
 
 public class PhotonPlayer
 {
-    public int ID { get; internal set; }
     public string NickName { get; set; }
     public string UserId { get; internal set; }
     public bool IsLocal { get; internal set; }
-
-    public override string ToString()
-    {
-        return "#" + ID + " '" + NickName + "'";
-    }
 }
 
 public class RoomInfo

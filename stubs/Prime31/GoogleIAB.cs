@@ -98,7 +98,6 @@ namespace Prime31
             GooglePurchase purchase = new GooglePurchase
             {
                 productId = sku,
-                orderId = orderId,
                 purchaseState = GooglePurchase.GooglePurchaseState.Purchased,
                 signature = Convert.ToBase64String(Guid.NewGuid().ToByteArray()),
             };
@@ -148,9 +147,8 @@ namespace Prime31
 
     public class GooglePurchase
     {
-        public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+        public enum GooglePurchaseState { Purchased }
 
-        public string orderId;
         public string productId;
         public GooglePurchaseState purchaseState;
         public string originalJson;

@@ -7,12 +7,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257, Top = 258, TopRight = 260,
-        Left = 513, Center = 514, Right = 516,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028,
-    }
 
     public abstract class TMP_Text : MaskableGraphic
     {
@@ -23,7 +17,6 @@ namespace TMPro
         [SerializeField] protected float m_fontSizeMax = 72f;
         [SerializeField] protected bool m_isRichText = true;
         [SerializeField] protected bool m_enableWordWrapping = true;
-        [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
 
         [NonSerialized] private TextGenerator m_Generator;
 
@@ -55,14 +48,6 @@ namespace TMPro
             });
         }
 
-        public float fontSize { get { return m_fontSize; } set { m_fontSize = value; SetVerticesDirty(); } }
-        public bool enableAutoSizing { get { return m_enableAutoSizing; } set { m_enableAutoSizing = value; SetVerticesDirty(); } }
-        public float fontSizeMin { get { return m_fontSizeMin; } set { m_fontSizeMin = value; } }
-        public float fontSizeMax { get { return m_fontSizeMax; } set { m_fontSizeMax = value; } }
-        public bool richText { get { return m_isRichText; } set { m_isRichText = value; SetVerticesDirty(); } }
-        public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; SetVerticesDirty(); } }
-        public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; SetVerticesDirty(); } }
-
         private TextGenerationSettings Settings(Vector2 extents)
         {
             return new TextGenerationSettings
@@ -82,19 +67,6 @@ namespace TMPro
         }
 
         private TextGenerator Generator { get { return m_Generator ?? (m_Generator = new TextGenerator()); } }
-
-        public float preferredWidth { get { return Generator.GetPreferredWidth(m_text, Settings(Vector2.zero)); } }
-
-        public float preferredHeight
-        {
-            get
-            {
-                float w = rectTransform != null ? rectTransform.rect.width : 0f;
-                return Generator.GetPreferredHeight(m_text, Settings(new Vector2(w, 0f)));
-            }
-        }
-
-        public void ForceMeshUpdate() { Rebuild(); }
 
         protected override void OnPopulateMesh(VertexHelper toFill)
         {
@@ -117,42 +89,25 @@ namespace TMPro
     }
 
     /// <summary>
-    /// An input field: setting text fires onValueChanged (when it changes; characterLimit applies), and ending the
-    /// edit (DeactivateInputField, as when the keyboard closes) fires onEndEdit. The host types by setting text.
+    /// An input field: setting text fires onValueChanged (when it changes; m_CharacterLimit applies). The host types by setting text.
     /// </summary>
     public class TMP_InputField : Selectable
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class SelectionEvent : UnityEvent<string> { }
 
         [SerializeField] protected TMP_Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] protected int m_CharacterLimit;
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
-        [SerializeField] private SelectionEvent m_OnSelect = new SelectionEvent();
 
-        [NonSerialized] private bool m_Focused;
-
-        public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
-        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new OnChangeEvent()); } set { m_OnValueChanged = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit ?? (m_OnEndEdit = new SubmitEvent()); } set { m_OnEndEdit = value; } }
-        public SubmitEvent onSubmit { get { return m_OnSubmit ?? (m_OnSubmit = new SubmitEvent()); } set { m_OnSubmit = value; } }
-        public SelectionEvent onSelect { get { return m_OnSelect ?? (m_OnSelect = new SelectionEvent()); } set { m_OnSelect = value; } }
-        public bool isFocused { get { return m_Focused; } }
 
         public string text
         {
             get { return m_Text; }
             set { SetText(value, true); }
         }
-
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         protected virtual void SetText(string value, bool sendCallback)
         {
@@ -162,20 +117,6 @@ namespace TMPro
             m_Text = value;
             UpdateLabel();
             if (sendCallback) onValueChanged.Invoke(m_Text);
-        }
-
-        public void ActivateInputField()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            m_Focused = true;
-            onSelect.Invoke(m_Text);
-        }
-
-        public void DeactivateInputField()
-        {
-            if (!m_Focused) return;
-            m_Focused = false;
-            onEndEdit.Invoke(m_Text);
         }
 
         protected override void OnEnable()

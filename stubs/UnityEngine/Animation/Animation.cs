@@ -10,7 +10,6 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
     /// <summary>Calls a function by name on the object's live MonoBehaviours with the event's parameter, as Unity does.</summary>
     [Serializable]
@@ -59,14 +58,12 @@ namespace UnityEngine
         [SerializeField] private float m_Length = 1f;
         [SerializeField] private float m_FrameRate = 30f;
         [SerializeField] private WrapMode m_WrapMode = WrapMode.Default;
-        [SerializeField] private bool m_Legacy = true;
         [SerializeField] private List<AnimationEvent> m_Events = new List<AnimationEvent>();
 
         /// <summary>Seconds (a stand-in clip holds its length as data).</summary>
         public float length { get { return m_Length; } set { m_Length = value; } }
         public float frameRate { get { return m_FrameRate; } set { m_FrameRate = value; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public bool legacy { get { return m_Legacy; } set { m_Legacy = value; } }
         public bool isLooping { get { return m_WrapMode == WrapMode.Loop || m_WrapMode == WrapMode.PingPong; } }
 
         /// <summary>A copy sorted by time, as in Unity.</summary>
@@ -79,12 +76,6 @@ namespace UnityEngine
                 return list.ToArray();
             }
             set { m_Events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); }
-        }
-
-        public void AddEvent(AnimationEvent evt)
-        {
-            if (m_Events == null) m_Events = new List<AnimationEvent>();
-            m_Events.Add(evt);
         }
     }
 
@@ -108,7 +99,6 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public float speed { get; set; } = 1f;
         public int layer { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length { get { return clip.length; } }
 
         public float time { get { return m_Time; } set { m_Time = value; } }
@@ -117,12 +107,6 @@ namespace UnityEngine
         {
             get { return clip.length > 0f ? m_Time / clip.length : 0f; }
             set { m_Time = value * clip.length; }
-        }
-
-        public float normalizedSpeed
-        {
-            get { return clip.length > 0f ? speed / clip.length : 0f; }
-            set { speed = value * clip.length; }
         }
     }
 
@@ -138,8 +122,6 @@ namespace UnityEngine
 
         private static readonly List<Animation> s_Live = new List<Animation>();
 
-        public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
-        public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 
         private List<AnimationState> States
@@ -181,12 +163,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { return new List<AnimationState>(States).GetEnumerator(); }
         public int GetClipCount() { return States.Count; }
 
-        public AnimationClip GetClip(string name)
-        {
-            AnimationState s = this[name];
-            return s == null ? null : s.clip;
-        }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             if (clip == null) return;
@@ -194,12 +170,6 @@ namespace UnityEngine
             AnimationState old = Find(newName);
             if (old != null) states.Remove(old);
             AddState(clip, newName);
-        }
-
-        public void RemoveClip(string clipName)
-        {
-            AnimationState s = this[clipName];
-            if (s != null) States.Remove(s);
         }
 
         public bool isPlaying
@@ -257,9 +227,6 @@ namespace UnityEngine
             s.enabled = false;
             s.time = 0f;
         }
-
-        public void Rewind() { foreach (AnimationState s in States) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
 
         /// <summary>Applies the current poses: headless, nothing to apply.</summary>
         public void Sample() { }
@@ -352,10 +319,6 @@ namespace UnityEngine
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public float speed { get; internal set; }
-        public int shortNameHash { get { return Animator.StringToHash(name ?? ""); } }
-        public int fullPathHash { get { return Animator.StringToHash("Base Layer." + (name ?? "")); } }
-        public bool loop { get { return looping; } }
-        public bool IsName(string name) { return name == this.name || name == "Base Layer." + this.name; }
     }
 
     /// <summary>
@@ -375,10 +338,7 @@ namespace UnityEngine
 
         private static readonly List<Animator> s_Live = new List<Animator>();
 
-        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-
-        public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
 
         private AnimationClip Clip(string state)
         {
@@ -405,8 +365,6 @@ namespace UnityEngine
             Track();
         }
 
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (m_State == null) m_State = DefaultState();
@@ -424,14 +382,6 @@ namespace UnityEngine
 
         private Dictionary<string, object> Params { get { return m_Params ?? (m_Params = new Dictionary<string, object>()); } }
         private T Get<T>(string name) { object v; return Params.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
-        public void SetBool(string name, bool value) { Params[name] = value; }
-        public bool GetBool(string name) { return Get<bool>(name); }
-        public void SetFloat(string name, float value) { Params[name] = value; }
-        public float GetFloat(string name) { return Get<float>(name); }
-        public void SetInteger(string name, int value) { Params[name] = value; }
-        public int GetInteger(string name) { return Get<int>(name); }
-        public void SetTrigger(string name) { Params[name] = true; }
-        public void ResetTrigger(string name) { Params.Remove(name); }
 
         private void OnEnable()
         {

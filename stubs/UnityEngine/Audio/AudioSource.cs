@@ -24,9 +24,6 @@ namespace UnityEngine
 
         /// <summary>Seconds (a stand-in clip holds its length as data).</summary>
         public float length { get { return m_Length; } }
-        public int frequency { get { return m_Frequency; } }
-        public int channels { get { return m_Channels; } }
-        public int samples { get { return (int)(m_Length * m_Frequency); } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -98,18 +95,6 @@ namespace UnityEngine
             Track();
         }
 
-        public void PlayDelayed(float delay) { Play(); }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null || !isActiveAndEnabled) return;
-            if (m_OneShots == null) m_OneShots = new List<float>();
-            m_OneShots.Add(clip.length);
-            Track();
-        }
-
         public void Stop()
         {
             m_Playing = false;
@@ -117,9 +102,6 @@ namespace UnityEngine
             m_Time = 0f;
             if (m_OneShots != null) m_OneShots.Clear();
         }
-
-        public void Pause() { m_Paused = true; }
-        public void UnPause() { m_Paused = false; }
 
         private void OnEnable()
         {

@@ -50,7 +50,6 @@ namespace UnityEngine.EventSystems
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
-        public Camera enterEventCamera { get { return pointerCurrentRaycast.eventCamera; } }
         public Camera pressEventCamera { get { return pointerPressRaycast.eventCamera; } }
 
         public override string ToString()
@@ -64,12 +63,9 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject;
         /// <summary>Camera of the hit canvas (null for a screen-space overlay canvas).</summary>
         public Camera eventCamera;
-        public float distance;
         public int index;
         public int depth;
         public int sortingOrder;
         public Vector2 screenPosition;
-        public bool isValid { get { return gameObject != null; } }
-        public void Clear() { this = default(RaycastResult); }
     }
 }

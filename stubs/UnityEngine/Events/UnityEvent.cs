@@ -26,11 +26,6 @@ namespace UnityEngine.Events
             if (d != null) Listeners.Add(d);
         }
 
-        protected void RemoveDelegate(Delegate d)
-        {
-            Listeners.Remove(d);
-        }
-
         /// <summary>A copy, so a listener may add or remove listeners while the event runs.</summary>
         protected Delegate[] Snapshot()
         {
@@ -41,19 +36,12 @@ namespace UnityEngine.Events
         {
             if (_listeners != null) _listeners.Clear();
         }
-
-        /// <summary>Stand-in helper: number of runtime listeners.</summary>
-        public int ListenerCount
-        {
-            get { return _listeners == null ? 0 : _listeners.Count; }
-        }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
         public void Invoke()
         {
             foreach (Delegate d in Snapshot()) ((UnityAction)d)();
@@ -64,7 +52,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
@@ -75,7 +62,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1);
@@ -86,7 +72,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
             foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);

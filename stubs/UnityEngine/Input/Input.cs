@@ -3,7 +3,7 @@
 // Host API (call between Engine.Step calls; a down/up edge answers true during the next frame only):
 //   Input.SetMousePosition(Vector2 pos)            screen pixels, bottom-left origin (as Unity's mousePosition)
 //   Input.SetMouseButton(int button, bool pressed) press/release: GetMouseButtonDown/Up answer true for the next frame
-//   Input.SetKey(KeyCode key, bool pressed)        likewise GetKey/GetKeyDown/GetKeyUp (also by name: "space", "up", "c")
+//   Input.SetKey(KeyCode key, bool pressed)        likewise GetKeyDown/GetKeyUp (also by name: "space", "up", "c")
 //   Input.SetTouches(params Touch[] touches)       the touches of the next frame (fingerId, position, phase); empty = none
 //   Input.Clear()                                  release everything (tests)
 //   Screen.SetResolution(int w, int h, bool full) / Screen.dpi (settable)
@@ -19,10 +19,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -99,24 +96,17 @@ namespace UnityEngine
         // ---------- Unity API ----------
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static bool mousePresent { get { return true; } }
         public static bool GetMouseButton(int button) { return s_Mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return ThisFrame(s_MouseDown[button]); }
         public static bool GetMouseButtonUp(int button) { return ThisFrame(s_MouseUp[button]); }
 
-        public static bool anyKey { get { return s_Keys.Count > 0 || s_Mouse[0] || s_Mouse[1] || s_Mouse[2]; } }
-        public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { int f; return s_KeysDown.TryGetValue(key, out f) && ThisFrame(f); }
         public static bool GetKeyUp(KeyCode key) { int f; return s_KeysUp.TryGetValue(key, out f) && ThisFrame(f); }
-        public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
         public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
         public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 
         public static Touch[] touches { get { return (Touch[])CurrentTouches().Clone(); } }
         public static int touchCount { get { return CurrentTouches().Length; } }
-        public static Touch GetTouch(int index) { return CurrentTouches()[index]; }
-        public static bool touchSupported { get { return true; } }
-        public static bool multiTouchEnabled { get; set; } = true;
 
         /// <summary>Unity's key names: "space", "up", "escape", "a", "1", "[1]"...</summary>
         public static KeyCode KeyFromName(string name)
@@ -162,7 +152,6 @@ namespace UnityEngine
         public static int height { get; private set; } = 1920;
         public static float dpi { get; set; } = 400f;
         public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {

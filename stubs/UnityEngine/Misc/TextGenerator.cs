@@ -18,8 +18,6 @@ namespace UnityEngine
         public Color32 color;
         public Vector2 uv0;
         public Vector2 uv1;
-        public Vector2 uv2;
-        public Vector2 uv3;
 
         public static UIVertex simpleVert = new UIVertex
         {
@@ -54,7 +52,6 @@ namespace UnityEngine
         public float scaleFactor;
         public FontStyle fontStyle;
         public TextAnchor textAnchor;
-        public bool alignByGeometry;
         public bool resizeTextForBestFit;
         public int resizeTextMinSize;
         public int resizeTextMaxSize;
@@ -90,15 +87,9 @@ namespace UnityEngine
 
         public IList<UIVertex> verts { get { return m_Verts; } }
         public IList<UICharInfo> characters { get { return m_Chars; } }
-        public IList<UILineInfo> lines { get { return m_Lines; } }
-        public int vertexCount { get { return m_Verts.Count; } }
-        public int characterCount { get { return m_Chars.Count; } }
-        public int lineCount { get { return m_Lines.Count; } }
         public int characterCountVisible { get; private set; }
         public int fontSizeUsedForBestFit { get; private set; }
         public Rect rectExtents { get; private set; }
-
-        public void Invalidate() { m_Valid = false; }
 
         public bool PopulateWithErrors(string str, TextGenerationSettings settings, GameObject context)
         {
@@ -126,23 +117,6 @@ namespace UnityEngine
             fontSizeUsedForBestFit = size;
             characterCountVisible = Layout(str, settings, size);
             return true;
-        }
-
-        public float GetPreferredWidth(string str, TextGenerationSettings settings)
-        {
-            settings.horizontalOverflow = HorizontalWrapMode.Overflow;
-            settings.verticalOverflow = VerticalWrapMode.Overflow;
-            settings.resizeTextForBestFit = false;
-            Populate(str, settings);
-            return rectExtents.width;
-        }
-
-        public float GetPreferredHeight(string str, TextGenerationSettings settings)
-        {
-            settings.verticalOverflow = VerticalWrapMode.Overflow;
-            settings.resizeTextForBestFit = false;
-            Populate(str, settings);
-            return rectExtents.height;
         }
 
         /// <summary>Lays out str at the given size into chars/lines/verts; returns the number of visible characters.</summary>

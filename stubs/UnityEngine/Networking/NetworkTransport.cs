@@ -56,15 +56,6 @@ namespace UnityEngine.Networking
         private static bool s_Init;
 
         public static void Init() { s_Init = true; }
-        public static bool IsStarted { get { return s_Init; } }
-
-        public static void Shutdown()
-        {
-            s_Hosts.Clear();
-            s_Events.Clear();
-            s_NextHost = 0;
-            s_Init = false;
-        }
 
         public static int AddHost(HostTopology topology, int port)
         {
@@ -76,8 +67,6 @@ namespace UnityEngine.Networking
         }
 
         public static int AddHost(HostTopology topology) { return AddHost(topology, 0); }
-
-        public static bool RemoveHost(int hostId) { return s_Hosts.Remove(hostId); }
 
         public static int Connect(int hostId, string address, int port, int exeptionConnectionId, out byte error)
         {
@@ -113,23 +102,6 @@ namespace UnityEngine.Networking
             var data = new byte[size];
             Array.Copy(buffer, data, size);
             s_Events.Enqueue(new Event { type = NetworkEventType.DataEvent, host = peer.Key, connection = peer.Value, channel = channelId, data = data });
-            error = (byte)NetworkError.Ok;
-            return true;
-        }
-
-        public static bool Disconnect(int hostId, int connectionId, out byte error)
-        {
-            Host from;
-            KeyValuePair<int, int> peer;
-            if (!s_Hosts.TryGetValue(hostId, out from) || !from.peers.TryGetValue(connectionId, out peer))
-            {
-                error = (byte)NetworkError.WrongConnection;
-                return false;
-            }
-            from.peers.Remove(connectionId);
-            Host to;
-            if (s_Hosts.TryGetValue(peer.Key, out to)) to.peers.Remove(peer.Value);
-            s_Events.Enqueue(new Event { type = NetworkEventType.DisconnectEvent, host = peer.Key, connection = peer.Value });
             error = (byte)NetworkError.Ok;
             return true;
         }

@@ -17,7 +17,6 @@ namespace UnityEngine
             public float remainingLifetime { get; set; }
             public float startLifetime { get; set; }
             public float startSize { get; set; }
-            public float rotation { get; set; }
             public Color32 startColor { get; set; }
         }
 
@@ -30,20 +29,11 @@ namespace UnityEngine
                 get { return system != null && system.m_EmissionEnabled; }
                 set { if (system != null) system.m_EmissionEnabled = value; }
             }
-            public float rateOverTimeMultiplier
-            {
-                get { return system != null ? system.m_RateOverTime : 0f; }
-                set { if (system != null) system.m_RateOverTime = value; }
-            }
         }
 
         public struct MainModule
         {
             internal ParticleSystem system;
-            public float duration { get { return system.m_Duration; } set { system.m_Duration = value; } }
-            public bool loop { get { return system.m_Looping; } set { system.m_Looping = value; } }
-            public float startLifetimeMultiplier { get { return system.m_StartLifetime; } set { system.m_StartLifetime = value; } }
-            public int maxParticles { get { return system.m_MaxParticles; } set { system.m_MaxParticles = value; } }
         }
 
         [SerializeField] private float m_Duration = 5f;
@@ -69,9 +59,6 @@ namespace UnityEngine
         public float time { get { return m_Time; } set { m_Time = value; } }
         public int particleCount { get { return m_Particles == null ? 0 : m_Particles.Count; } }
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
-        public bool isEmitting { get { return m_Playing && !m_Paused && m_EmissionEnabled; } }
-        public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { return !m_Playing && !m_Paused && particleCount == 0; } }
 
         private List<ParticleSystem> Systems(bool withChildren)
         {
@@ -105,9 +92,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.m_Paused = true; }
-
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.Particles.Clear(); }
 
@@ -135,22 +119,6 @@ namespace UnityEngine
                 });
             }
             Track();
-        }
-
-        public int GetParticles(Particle[] particles)
-        {
-            int n = Math.Min(particles.Length, particleCount);
-            for (int i = 0; i < n; i++) particles[i] = m_Particles[i];
-            return n;
-        }
-
-        public void SetParticles(Particle[] particles, int size)
-        {
-            Particles.Clear();
-            for (int i = 0; i < size && i < particles.Length; i++)
-            {
-                if (particles[i].remainingLifetime > 0f) Particles.Add(particles[i]);
-            }
         }
 
         private void Track()

@@ -49,10 +49,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-        public int renderQueue { get { return m_RenderQueue; } set { m_RenderQueue = value; } }
-
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public bool HasProperty(string name)
         {
@@ -74,17 +70,12 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { Set(ref m_Floats, p => p.name == name, new FloatProperty { name = name, value = value }); }
         public float GetFloat(string name) { int i = Index(m_Floats, p => p.name == name); return i < 0 ? 0f : m_Floats[i].value; }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { Set(ref m_Colors, p => p.name == name, new ColorProperty { name = name, value = value }); }
         public Color GetColor(string name) { int i = Index(m_Colors, p => p.name == name); return i < 0 ? Color.white : m_Colors[i].value; }
         public void SetVector(string name, Vector4 value) { Set(ref m_Vectors, p => p.name == name, new VectorProperty { name = name, value = value }); }
-        public Vector4 GetVector(string name) { int i = Index(m_Vectors, p => p.name == name); return i < 0 ? Vector4.zero : m_Vectors[i].value; }
         public void SetTexture(string name, Texture value) { Set(ref m_Textures, p => p.name == name, new TextureProperty { name = name, value = value }); }
-        public Texture GetTexture(string name) { int i = Index(m_Textures, p => p.name == name); return i < 0 ? null : m_Textures[i].value; }
     }
 
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
@@ -94,7 +85,6 @@ namespace UnityEngine
         [SerializeField] protected int m_Height;
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
     }
 
@@ -212,8 +202,6 @@ namespace UnityEngine
             s.Write(tail, 0, 4);
         }
 
-        public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length)); }
         public void Apply() { }
     }
 
@@ -221,7 +209,6 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
         public RenderTexture() { }
-        public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
     }
 
     public class Sprite : Object
@@ -229,8 +216,6 @@ namespace UnityEngine
         [SerializeField] private Texture2D m_Texture;
         [SerializeField] private Rect m_Rect;
         [SerializeField] private Vector4 m_Border;
-        [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-        [SerializeField] private float m_PixelsPerUnit = 100f;
 
         [NonSerialized] private Texture2D m_Blank;
 
@@ -246,13 +231,6 @@ namespace UnityEngine
         public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
         public Vector4 border { get { return m_Border; } }
-        public Vector2 pivot { get { return m_Pivot; } }
-        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit };
-        }
     }
 
     public class Font : Object
@@ -263,9 +241,7 @@ namespace UnityEngine
     {
         [SerializeField] private string m_Text = "";
         public TextAsset() { }
-        public TextAsset(string text) { m_Text = text ?? ""; }
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
     }
 
     public class Mesh : Object
@@ -282,22 +258,11 @@ namespace UnityEngine
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); } }
         public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])(value ?? new int[0]).Clone(); } }
         public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = (Vector2[])(value ?? new Vector2[0]).Clone(); } }
-        public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone(); } }
         public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])(value ?? new Color[0]).Clone(); } }
-        public int vertexCount { get { return m_Vertices.Length; } }
 
         /// <summary>Axis-aligned box of the vertices: min and max corner.</summary>
         public Vector3 boundsMin { get; private set; }
         public Vector3 boundsMax { get; private set; }
-
-        public void Clear()
-        {
-            m_Vertices = new Vector3[0];
-            m_Triangles = new int[0];
-            m_Uv = new Vector2[0];
-            m_Normals = new Vector3[0];
-            m_Colors = new Color[0];
-        }
 
         /// <summary>Area-weighted face normals summed per vertex, then normalized.</summary>
         public void RecalculateNormals()

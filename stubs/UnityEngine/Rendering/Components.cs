@@ -10,13 +10,10 @@ namespace UnityEngine
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials = new Material[0];
         [SerializeField] private int m_SortingOrder;
-        [SerializeField] private string m_SortingLayerName = "Default";
         [NonSerialized] private bool m_Instanced;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
 
         public Material sharedMaterial
         {
@@ -42,12 +39,6 @@ namespace UnityEngine
             set { sharedMaterial = value; m_Instanced = true; }
         }
 
-        public Material[] materials
-        {
-            get { Instance(); return sharedMaterials; }
-            set { sharedMaterials = value; m_Instanced = true; }
-        }
-
         private void Instance()
         {
             if (m_Instanced) return;
@@ -67,9 +58,6 @@ namespace UnityEngine
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private Color m_Color = Color.white;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class MeshRenderer : Renderer
@@ -82,25 +70,7 @@ namespace UnityEngine
         [NonSerialized] private bool m_Instanced;
 
         public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; m_Instanced = false; } }
-
-        /// <summary>As in Unity: the first access gives this filter its own copy of the shared mesh.</summary>
-        public Mesh mesh
-        {
-            get
-            {
-                if (!m_Instanced)
-                {
-                    if (m_Mesh == null) m_Mesh = new Mesh();
-                    else m_Mesh = (Mesh)Object.Instantiate(m_Mesh);
-                    m_Instanced = true;
-                }
-                return m_Mesh;
-            }
-            set { m_Mesh = value; m_Instanced = true; }
-        }
     }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// <summary>A camera with Unity's projection maths (orthographic and perspective) over Screen's size.</summary>
     public class Camera : Behaviour
@@ -109,22 +79,13 @@ namespace UnityEngine
         [SerializeField] private float m_OrthographicSize = 5f;
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
         [SerializeField] private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
-        [SerializeField] private float m_Depth;
         [SerializeField] private RenderTexture m_TargetTexture;
 
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
-        public float depth { get { return m_Depth; } set { m_Depth = value; } }
         public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
 
         private float TargetWidth { get { return m_TargetTexture != null ? m_TargetTexture.width : Screen.width; } }
         private float TargetHeight { get { return m_TargetTexture != null ? m_TargetTexture.height : Screen.height; } }
@@ -142,8 +103,6 @@ namespace UnityEngine
         {
             get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.gameObject.CompareTag("MainCamera")); }
         }
-
-        public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
 
         /// <summary>Half the view's height at distance z in front of the camera.</summary>
         private float HalfHeight(float z)
@@ -199,21 +158,11 @@ namespace UnityEngine
         [SerializeField] private Camera m_Camera;
         [SerializeField] private float m_ScaleFactor = 1f;
         [SerializeField] private int m_SortingOrder;
-        [SerializeField] private bool m_OverrideSorting;
-        [SerializeField] private float m_PlaneDistance = 100f;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
-        public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
-        public string sortingLayerName { get; set; } = "Default";
-
-        public bool isRootCanvas
-        {
-            get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; }
-        }
 
         public Canvas rootCanvas
         {
@@ -263,12 +212,7 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         private Color m_Color = Color.white;
-        public Color GetColor() { return m_Color; }
         public void SetColor(Color color) { m_Color = color; }
-        public float GetAlpha() { return m_Color.a; }
-        public void SetAlpha(float alpha) { m_Color.a = alpha; }
-        public bool cull { get; set; }
-        public void Clear() { }
     }
 
     /// <summary>Immediate-mode drawing: headless, nothing is drawn.</summary>
@@ -281,11 +225,9 @@ namespace UnityEngine
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

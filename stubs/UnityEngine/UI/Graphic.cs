@@ -38,7 +38,6 @@ namespace UnityEngine.UI
                 }
             }
         }
-
     }
 
     public abstract class Graphic : UIBehaviour
@@ -71,8 +70,6 @@ namespace UnityEngine.UI
             set { if (m_Material == value) return; m_Material = value; SetMaterialDirty(); }
         }
 
-        public virtual Material materialForRendering { get { return material; } }
-        public virtual Texture mainTexture { get { return null; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
@@ -84,9 +81,6 @@ namespace UnityEngine.UI
                 return r != null ? r : gameObject.AddComponent<CanvasRenderer>();
             }
         }
-
-        /// <summary>Stand-in: the vertices of the last rebuild (OnPopulateMesh + mesh modifiers).</summary>
-        public VertexHelper lastMesh { get { return m_Mesh; } }
 
         public virtual void SetAllDirty()
         {
@@ -147,32 +141,20 @@ namespace UnityEngine.UI
         {
             canvasRenderer.SetColor(targetColor);
         }
-
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            canvasRenderer.SetAlpha(alpha);
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
     }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
 
         [SerializeField] private Sprite m_Sprite;
-        [NonSerialized] private Sprite m_OverrideSprite;
         [SerializeField] private Type m_Type = Type.Simple;
-        [SerializeField] private bool m_PreserveAspect;
-        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] private float m_FillAmount = 1f;
         [SerializeField] private bool m_FillClockwise = true;
-        [SerializeField] private int m_FillOrigin;
 
         public Sprite sprite
         {
@@ -180,33 +162,9 @@ namespace UnityEngine.UI
             set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); }
         }
 
-        public Sprite overrideSprite
-        {
-            get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; }
-            set { m_OverrideSprite = value; SetAllDirty(); }
-        }
-
         public Type type { get { return m_Type; } set { m_Type = value; SetVerticesDirty(); } }
-        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; SetVerticesDirty(); } }
-        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; SetVerticesDirty(); } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
         public bool fillClockwise { get { return m_FillClockwise; } set { m_FillClockwise = value; SetVerticesDirty(); } }
-        public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; SetVerticesDirty(); } }
-        public bool hasBorder { get { return overrideSprite != null && (overrideSprite.border.x != 0f || overrideSprite.border.y != 0f || overrideSprite.border.z != 0f || overrideSprite.border.w != 0f); } }
-
-        public override Texture mainTexture
-        {
-            get { return overrideSprite != null ? overrideSprite.texture : null; }
-        }
-
-        /// <summary>Sizes the rect to the sprite's pixel size.</summary>
-        public void SetNativeSize()
-        {
-            if (overrideSprite == null || rectTransform == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = overrideSprite.rect.size;
-            SetAllDirty();
-        }
     }
 
     public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
@@ -234,17 +192,11 @@ namespace UnityEngine.UI
         private readonly List<UIVertex> m_Verts = new List<UIVertex>();
         private readonly List<int> m_Indices = new List<int>();
 
-        public int currentVertCount { get { return m_Verts.Count; } }
-        public int currentIndexCount { get { return m_Indices.Count; } }
-
         public void Clear()
         {
             m_Verts.Clear();
             m_Indices.Clear();
         }
-
-        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
-        public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
 
         public void AddVert(UIVertex v) { m_Verts.Add(v); }
 
@@ -272,13 +224,6 @@ namespace UnityEngine.UI
             AddTriangle(start + 2, start + 3, start);
         }
 
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            int start = m_Verts.Count;
-            m_Verts.AddRange(verts);
-            foreach (int i in indices) m_Indices.Add(start + i);
-        }
-
         /// <summary>Replaces the mesh with a triangle list (three vertices per triangle).</summary>
         public void AddUIVertexTriangleStream(List<UIVertex> verts)
         {
@@ -295,21 +240,6 @@ namespace UnityEngine.UI
         {
             stream.Clear();
             foreach (int i in m_Indices) stream.Add(m_Verts[i]);
-        }
-
-        public void FillMesh(Mesh mesh)
-        {
-            var positions = new Vector3[m_Verts.Count];
-            var uvs = new Vector2[m_Verts.Count];
-            for (int i = 0; i < m_Verts.Count; i++)
-            {
-                positions[i] = m_Verts[i].position;
-                uvs[i] = m_Verts[i].uv0;
-            }
-            mesh.Clear();
-            mesh.vertices = positions;
-            mesh.uv = uvs;
-            mesh.triangles = m_Indices.ToArray();
         }
 
         public void Dispose() { Clear(); }

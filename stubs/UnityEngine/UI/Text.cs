@@ -37,17 +37,8 @@ namespace UnityEngine.UI
             }
         }
 
-        public Font font { get { return m_Font; } set { m_Font = value; SetAllDirty(); } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; SetVerticesDirty(); } }
-        public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; SetVerticesDirty(); } }
-        public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; SetVerticesDirty(); } }
-        public bool supportRichText { get { return m_RichText; } set { m_RichText = value; SetVerticesDirty(); } }
-        public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; SetVerticesDirty(); } }
         public bool resizeTextForBestFit { get { return m_BestFit; } set { m_BestFit = value; SetVerticesDirty(); } }
-        public int resizeTextMinSize { get { return m_MinSize; } set { m_MinSize = value; SetVerticesDirty(); } }
         public int resizeTextMaxSize { get { return m_MaxSize; } set { m_MaxSize = value; SetVerticesDirty(); } }
-        public HorizontalWrapMode horizontalOverflow { get { return m_HorizontalOverflow; } set { m_HorizontalOverflow = value; SetVerticesDirty(); } }
-        public VerticalWrapMode verticalOverflow { get { return m_VerticalOverflow; } set { m_VerticalOverflow = value; SetVerticesDirty(); } }
 
         /// <summary>The generator of the last mesh rebuild (or of whoever populated it last).</summary>
         public TextGenerator cachedTextGenerator
@@ -87,20 +78,6 @@ namespace UnityEngine.UI
                 updateBounds = false,
                 generateOutOfBounds = true,
             };
-        }
-
-        public virtual float preferredWidth
-        {
-            get { return cachedTextGeneratorForLayout.GetPreferredWidth(m_Text, GetGenerationSettings(Vector2.zero)); }
-        }
-
-        public virtual float preferredHeight
-        {
-            get
-            {
-                Vector2 size = rectTransform != null ? rectTransform.rect.size : Vector2.zero;
-                return cachedTextGeneratorForLayout.GetPreferredHeight(m_Text, GetGenerationSettings(new Vector2(size.x, 0f)));
-            }
         }
 
         protected override void OnPopulateMesh(VertexHelper toFill)
