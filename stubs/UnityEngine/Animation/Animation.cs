@@ -244,12 +244,7 @@ namespace UnityEngine
             if (m_States != null) Stop();
         }
 
-        private void Track()
-        {
-            if (!s_Live.Contains(this)) s_Live.Add(this);
-            Engine.OnFrame -= Tick;
-            Engine.OnFrame += Tick;
-        }
+        private void Track() => Engine.Track(s_Live, this, Tick);
 
         private static void Tick()
         {
@@ -396,12 +391,7 @@ namespace UnityEngine
             s_Live.Remove(this);
         }
 
-        private void Track()
-        {
-            if (!s_Live.Contains(this)) s_Live.Add(this);
-            Engine.OnFrame -= Tick;
-            Engine.OnFrame += Tick;
-        }
+        private void Track() => Engine.Track(s_Live, this, Tick);
 
         private static void Tick()
         {

@@ -115,12 +115,7 @@ namespace UnityEngine
             s_Playing.Remove(this);
         }
 
-        private void Track()
-        {
-            if (!s_Playing.Contains(this)) s_Playing.Add(this);
-            Engine.OnFrame -= Tick;
-            Engine.OnFrame += Tick;
-        }
+        private void Track() => Engine.Track(s_Playing, this, Tick);
 
         private static void Tick()
         {

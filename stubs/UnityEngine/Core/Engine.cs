@@ -50,6 +50,14 @@ namespace UnityEngine
         }
 
         public static void NextFrame(Action a) => nextFrame.Add(a);
+
+        /// <summary>Keeps item in a stand-in's live list and its tick on OnFrame once; Reset clears OnFrame, so stand-ins call this whenever they get work.</summary>
+        internal static void Track<T>(List<T> list, T item, Action tick)
+        {
+            if (!list.Contains(item)) list.Add(item);
+            OnFrame -= tick;
+            OnFrame += tick;
+        }
         internal static void Delay(float seconds, Action a) => delayed.Add((Time.time + seconds, a));
 
         public static void Step(float dt = 1f / 30f)

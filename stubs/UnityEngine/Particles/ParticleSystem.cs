@@ -121,12 +121,7 @@ namespace UnityEngine
             Track();
         }
 
-        private void Track()
-        {
-            if (!s_Live.Contains(this)) s_Live.Add(this);
-            Engine.OnFrame -= Tick;
-            Engine.OnFrame += Tick;
-        }
+        private void Track() => Engine.Track(s_Live, this, Tick);
 
         private static void Tick()
         {

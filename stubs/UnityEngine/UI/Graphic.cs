@@ -18,13 +18,7 @@ namespace UnityEngine.UI
     {
         private static readonly List<Graphic> s_Dirty = new List<Graphic>();
 
-        internal static void Register(Graphic g)
-        {
-            if (!s_Dirty.Contains(g)) s_Dirty.Add(g);
-            // Engine.Reset clears OnFrame, so the hook is put back whenever there is work.
-            Engine.OnFrame -= Rebuild;
-            Engine.OnFrame += Rebuild;
-        }
+        internal static void Register(Graphic g) => Engine.Track(s_Dirty, g, Rebuild);
 
         public static void Rebuild()
         {
