@@ -9,40 +9,11 @@ namespace Tests
     /// <summary>Account, menu and settings jobs (J2-J10, J27), each through the calls a user's taps make.</summary>
     public class AccountJobTests : GameTest
     {
-        static PlayerData Player => GameData.GetInstance().playerData;
-        static string Saved(Data key) => PlayFabHandler.instance.GetDataFor(key);
-        static T Panel<T>() where T : UI_PanelBase => CanvasController.GetPanel<T>();
-        static bool Shown<T>() where T : UI_PanelBase => Panel<T>() != null && Panel<T>().gameObject.activeInHierarchy;
-
-        /// <summary>Types a name and taps Check, then Confirm.</summary>
-        static void PickName(string name)
-        {
-            Call("UI_Menu_SelectName.SetName", name);
-            Call("UI_Menu_SelectName.CheckName");
-            Wait(1);
-            Call("UI_Menu_SelectName.CheckName");
-            Wait(2);
-        }
-
-        static void PickHero(int id)
-        {
-            Call("UI_Menu_StartingHero.HeroClicked", id.ToString());
-            Call("UI_Menu_StartingHero.SelectChampion");
-            Wait(2);
-        }
-
         void NewPlayer()
         {
             Boot();
             PickName("Ann");
             PickHero(0);
-        }
-
-        void Restart()
-        {
-            Wait(1);
-            Host.Program.Quit();
-            Boot();
         }
 
         [Fact]

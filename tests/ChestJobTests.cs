@@ -10,23 +10,12 @@ namespace Tests
     /// <summary>Chests, rewards and ads (J11-J18), each through the calls a user's taps make.</summary>
     public class ChestJobTests : GameTest
     {
-        static PlayerData Player => GameData.GetInstance().playerData;
-        static string Saved(Data key) => PlayFabHandler.instance.GetDataFor(key);
-        static T Panel<T>() where T : UI_PanelBase => CanvasController.GetPanel<T>();
-        static bool Shown<T>() where T : UI_PanelBase => Panel<T>() != null && Panel<T>().gameObject.activeInHierarchy;
-
         /// <summary>A new player: boot, pick a name and the first hero; the tutorial is left to the account tests.</summary>
         void NewPlayer()
         {
             Boot();
-            Call("UI_Menu_SelectName.SetName", "Kimi");
-            Call("UI_Menu_SelectName.CheckName");
-            Wait(1);
-            Call("UI_Menu_SelectName.CheckName");
-            Wait(2);
-            Call("UI_Menu_StartingHero.HeroClicked", "0");
-            Call("UI_Menu_StartingHero.SelectChampion");
-            Wait(2);
+            PickName("Kimi");
+            PickHero(0);
             Player.IsShowingTutorial = false;
         }
 

@@ -42,6 +42,37 @@ namespace Tests
             Wait(seconds);
         }
 
+        /// <summary>Quits as a user does and starts again with the same folders.</summary>
+        protected void Restart()
+        {
+            Wait(1);
+            Host.Program.Quit();
+            Boot();
+        }
+
+        /// <summary>Types a name and taps Check, then Confirm.</summary>
+        protected static void PickName(string name)
+        {
+            Call("UI_Menu_SelectName.SetName", name);
+            Call("UI_Menu_SelectName.CheckName");
+            Wait(1);
+            Call("UI_Menu_SelectName.CheckName");
+            Wait(2);
+        }
+
+        /// <summary>Chooses a starting hero on the first-start panel.</summary>
+        protected static void PickHero(int id)
+        {
+            Call("UI_Menu_StartingHero.HeroClicked", id.ToString());
+            Call("UI_Menu_StartingHero.SelectChampion");
+            Wait(2);
+        }
+
+        protected static PlayerData Player => GameData.GetInstance().playerData;
+        protected static string Saved(PlayFabHandler.UserDataEnum key) => PlayFabHandler.instance.GetDataFor(key);
+        protected static T Panel<T>() where T : FenleLio.UI.UI_PanelBase => FenleLio.UI.CanvasController.GetPanel<T>();
+        protected static bool Shown<T>() where T : FenleLio.UI.UI_PanelBase => Panel<T>() != null && Panel<T>().gameObject.activeInHierarchy;
+
         protected static void Wait(float seconds) => Host.Program.Wait(seconds);
         protected static string Screen() => Host.Program.Screen();
         protected static object Call(string target, params string[] args) => Host.Program.Call(target, args);

@@ -12,8 +12,6 @@ namespace Tests
     public class ShopJobTests : GameTest
     {
         static GameData Game => GameData.GetInstance();
-        static PlayerData Player => Game.playerData;
-        static string Saved(Data key) => PlayFabHandler.instance.GetDataFor(key);
         static UI_Game_Hero HeroScreen => CanvasController.GetPanel<UI_Game_Main>().ItemObjectBar.GetComponent<UI_Game_Hero>();
         static bool Open<T>() => CanvasController.Instance.IsPanelActive<T>();
         static int HeroIndex(string id) => Game.allHeroes.FindIndex(h => h.Id == id);
@@ -27,9 +25,7 @@ namespace Tests
             Player.exp = exp;
             Game.AddBoughtHero(Game.GetHero("JackieChan"));
             PlayFabHandler.instance.SetDataFor(Data.LAST_TUTORIAL, "Completed");
-            Wait(1);
-            Host.Program.Quit();
-            Boot();
+            Restart();
             Player.IsShowingTutorial = false;
             Player.hardCurrency = 0;
             Player.softCurrency = 0;
