@@ -8,9 +8,15 @@ public class DailyChallengeButton : MonoBehaviour
 {
     public TextMeshProUGUI progressText;
 
-    void Update()
+    // Refreshed once a second, like the other timer buttons, so a claim or a new day shows without a tap.
+    void OnEnable()
     {
-        UpdateContent();
+        InvokeRepeating("UpdateContent", 0f, 1f);
+    }
+
+    void OnDisable()
+    {
+        CancelInvoke();
     }
 
     public void UpdateContent()
