@@ -76,7 +76,7 @@ namespace Host
             Application.Quit();
         }
 
-        /// <summary>One input command: wait, call, click, text, stroke, key, screen, quit.</summary>
+        /// <summary>One input command: wait, call, click, text, stroke, key, gui, screen, quit.</summary>
         public static void Run(string line)
         {
             string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -101,6 +101,14 @@ namespace Host
                         Input.SetKey(key, false); Engine.Step(FrameTime);
                         break;
                     }
+                case "gui":
+                    GUILayout.Pressed = parts.Length > 1 ? parts[1] : null;
+                    GUILayout.PressedIndex = parts.Length > 2 ? int.Parse(parts[2]) : 1;
+                    GUILayout.Labels.Clear();
+                    Engine.Broadcast("OnGUI");
+                    if (GUILayout.Pressed != null && GUILayout.PressedIndex > 0) Console.WriteLine("(no button " + parts[1] + ")");
+                    foreach (string label in GUILayout.Labels) Console.WriteLine("  " + label);
+                    break;
                 case "screen": Console.Write(Screen()); break;
                 case "quit": Quit(); break;
                 default: throw new Exception("unknown command " + parts[0]);
@@ -109,7 +117,7 @@ namespace Host
 
         static List<T> Live<T>() where T : Component => Engine.Behaviours<T>().Where(c => c.gameObject.activeInHierarchy).ToList();
 
-        /// <summary>What a button's inspector-wired click does: a public method on the live component of that type.</summary>
+        /// <summary>What a button's inspector-wired click or the editor does: a public method, or a non-public instance one, on the live component of that type.</summary>
         public static object Call(string target, params string[] args)
         {
             int dot = target.LastIndexOf('.');
@@ -117,11 +125,11 @@ namespace Host
             var comps = Engine.Behaviours<MonoBehaviour>().Where(c => c.GetType().Name == typeName || c.GetType().FullName == typeName).ToList();
             MonoBehaviour comp = comps.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? comps.FirstOrDefault()
                 ?? throw new Exception("no live " + typeName);
-            MethodInfo m = comp.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && x.GetParameters().Length >= args.Length)
-                ?? throw new Exception("no public " + typeName + "." + method + " taking " + args.Length + " arguments");
+            MethodInfo m = comp.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+                .FirstOrDefault(x => x.Name == method && (x.IsPublic || !x.IsStatic) && x.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && x.GetParameters().Length >= args.Length)
+                ?? throw new Exception("no " + typeName + "." + method + " taking " + args.Length + " arguments");
             object[] values = m.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-            return m.Invoke(m.IsStatic ? null : comp, values);
+            return m.Invoke(m.IsStatic ? null : comp, BindingFlags.DoNotWrapExceptions, null, values, null);
         }
 
         static object Convert(string s, Type t)

@@ -30,14 +30,13 @@ public class BottomBar : MonoBehaviour
     void Start()
     {
         // The static instance is set in Start, so calling UpdateIcons before that point, or with
-        // no BottomBar in the scene, does nothing.
+        // no BottomBar in the scene, has nothing to work on.
         ourInstance = this;
     }
 
     public static void UpdateIcons()
     {
-        if (ourInstance != null)
-            ourInstance._UpdateIcons();
+        ourInstance._UpdateIcons();
     }
 
     void _UpdateIcons()

@@ -297,7 +297,7 @@ public class IAPManager : SingletonCreate<IAPManager>
 	}
 
 	void QueryInventoryFailed (String error) {
-		products.Clear();
+		products = null;
 		if (onInitCompleted != null) onInitCompleted(false);
 		onInitCompleted = null;
 	}

@@ -7,7 +7,7 @@ using UnityEngine;
 /// animations.
 /// </summary>
 public class ItemTester : MonoBehaviour {
-    bool isTesting = true;
+    bool isTesting = false;
     bool testEveryComination = false;
 
     List<Hero> createdHeroes = new List<Hero>();
@@ -23,7 +23,7 @@ public class ItemTester : MonoBehaviour {
     }
 
     public int rows = 2;
-    int lastPlayedId = 0;
+    int lastPlayedId = -1;
     void Update() {
         // The first hero drives the timing; all heroes start the next animation together once it
         // finishes.
@@ -60,7 +60,6 @@ public class ItemTester : MonoBehaviour {
                 UseNext(ref testingItemHelmet, ItemTemplate.ItemType.Helmet);
                 UseNext(ref testingItemWeapon, ItemTemplate.ItemType.Weapon);
                 UseNext(ref testingItemOther, ItemTemplate.ItemType.Other);
-                Debug.Log("Items on " + createdHeroes.Count + " heroes: " + string.Join(", ", createdHeroes[0].GetUsedItems().ConvertAll(t => t.Id)));
             }
         }
     }

@@ -45,7 +45,7 @@ public class PointDrawer : MonoBehaviour {
     /// <summary>
     /// All points and targets are offsets from this object's position.
     /// </summary>
-    public void OnDrawGizmos()
+    void OnDrawGizmos()
     {
         // With exactly three points and two targets, the points form one triangle and the targets
         // one segment, which is tested against it.
@@ -160,7 +160,7 @@ public class PointDrawer : MonoBehaviour {
     public void LoadTriangles()
     {
         DateTime oldDate = DateTime.Now;
-        int index = 0;
+        int index = triangles.Count;
         // Every three entries of the index buffer form one triangle. The vertices are copied in
         // mesh space.
         for (int i = 0; i < loadFrom.triangles.Length; i+=3)

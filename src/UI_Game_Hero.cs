@@ -1667,9 +1667,9 @@ public class UI_Game_Hero : UI_PanelBase
 		if (itemPanel != null)
 		{
 			Item equipped = GetEquiped(items[selectedItem].template.type);
-			// The panel callback also ends the tutorial, sets the push-prompt key that OneSignal's
-			// start checks, asks for push permission, starts OneSignal and stores the completion.
-			itemPanel.ShowItem(items[selectedItem], equipped, GetEquipedWithout(items[selectedItem].template.type), () => { UpdateStackCounts(); if (tutorial != null) { tutorial.SetTarget(0, tutorial.transform as RectTransform, tutorial.transform as RectTransform); GameObject.Destroy(tutorial.gameObject); } GameData.GetInstance().playerData.IsShowingTutorial = false; PlayerPrefs.SetInt("HasPromtedForPush", 1); NotificationController.GetInstance().AskForPermission();  NotificationController.GetInstance().InitOneSignal(); PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.LAST_TUTORIAL, "Completed"); UpdateItems(); });
+			// The panel callback also ends the tutorial, asks for push permission, starts
+			// OneSignal and stores the completion in PlayFab. The order is as written.
+			itemPanel.ShowItem(items[selectedItem], equipped, GetEquipedWithout(items[selectedItem].template.type), () => { UpdateStackCounts(); if (tutorial != null) { tutorial.SetTarget(0, tutorial.transform as RectTransform, tutorial.transform as RectTransform); GameObject.Destroy(tutorial.gameObject); } GameData.GetInstance().playerData.IsShowingTutorial = false; NotificationController.GetInstance().AskForPermission();  NotificationController.GetInstance().InitOneSignal();  PlayerPrefs.SetInt("HasPromtedForPush", 1); PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.LAST_TUTORIAL, "Completed"); UpdateItems(); });
 			if (equipped != null)
 			{
 				itemPanel.CompareWith(equipped.template);

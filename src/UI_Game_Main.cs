@@ -1101,6 +1101,11 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
         OpenChest(2);
     }
 
+    public void TappedChest3()
+    {
+        OpenChest(3);
+    }
+
     public void ClickedDailyChallenge()
     {
         BackendBalancing.DailyChallenge iScore = GameData.GetInstance().playerData.dailyChallenge;

@@ -130,7 +130,7 @@ public class UI_Menu_Arenas : UI_PanelBase
             header.SetTextParams((id + 1).ToString());
             arena = id;
         }
-        var curTrophies = GameData.GetInstance().allArenas[id].unlockedAtTrophie - GameData.GetInstance().playerData.trophies;
+        var curTrophies = GameData.GetInstance().allArenas[id].arena.unlockedAtTrophie - GameData.GetInstance().playerData.trophies;
         // Trims the pooled hero slots down to the number this arena unlocks. Destroyed children
         // stay counted until the frame ends, which is why the loop below still adds slots beyond
         // the current childCount.

@@ -183,7 +183,7 @@ public class UI_Menu_Settings : FenleLio.UI.UI_PanelBase
 
     public void RestorePurchases()
     {
-        IAPManager.RestorePurchases((success, message) => Debug.Log("Restore purchases: " + (success ? "done" : message)));
+        IAPManager.RestorePurchases();
     }
 
     public void ConnectToFacebook()

@@ -43,7 +43,7 @@ public class UI_Menu_StartingHero : UI_PanelBase
     // Called by AnimationController on panel show start
     public override void OnShowStarted()
     {
-        var arena = GameData.GetInstance().allArenas[0];
+        var arena = GameData.GetInstance().allArenas[0].arena;
         // Limited to three entries and to the length of the unlock list. characterNames and
         // characterImages need at least that many entries.
         for (int i = 0; i < arena.unlocksHeroes.Count && i < 3; i++)
@@ -77,7 +77,7 @@ public class UI_Menu_StartingHero : UI_PanelBase
     // Called by clicking the Close button
     public void ClickedClose()
     {
-        var arena = GameData.GetInstance().allArenas[0];
+        var arena = GameData.GetInstance().allArenas[0].arena;
         GameAnalyticsManager.InitialSelectedHero(arena.unlocksHeroes[selectedChampion].Id);
         // Refreshes the hero bar so the newly owned hero appears before the previous panel
         // returns.
@@ -109,7 +109,7 @@ public class UI_Menu_StartingHero : UI_PanelBase
     /// </summary>
     public void HeroClicked(int id)
     {
-        var arena = GameData.GetInstance().allArenas[0];
+        var arena = GameData.GetInstance().allArenas[0].arena;
 
         stats[0].text = arena.unlocksHeroes[id].baseAttack.ToString();
         stats[1].text = arena.unlocksHeroes[id].baseDefence.ToString();
@@ -125,7 +125,7 @@ public class UI_Menu_StartingHero : UI_PanelBase
 
     public void SelectChampion()
     {
-        var arena = GameData.GetInstance().allArenas[0];
+        var arena = GameData.GetInstance().allArenas[0].arena;
 
         GameData.GetInstance().AddBoughtHero(arena.unlocksHeroes[selectedChampion]);
         GameData.GetInstance().playerData.SetSelected(arena.unlocksHeroes[selectedChampion]);

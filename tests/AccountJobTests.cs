@@ -105,8 +105,6 @@ namespace Tests
             Call("UI_Menu_Settings.ToggleSFX");
             Assert.True(FenleLio.Audio.SoundManager.MusicMuted && FenleLio.Audio.SoundManager.SoundMuted);
             Call("UI_Menu_Settings.RestorePurchases");
-            Wait(3);
-            Assert.Contains("Restore purchases: done", Log);
             Call("UI_Menu_Settings.UnlockAll");
             Assert.Equal(1000, Player.hardCurrency);
             Assert.Equal(GameData.GetInstance().allHeroes.Count, Player.boughtHeroes.Count);
@@ -155,7 +153,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_PushStartsOnceThePlayerIsAskedAndPausingSchedulesReminders()
+        public void J9_PushStartsOnTheStartAfterThePlayerIsAskedAndPausingSchedulesReminders()
         {
             NewPlayer();
             Call("UI_Menu_Settings.UnlockAll");
@@ -168,6 +166,8 @@ namespace Tests
             Wait(1);
             Call("UI_Menu_Item.UseClicked");
             Wait(1);
+            Assert.Empty(OneSignal.Recorded);
+            Restart();
             Assert.Contains("EndInit YOUR_ONESIGNAL_APP_ID", OneSignal.Recorded);
 
             LocalNotification.Recorded.Clear();

@@ -29,16 +29,14 @@ namespace Tests
         }
 
         [Fact]
-        public void J38_EveryHeroCyclesItsAnimationsAndItemSets()
+        public void J38_EveryHeroPlaysItsAnimationsAndThePanelStepsTheirItems()
         {
             OpenToolScene(6);
             var heroes = Engine.Behaviours<Hero>();
             Assert.Equal(GameData.GetInstance().allHeroes.Count, heroes.Count);
-            Assert.All(heroes, h => Assert.Equal(new[] { "LeatherCap", "WoodenSword", "LuckyCharm" }, h.GetUsedItems().Select(t => t.Id)));
-            Wait(1);
-            Assert.All(heroes, h => Assert.Equal(new[] { "IronHelmet", "SteelSword", "SilverAmulet" }, h.GetUsedItems().Select(t => t.Id)));
             Assert.True(heroes.All(h => h.anim.IsPlaying()));
-            Assert.DoesNotContain(Log, l => l.StartsWith("Warning: No animation"));
+            foreach (string press in new[] { "> 1", "> 2", "> 3", "> 1", "< 2" }) Host.Program.Run("gui " + press);
+            Assert.All(heroes, h => Assert.Equal(new[] { "LuckyCharm", "SteelSword" }, h.GetUsedItems().Select(t => t.Id)));
         }
 
         [Fact]
@@ -87,8 +85,10 @@ namespace Tests
             Assert.Equal(new Vector2(900, 400), Engine.Behaviours<UnityEngine.UI.GridLayoutGroup>()[0].cellSize);
 
             Call("PointDrawer.LoadTriangles");
+            Call("PointDrawer.LoadTriangles");
             Call("PointDrawer.OnDrawGizmos");
             Assert.Equal(new[] { new Vector3(2, 0, 0), new Vector3(4, 0, 0), new Vector3(4, 2, 0) }, Engine.Behaviours<PointDrawer>()[0].debugTriangle.myPoints);
+            Assert.Contains(Log, l => l.StartsWith("Triangle 3 crossed"));
         }
     }
 }

@@ -42,8 +42,7 @@ namespace FenleLio.UI {
 			new PanelTypeData( PanelType.Window, hasStack: true, hasBGFade: true ),
 			new PanelTypeData( PanelType.ForegroundUI, isUIPanel: true ),
 			new PanelTypeData( PanelType.Popup, hasBGFade: true ),
-			new PanelTypeData( PanelType.Overlay ),
-			new PanelTypeData( PanelType.OverlayUI, isUIPanel: true )
+			new PanelTypeData( PanelType.Overlay )
 		};
 
 		/// <summary>

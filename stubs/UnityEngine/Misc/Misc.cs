@@ -26,11 +26,15 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Headless IMGUI: nothing is drawn and no button is ever pressed (OnGUI is not called by the engine).</summary>
+    /// <summary>Headless IMGUI: OnGUI runs when the host asks; a Button is pressed when the host queued a press of it, Labels are kept.</summary>
     public static class GUILayout
     {
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static void Label(string text, params GUILayoutOption[] options) { }
+        /// <summary>The queued press: the PressedIndex-th button (from 1) with the label Pressed in this OnGUI pass.</summary>
+        public static string Pressed;
+        public static int PressedIndex;
+        public static readonly List<string> Labels = new List<string>();
+        public static bool Button(string text, params GUILayoutOption[] options) { return text == Pressed && --PressedIndex == 0; }
+        public static void Label(string text, params GUILayoutOption[] options) { Labels.Add(text); }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
     }
