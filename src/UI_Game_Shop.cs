@@ -91,8 +91,8 @@ public class UI_Game_Shop : UI_PanelBase
     }
 
     /// <summary>
-    /// Init runs once in Start, so prices are read from balancing when the panel first becomes
-    /// active and are not refreshed on later shows.
+    /// Init runs in Start, before billing is set up, so the store's prices show as "-" until
+    /// UpdatePackState runs Init again once billing is ready.
     /// </summary>
     void Start()
     {
@@ -316,12 +316,13 @@ public class UI_Game_Shop : UI_PanelBase
     }
 
     /// <summary>
-    /// Starts with everything hidden, then shows the starter pack until it is bought and the
+    /// Reads the prices, hides everything, then shows the starter pack until it is bought and the
     /// follow-up after. On weekend days it swaps the follow-up for one of two alternating weekend
     /// packs.
     /// </summary>
     public void UpdatePackState()
     {
+        Init();
         starterPack.gameObject.SetActive(false);
         followupPack.gameObject.SetActive(false);
         weekendPack1.gameObject.SetActive(false);

@@ -101,7 +101,7 @@ public class UI_Menu_Item : UI_PanelBase
         {
 	        // showLevelUpIn is only set above zero by GiveItemUpgradeXP, and the level popup also
 	        // needs a changed level.
-	        if (showLevelUpIn != 0 && GameData.GetInstance().playerData.lastLevel != GameData.GetInstance().playerData.level)
+	        if (showLevelUpIn > 0 && GameData.GetInstance().playerData.lastLevel != GameData.GetInstance().playerData.level)
 	        {
 		        showLevelUpIn = 0;
 		        if (!GameData.GetInstance().playerData.IsShowingTutorial)

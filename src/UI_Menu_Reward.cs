@@ -243,7 +243,7 @@ public class UI_Menu_Reward : UI_PanelBase
 		// at 1.5 gives 25 - 17 = 8.
 		goldBoostReward = (int)(goldReward * PlayFabHandler.instance.balancing.GetGoldBoost()) - goldReward;
 
-		xpReward = GameData.GetInstance().GetXpFromArena(true);
+		xpReward = GameData.GetInstance().GetXpFromArena(hasWon);
 		xpBoostReward = (int)(xpReward * PlayFabHandler.instance.balancing.GetXPBoost()) - xpReward;
 
 

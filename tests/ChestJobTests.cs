@@ -255,8 +255,8 @@ namespace Tests
             NewPlayer();
             for (int i = 0; i < 4; i++) Win();
             var reward = EndFight(); // the fifth fight with this hero; all three slots are taken
-            Assert.True(reward.NoSlotText.activeSelf);
-            Assert.Equal("Watch a video: double reward", reward.okButton.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+            Assert.Contains("NoSlotText: ", Screen());
+            Assert.Equal("Watch a video: bonus chest", reward.okButton.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
             Call("UI_Menu_Reward.ClickedClose");
             Wait(2);
             Assert.Contains(GameAnalyticsSDK.GameAnalytics.RecordedEvents, e => e.EndsWith(":BonusChest")); // given for the watched video
@@ -264,10 +264,11 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_GoldAndXpStopAfterTwentyGamesADay()
+        public void J17_ALossPaysItsXpAndGoldAndXpStopAfterTwentyGamesADay()
         {
             NewPlayer();
             var reward = EndFight(false);
+            Assert.Equal(3, Player.exp); // ArenaXp's loss value
             for (int i = 0; i < 19; i++) { reward.ShowWin(false, 1500, 1500, "JackieChan"); Wait(0.1f); }
             int gold = Player.softCurrency, xp = Player.exp, trophies = Player.trophies;
             reward.ShowWin(true, 1500, 1500, "JackieChan");

@@ -61,11 +61,7 @@ namespace Tests
             Wait(2);
             Assert.Equal(PlayFabHandler.instance.balancing.shopPrices[9], Player.softCurrency);
             Assert.True(Game.HasBoughtIAPPackage(IAPManager.ShopItem.SWIPE_IAP_4_StarterPack.ToString()));
-            var rewardOpen = CanvasController.GetPanel<UI_Menu_RewardOpen>();
             Assert.True(Open<UI_Menu_RewardOpen>());
-            // The prefab's card layout: a row from left to right, later rows below.
-            ((RectTransform)rewardOpen.leftItemPosition.transform).anchoredPosition = new Vector2(-300, 0);
-            ((RectTransform)rewardOpen.rightItemPosition.transform).anchoredPosition = new Vector2(300, -600);
             for (int i = 0; i < 12 && Open<UI_Menu_RewardOpen>(); i++)
             {
                 Call("UI_Menu_RewardOpen.ClickedOpenChest");
@@ -215,10 +211,10 @@ namespace Tests
         }
 
         [Fact]
-        public void J25_UpgradingAnItemTakesCoinsAndCardsAndShowsTheLevelUp()
+        public void J25_UpgradingAnItemTakesCoinsAndCardsAndShowsTheLevelUpOnceXpCrossesALevel()
         {
-            BootPlayer(exp: 45);
-            Player.AddItem(Game.GetItem("WoodenSword"), 3);
+            BootPlayer(exp: 10);
+            Player.AddItem(Game.GetItem("WoodenSword"), 6);
             Player.softCurrency = 4;
             Call("UI_Game_Main.ShowItems");
             Wait(1);
@@ -230,21 +226,26 @@ namespace Tests
             Assert.True(CanvasController.GetPanel<UI_Game_Main>().ShopObjectBar.enabled);
             Assert.Equal(1, Player.ownedItems[0].level);
 
-            Player.softCurrency = 10;
-            Call("UI_Game_Main.ShowItems");
-            Wait(1);
-            HeroScreen.ClickedItem(ItemIndex("WoodenSword"));
-            Wait(1);
-            Assert.True(Open<UI_Menu_Item>());
-            Call("UI_Menu_Item.UpgradeButtonClicked");
-            Wait(2);
-            Assert.Equal(2, Player.ownedItems[0].level);
-            Assert.Equal(1, Player.ownedItems[0].stackCount);
-            Assert.Equal("5", Saved(Data.GOLD));
-            Assert.Equal("50", Saved(Data.XP));
-            Call("UI_Menu_Item.UpgradeCloseClicked");
-            Wait(1);
-            Assert.True(Open<UI_Menu_PlayerLevelUp>());
+            Player.softCurrency = 25;
+            for (int i = 0; i < 2; i++)
+            {
+                Call("UI_Game_Main.ShowItems");
+                Wait(1);
+                HeroScreen.ClickedItem(ItemIndex("WoodenSword"));
+                Wait(1);
+                Assert.True(Open<UI_Menu_Item>());
+                Call("UI_Menu_Item.UpgradeButtonClicked");
+                Wait(2);
+                Call("UI_Menu_Item.UpgradeCloseClicked");
+                Wait(1);
+                Assert.Equal(i == 1, Open<UI_Menu_PlayerLevelUp>()); // +5 XP: 15, still level 1; +6 XP: 21, level 2 from 20
+            }
+            Assert.Equal(3, Player.ownedItems[0].level);
+            Assert.Equal(0, Player.ownedItems[0].stackCount);
+            Assert.Equal("0", Saved(Data.GOLD));
+            Assert.Equal("21", Saved(Data.XP));
+            var levelUp = CanvasController.GetPanel<UI_Menu_PlayerLevelUp>();
+            Assert.Equal("1 2", levelUp.levelText.text + " " + levelUp.newLevelText.text);
         }
 
         [Fact]
