@@ -21,6 +21,12 @@ public class EffectManager : ScriptableObject
 
 	public static EffectManager GetInstance()
 	{
+		// The root and the pooled instances go with the scene they were made in, so the next scene starts afresh.
+		if (ourInstance != null && ourInstance.effectBase == null)
+		{
+			ourInstance.pooledEffects.Clear();
+			ourInstance = null;
+		}
 		if (ourInstance == null)
 		{
 			Init();

@@ -67,8 +67,6 @@ public class Player : MonoBehaviour
     const int RageHitDelay = 30;
     const int RageAttackFrames = 50;
 
-    static readonly float[] DamageMultiplier = { 1.0f, 1.25f, 2.0f, 2.0f };
-    const float RageDamageMultiplier = 3.5f;
     const float PerfectMultiplier = 1.5f;
 
     const int BlockFrames = 24;
@@ -98,6 +96,8 @@ public class Player : MonoBehaviour
     }
 
     Hero _hero;
+    int _heroIndex;
+    ComboEffect _combo;
     List<ItemTemplate> _items = new List<ItemTemplate>();
     float _attackPower;
     float _defence;
@@ -199,6 +199,8 @@ public class Player : MonoBehaviour
         GameObject heroObject = Instantiate(aHero.gameObject);
         heroObject.transform.SetParent(characterParent, false);
         _hero = heroObject.GetComponent<Hero>();
+        _heroIndex = GameData.GetInstance().allHeroes.IndexOf(aHero);
+        _combo = heroObject.GetComponentInChildren<ComboEffect>(true);
         for (int i = 0; i < _items.Count; i++)
         {
             if (_items[i].itemObject == null)
@@ -373,7 +375,8 @@ public class Player : MonoBehaviour
     //--------------------------------------------------------------
     /// <summary>
     /// The other fighter's attack aAttackId lands on this one. Nothing is taken while blocking or down. The damage
-    /// is the attacker's attack power times the move's multiplier (times 1.5 for a perfect sign), lowered by this
+    /// is the move's base damage for the attacker's hero in the backend's table (attackBaseDamage: punch, kick, the
+    /// two signs, rage) plus the attacker's attack power (times 1.5 for a perfect sign), lowered by this
     /// fighter's defence (100 / (100 + defence)) and by the DamageReductionList for the move's damage type against
     /// cloth. A hit cuts short a punch, kick or sign attack in progress, not a rage attack.
     /// </summary>
@@ -384,8 +387,7 @@ public class Player : MonoBehaviour
             return false;
         }
 
-        float power = OtherPlayer != null ? OtherPlayer._attackPower : 0.0f;
-        float damage = power * (aAttackId > 3 ? RageDamageMultiplier : DamageMultiplier[aAttackId]);
+        float damage = OtherPlayer != null ? PlayFabHandler.instance.balancing.attackBaseDamage[Mathf.Min(aAttackId, 4)][OtherPlayer._heroIndex] + OtherPlayer._attackPower : 0.0f;
         if (aPerfect)
         {
             damage *= PerfectMultiplier;
@@ -525,6 +527,11 @@ public class Player : MonoBehaviour
         if (_animation != null)
         {
             _animation.CrossFade(aClip);
+            // The combo's effects and weapons run while its clip plays; it switches itself off after.
+            if (_combo != null && _combo.ComboAnimation.name == aClip)
+            {
+                _combo.gameObject.SetActive(true);
+            }
         }
     }
 

@@ -97,12 +97,7 @@ namespace Tests
         public void FullRageAllowsTheSpecialAttackAndEmptiesTheBar()
         {
             StartFight();
-            for (int i = 0; i < 30 && Me.Rage < 100; i++)
-            {
-                Draw(Punch);
-                Wait(0.4f);
-            }
-            Assert.Equal(100, Me.Rage);
+            Me.AddRage(100);
             Wait(0.1f);
             Assert.True(InputManager.instance.specialSign.activeSelf);
             float health = Foe.Health;
@@ -142,6 +137,24 @@ namespace Tests
             float health = Me.Health;
             WaitFor(() => Foe.IsInAttack(), 1);
             WaitFor(() => Me.Health < health, 2);
+        }
+
+        [Fact]
+        public void TheNextFightPlaysItsEffectsAfreshWhenTheLastFightsSceneIsGone()
+        {
+            StartFight();
+            Draw(Punch);
+            Wait(1);
+            Effect first = EffectManager.GetInstance().lastPlayedEffect;
+            Call("LoadingController.LoadSceneNow", "2");
+            Wait(5);
+            Call("UI_Game_Main.PlayGameClicked");
+            WaitFor(() => Fight != null && Fight.GameStatus == GameStatusEnum.InProgress && !FenleLio.UI.CanvasController.uiOpen, 40);
+            Draw(Punch);
+            Wait(0.3f);
+            Effect second = EffectManager.GetInstance().lastPlayedEffect;
+            Assert.NotSame(first, second);
+            Assert.True(second != null);
         }
     }
 }

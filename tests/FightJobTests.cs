@@ -92,9 +92,10 @@ namespace Tests
             Assert.Equal(hp, Me.maxHealth);
             Assert.Contains("Hp: " + hp, Screen());
             WaitFor(() => Fight.GameStatus == GameStatusEnum.InProgress, 10);
+            PlayFabHandler.instance.balancing.attackBaseDamage[0][GameData.GetInstance().allHeroes.FindIndex(h => h.Id == Foe.GetHero().Id)] = 200;
             Fight.AddAttackToTimeline(NetworkType.Opponent, (int)AnimationEventEnum.Attack0);
             Wait(1);
-            Assert.True(Me.Health < hp);
+            Assert.True(Me.Health < hp - 100);
             Assert.Equal(Mathf.CeilToInt(Me.Health).ToString(), Me.hpBar.healthText.text);
             Assert.Equal(10, Me.Rage);
             Assert.Equal(0.1f, Me.rageBarObj.greenBarUI.localScale.x, 3);
@@ -193,21 +194,21 @@ namespace Tests
             Assert.True(moveable.localPosition.x > 0);
 
             EffectManager effects = EffectManager.GetInstance();
-            var section = new EffectGroup.EffectSectionsParticles();
-            section.effectObjects.Add(new GameObject("Spark").AddComponent<ParticleSystem>());
-            effects.allEffects[effects.GetEffectId("Hit")].particles.Add(section);
-            EffectPoint point = Me.GetHero().gameObject.AddComponent<EffectPoint>();
-            point.effectId = "Hit";
-            Wait(0.1f);
-            point.StartEffect();
             Effect played = effects.lastPlayedEffect;
-            Assert.True(played.particles[0].isPlaying);
-            point.StopEffect();
+            Assert.Equal(Foe.GetHero().transform.position, played.transform.position);
             Assert.False(played.particles[0].isPlaying);
-            WaitFor(() => !played.gameObject.activeSelf, 5);
-            point.StartEffect();
+            WaitFor(() => !played.gameObject.activeSelf, 2);
+            Draw(Block);
+            Wait(0.1f);
             Assert.Same(played, effects.lastPlayedEffect);
+            Assert.Equal(Me.GetHero().transform.position, played.transform.position);
             Assert.True(played.particles[0].isPlaying);
+
+            ComboEffect combo = Me.GetHero().GetComponentInChildren<ComboEffect>(true);
+            Wait(1);
+            Draw(Triangle);
+            WaitFor(() => combo.gameObject.activeSelf, 1);
+            WaitFor(() => !combo.gameObject.activeSelf, 2);
         }
     }
 }
