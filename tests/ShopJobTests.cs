@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FenleLio.UI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Data = PlayFabHandler.UserDataEnum;
 
@@ -192,25 +191,19 @@ namespace Tests
             Wait(1);
             var helmetSlot = HeroScreen.EquippmentSlots[(int)ItemTemplate.ItemType.Helmet];
 
-            Drag("LeatherCap", HeroScreen.heroSlot.gameObject);
+            Drag("LeatherCap", new Vector2(540, 1700));
             Assert.Null(helmetSlot.GetComponentInChildren<Item>());
-            Drag("LeatherCap", helmetSlot.gameObject);
+            Drag("LeatherCap", new Vector2(540, 1400));
             Assert.Equal("LeatherCap", helmetSlot.GetComponentInChildren<Item>().template.Id);
             Assert.Equal("JackieChan,LeatherCap,,", Saved(Data.EQUIPMENT));
         }
 
-        /// <summary>Presses on the item's cell in the list, holds until it comes loose, and releases it over the target.</summary>
-        void Drag(string itemId, GameObject target)
+        /// <summary>A stroke that holds on the item's cell in the list until it comes loose, then drags it to a screen point.</summary>
+        void Drag(string itemId, Vector2 to)
         {
             Item cell = Engine.Behaviours<Item>().First(i => i.name != "Filler" && i.template != null && i.template.Id == itemId && i.transform.IsChildOf(HeroScreen.itemGrid.transform));
-            var pointer = new PointerEventData(EventSystem.current) { pointerId = -1, position = new Vector2(5000, 5000) };
-            Input.SetMousePosition(pointer.position);
-            Input.SetMouseButton(0, true);
-            EventSystem.Deliver<IPointerDownHandler>(cell.gameObject, pointer);
-            Wait(0.5f);
-            EventSystem.Deliver<IDropHandler>(target, pointer);
-            EventSystem.Deliver<IEndDragHandler>(cell.gameObject, pointer);
-            Input.SetMouseButton(0, false);
+            Vector2 at = cell.transform.position;
+            Host.Program.Stroke(new List<Vector2> { at, at, at, at, to });
             Wait(0.5f);
         }
 

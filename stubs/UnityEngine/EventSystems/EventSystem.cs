@@ -18,7 +18,6 @@ namespace UnityEngine.EventSystems
 
     /// <summary>
     /// Unity's ExecuteEvents: call a handler interface on the components of an object.
-    /// Host use: ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler), or EventSystem.Deliver&lt;IDropHandler&gt;(go, data).
     /// </summary>
     public static class ExecuteEvents
     {
@@ -82,10 +81,9 @@ namespace UnityEngine.EventSystems
     }
 
     /// <summary>
-    /// The scene's event system. Each frame (Update) it reads Input (touches, else the mouse's left button) like Unity's
+    /// The scene's event system. Each frame (before the scripts' Update) it reads Input (touches, else the mouse's left button) like Unity's
     /// StandaloneInputModule: raycasts the UI Graphics under the pointer and sends enter/exit, down, up, click,
-    /// begin-drag/drag/end-drag and drop to the handlers. A host can also deliver an event to an object directly with
-    /// <see cref="Deliver{T}"/> or <see cref="Click"/>.
+    /// begin-drag/drag/end-drag and drop to the handlers.
     /// </summary>
     public class EventSystem : UIBehaviour
     {
@@ -108,7 +106,7 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable()
         {
             base.OnEnable();
-            if (!s_Systems.Contains(this)) s_Systems.Add(this);
+            Engine.Track(s_Systems, this, Tick);
         }
 
         protected override void OnDisable()
@@ -227,45 +225,16 @@ namespace UnityEngine.EventSystems
             return results.Count > 0;
         }
 
-        // ---------- host delivery ----------
-
-        /// <summary>
-        /// Host helper: delivers one pointer event of handler type T (IPointerDownHandler, IPointerUpHandler,
-        /// IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, IBeginDragHandler, IDragHandler,
-        /// IEndDragHandler, IDropHandler) to the first object from target upwards that handles it. Returns that object.
-        /// </summary>
-        public static GameObject Deliver<T>(GameObject target, PointerEventData data) where T : IEventSystemHandler
-        {
-            if (data == null) data = new PointerEventData(current) { pointerId = -1 };
-            Type t = typeof(T);
-            if (t == typeof(IPointerDownHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
-            if (t == typeof(IPointerUpHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
-            if (t == typeof(IPointerClickHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
-            if (t == typeof(IPointerEnterHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerEnterHandler);
-            if (t == typeof(IPointerExitHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerExitHandler);
-            if (t == typeof(IBeginDragHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler);
-            if (t == typeof(IDragHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dragHandler);
-            if (t == typeof(IEndDragHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.endDragHandler);
-            if (t == typeof(IDropHandler)) return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
-            throw new ArgumentException("EventSystem.Deliver: unsupported handler " + t.Name);
-        }
-
-        /// <summary>Host helper: pointer down, up and click on target (a tap), as the input module would send them.</summary>
-        public static void Click(GameObject target)
-        {
-            var data = new PointerEventData(current) { pointerId = -1, eligibleForClick = true };
-            GameObject pressed = Deliver<IPointerDownHandler>(target, data);
-            GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
-            if (pressed == null) pressed = clickHandler;
-            if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
-            if (clickHandler != null && clickHandler == pressed) ExecuteEvents.Execute(clickHandler, data, ExecuteEvents.pointerClickHandler);
-        }
-
         // ---------- input module ----------
 
-        private void Update()
+        /// <summary>Before the scripts' Update, as Unity's EventSystem (execution order -1000) runs.</summary>
+        private static void Tick()
         {
-            if (current != this) return;
+            if (current != null) current.Process();
+        }
+
+        private void Process()
+        {
             if (Input.touchCount > 0)
             {
                 foreach (Touch t in Input.touches)
