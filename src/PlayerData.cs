@@ -637,7 +637,23 @@ public class PlayerData
 
 
   int _isShowingTutorial = -1;
-  public bool IsShowingTutorial { get { if (_isShowingTutorial == -1) { _isShowingTutorial = PlayFabHandler.instance.GetDataFor(PlayFabHandler.UserDataEnum.LAST_TUTORIAL) == "Completed" ? 0 : 1; } return _isShowingTutorial == 1; } set { _isShowingTutorial = value ? 1 : 0; } }
+  public bool IsShowingTutorial
+  {
+    get
+    {
+      if (_isShowingTutorial != -1)
+        return _isShowingTutorial == 1;
+      // Read once: the tutorial runs only for an account that has neither completed it nor owns a
+      // hero, so the starting hero chosen in it does not end it, but a restart after that does.
+      bool completed = PlayFabHandler.instance.GetDataFor(PlayFabHandler.UserDataEnum.LAST_TUTORIAL) == "Completed";
+      _isShowingTutorial = completed || boughtHeroes.Count > 0 ? 0 : 1;
+      return _isShowingTutorial == 1;
+    }
+    set
+    {
+      _isShowingTutorial = value ? 1 : 0;
+    }
+  }
 
   public void AddHero(Hero hero)
   {

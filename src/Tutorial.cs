@@ -380,8 +380,9 @@ public class Tutorial : MonoBehaviour {
             this.hand.handAnim.PlayLoop(xLerpVal > 0.5f ? "clickLeft" : "clickRight");
 
             if (this.hand.textFollower != null) {
-                // Whether the item glow is on decides which set of layouts is used.
-                var m= CanvasController.GetPanel<UI_Game_Main>().currentBotBar.itemGlow.enabled;
+                // Whether the item glow is on decides which set of layouts is used; with no home panel
+                // (as when a scene is loading) it counts as off.
+                var m= CanvasController.GetPanel<UI_Game_Main>()?.currentBotBar.itemGlow.enabled == true;
                 if (m)
                 {
 

@@ -81,7 +81,7 @@ public class UI_Game_Hero : UI_PanelBase
 	/// heroTypes, which are laid out by the GameData hero index.
 	/// </summary>
 	private static int selectedHero = -1;
-	private bool loadingHeroes = true;
+	private bool loadingHeroes = false;
 
 	/// <summary>
 	/// Placeholder copies created by SortItems. They are rebuilt on every sort, so never keep
@@ -348,7 +348,7 @@ public class UI_Game_Hero : UI_PanelBase
 	private void Start()
 	{
 		// While the tutorial runs, the showing is not started from Start; the panel flow has to
-		// call OnShowStarted.
+		// call OnShowStarted, and until it does nothing loads and Update's load-complete block waits.
 		if (!GameData.GetInstance().playerData.IsShowingTutorial)
 		{
 			OnShowStarted();

@@ -193,7 +193,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_AFreshAccountRunsTheMenuTutorialUntilItIsCompleted()
+        public void J27_AFreshAccountRunsTheMenuTutorialAndARestartDoesNotRepeatIt()
         {
             Boot();
             Assert.True(Shown<UI_Menu_SelectName>());
@@ -202,11 +202,12 @@ namespace Tests
             PickHero(0);
             Assert.Contains("Tap your chest to see how to open it.", Screen());
 
-            PlayFabHandler.instance.SetDataFor(Data.LAST_TUTORIAL, "Completed");
             Restart();
             Assert.False(Player.IsShowingTutorial);
-            Assert.False(Shown<UI_Menu_SelectName>());
+            Assert.False(Shown<UI_Menu_SelectName>() || Shown<UI_Menu_StartingHero>());
+            Assert.Single(Player.boughtHeroes);
             Assert.DoesNotContain("Tap your chest", Screen());
+            Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
         }
     }
 }

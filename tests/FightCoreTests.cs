@@ -25,9 +25,8 @@ namespace Tests
             GameData.GetInstance().playerData.IsShowingTutorial = tutorial;
             if (tutorial)
             {
-                Call("UI_Menu_StartingHero.HeroClicked", "0");
-                Call("UI_Menu_StartingHero.SelectChampion");
-                Wait(1);
+                PickName("Ann");
+                PickHero(0);
                 return;
             }
             Hero hero = GameData.GetInstance().GetHero("JackieChan");

@@ -148,6 +148,9 @@ namespace Tests
             Wait(1);
             Assert.Equal(health, Me.Health);
             Assert.StartsWith("Now draw your hero's signs", text.text);
+            Call("UI_InGame_Main.ClickedBackToMenu");
+            Wait(2);
+            Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
         }
 
         [Fact]
