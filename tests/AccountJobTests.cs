@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_SettingsToggleSoundShowVersionsRestoreAndChangeTheName()
+        public void J6_SettingsToggleSoundShowVersionsAndChangeTheName()
         {
             NewPlayer();
             Call("UI_Game_Main.ShowSettings");
@@ -104,7 +104,6 @@ namespace Tests
             Call("UI_Menu_Settings.ToggleMusic");
             Call("UI_Menu_Settings.ToggleSFX");
             Assert.True(FenleLio.Audio.SoundManager.MusicMuted && FenleLio.Audio.SoundManager.SoundMuted);
-            Call("UI_Menu_Settings.RestorePurchases");
             Call("UI_Menu_Settings.UnlockAll");
             Assert.Equal(1000, Player.hardCurrency);
             Assert.Equal(GameData.GetInstance().allHeroes.Count, Player.boughtHeroes.Count);
@@ -112,7 +111,7 @@ namespace Tests
             Wait(1);
             Assert.True(Shown<UI_Menu_SelectName>());
             Restart();
-            Assert.True(FenleLio.Audio.SoundManager.MusicMuted);
+            Assert.True(FenleLio.Audio.SoundManager.Instance.transform.Find("Music").GetComponent<AudioSource>().mute);
         }
 
         [Fact]

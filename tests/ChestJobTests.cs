@@ -53,6 +53,7 @@ namespace Tests
         public void J11_ChestInASlotStartsItsTimerAndOpensWhenReady()
         {
             NewPlayer();
+            Player.trophies = 1900; // the second arena
             Win();
             Win();
             Call("UI_Game_Main.TappedChest0");
@@ -75,28 +76,14 @@ namespace Tests
             Wait(1);
             Assert.Contains("Claim", Screen());
             int gold = Player.softCurrency;
-            Call("UI_Game_Main.TappedChest0");
-            Wait(1);
-            TapThroughRewards();
-            Assert.True(Player.softCurrency > gold);
-            Assert.NotEmpty(Player.ownedItems);
-            Assert.Equal(ChestController.ChestType.None, Player.chestTypes[0]);
-            Assert.StartsWith(",,,0,", Saved(Data.CHESTS));
-        }
-
-        [Fact]
-        public void J11_AChestFromTheSecondArenaDropsFromItsLevel()
-        {
-            NewPlayer();
-            Player.trophies = 1900;
-            Win();
-            Player.chestCompleted[0] = DateTime.Now; // ready
-            Wait(1);
-            int gold = Player.softCurrency;
+            Assert.Equal(1, Panel<UI_Game_Main>().currentChests[0].GetComponent<ChestController>().chestLevel);
             Call("UI_Game_Main.TappedChest0");
             Wait(1);
             TapThroughRewards();
             Assert.InRange(Player.softCurrency - gold, 20, 34); // wood chest, level 1 (level 0: 10-19)
+            Assert.NotEmpty(Player.ownedItems);
+            Assert.Equal(ChestController.ChestType.None, Player.chestTypes[0]);
+            Assert.StartsWith(",,,0,", Saved(Data.CHESTS));
         }
 
         [Fact]

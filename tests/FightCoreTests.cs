@@ -111,34 +111,6 @@ namespace Tests
         }
 
         [Fact]
-        public void HealthAtZeroEndsTheFightWithDefeatedAndVictory()
-        {
-            StartFight();
-            for (int i = 0; i < 80 && Foe.Health > 0; i++)
-            {
-                Draw(Punch);
-                Wait(0.3f);
-            }
-            Wait(0.1f);
-            Assert.Equal(GameStatusEnum.Victory, Fight.GameStatus);
-            Assert.True(Me._animation.anim.IsPlaying("Victory"));
-            Assert.True(Foe._animation.anim.IsPlaying("Defeated"));
-            Draw(Punch);
-            Assert.False(TimeLine.instance.CheckIfAttackQueuedAfterFrame(TimeLine.GlobalFrameNumber));
-        }
-
-        [Fact]
-        public void TheAiAttacksThroughTheSameTimeline()
-        {
-            StartFight(aiAttacks: true);
-            WaitFor(() => Foe.isAttacking, 5);
-            Assert.False(Foe.IsInAttack());
-            float health = Me.Health;
-            WaitFor(() => Foe.IsInAttack(), 1);
-            WaitFor(() => Me.Health < health, 2);
-        }
-
-        [Fact]
         public void TheNextFightPlaysItsEffectsAfreshWhenTheLastFightsSceneIsGone()
         {
             StartFight();

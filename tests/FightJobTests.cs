@@ -12,23 +12,12 @@ namespace Tests
         const string Scribble = "400,800 700,900 350,1000 650,700 450,600 600,1100";
 
         [Fact]
-        public void J28_WithNoOpponentTheMatchStartsOnceAgainstTheAi()
+        public void J28_J29_WithNoOpponentTheMatchIsSetUpOnceAgainstTheAiAndCountsDownToTheFight()
         {
             BootWithHero();
             Call("UI_Game_Main.PlayGameClicked");
             Wait(1);
             Assert.Contains("[Menu_Matchmaking]", Screen());
-            WaitFor(() => Fight != null, 20);
-            Wait(3);
-            Assert.True(GameData.GetInstance().Singelplayer);
-            Assert.Single(GameAnalytics.RecordedEvents, e => e == "Progression Start Offline");
-        }
-
-        [Fact]
-        public void J29_TheMatchIsSetUpAndCountsDownToTheFight()
-        {
-            BootWithHero();
-            Call("UI_Game_Main.PlayGameClicked");
             WaitFor(() => Fight != null, 20);
             Wait(0.1f);
             string screen = Screen();
@@ -40,6 +29,8 @@ namespace Tests
             Assert.Same(Fight.stageParent.transform, Fight.currentStage.transform.parent);
             Wait(3);
             Assert.Equal(GameStatusEnum.PreGame, Fight.GameStatus);
+            Assert.True(GameData.GetInstance().Singelplayer);
+            Assert.Single(GameAnalytics.RecordedEvents, e => e == "Progression Start Offline");
             WaitFor(() => Fight.GameStatus == GameStatusEnum.InProgress, 5);
             Wait(1);
             Assert.DoesNotContain("[InGame_FightBegin]", Screen());
@@ -65,13 +56,18 @@ namespace Tests
         }
 
         [Fact]
-        public void J31_TheAiOfTheTrophiesDifficultyFightsTheIdlePlayerDown()
+        public void J31_TheAiOfTheTrophiesDifficultyAttacksThroughTheTimelineAndFightsTheIdlePlayerDown()
         {
             BootWithHero();
             GameData.GetInstance().playerData.trophies = 2000;
             Call("UI_Game_Main.PlayGameClicked");
             WaitFor(() => Fight != null && Fight.GameStatus == GameStatusEnum.InProgress, 30);
             Assert.Equal(Ai.DifficultyEnum.Medium, Foe.ConnectedAI.Difficulty);
+            WaitFor(() => Foe.isAttacking, 5);
+            Assert.False(Foe.IsInAttack());
+            float health = Me.Health;
+            WaitFor(() => Foe.IsInAttack(), 1);
+            WaitFor(() => Me.Health < health, 2);
             WaitFor(() => Fight.GameStatus == GameStatusEnum.Defeated, 90);
             Assert.True(Me._animation.anim.IsPlaying("Defeated"));
             Assert.True(Foe._animation.anim.IsPlaying("Victory"));
@@ -110,7 +106,13 @@ namespace Tests
                 Draw(Punch);
                 Wait(0.3f);
             }
-            Wait(4.5f);
+            Wait(0.1f);
+            Assert.Equal(GameStatusEnum.Victory, Fight.GameStatus);
+            Assert.True(Me._animation.anim.IsPlaying("Victory"));
+            Assert.True(Foe._animation.anim.IsPlaying("Defeated"));
+            Draw(Punch);
+            Assert.False(TimeLine.instance.CheckIfAttackQueuedAfterFrame(TimeLine.GlobalFrameNumber));
+            Wait(4.4f);
             Assert.Contains("Result: <b>WINNER<b>", Screen());
             Assert.Contains("Progression Complete Offline", GameAnalytics.RecordedEvents);
             Wait(3.5f);

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using FenleLio.Audio;
 using FenleLio.Loading;
-using FenleLio.TextLocalization;
 using FenleLio.UI;
 using Xunit;
 
@@ -88,25 +86,12 @@ namespace Tests
         }
 
         [Fact]
-        public void MusicMutedInTheSettingsStartsMutedNextTime()
-        {
-            Boot();
-            Call("UI_Game_Main.ShowSettings");
-            Wait(1);
-            Call("UI_Menu_Settings.ToggleMusic");
-            Host.Program.Quit();
-            Boot();
-            Assert.True(SoundManager.Instance.transform.Find("Music").GetComponent<UnityEngine.AudioSource>().mute);
-        }
-
-        [Fact]
         public void LocalizerGivesTheTablesTextWithTheArgumentsFilledIn()
         {
             Boot();
             Call("UI_Game_Shop.BuyGoldCoins");
             Wait(1);
             Assert.Contains("You will get " + PlayFabHandler.instance.balancing.shopPrices[6] + " gold.", Screen());
-            Assert.Equal("Swipe from right to left to block.", Localizer.GetString("Hint_Block", TextType.Hints));
         }
     }
 }

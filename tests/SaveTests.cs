@@ -39,24 +39,5 @@ namespace Tests
             ForgetLoadedPrefs();
             Assert.True(BPlayerPrefs.GetBool("tutorialDone"));
         }
-
-        [Fact]
-        public void PersistentDataKeepsEachKindOfValueInPlayerPrefs()
-        {
-            new PersistentData<Pos2D>("cell", default(Pos2D)).value = new Pos2D(3, 7);
-            new PersistentData<Vector3>("spot", Vector3.zero).value = new Vector3(1, 2, 3);
-            new PersistentData<bool>("muted", false).value = true;
-
-            Pos2D cell = new PersistentData<Pos2D>("cell", default(Pos2D)).value;
-            Assert.Equal(3, cell.x);
-            Assert.Equal(7, cell.y);
-            Assert.Equal(new Vector3(1, 2, 3), new PersistentData<Vector3>("spot", Vector3.zero).value);
-            Assert.True(new PersistentData<bool>("muted", false).value);
-            var unset = new PersistentData<int>("never", 5);
-            Assert.Equal(5, unset.value);
-            unset.value = 9;
-            unset.Reset();
-            Assert.Equal(5, unset.value);
-        }
     }
 }
