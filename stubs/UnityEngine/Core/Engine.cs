@@ -117,7 +117,6 @@ namespace UnityEngine
             foreach (Transform c in g.transform.children) SetInScene(c.gameObject, v);
         }
         internal static int RootIndex(Transform t) => roots.IndexOf(t.gameObject);
-        internal static void ReplaceRoot(Transform old, Transform now) { }
         internal static void Reparented(GameObject g, bool wasRoot)
         {
             Transform p = g.transform.parent;
@@ -242,7 +241,7 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
         {
-            var c = new Coroutine { owner = owner, routine = routine, methodName = name };
+            var c = new Coroutine { owner = owner, methodName = name };
             if (routine == null) { c.done = true; return c; }
             if (!owner.gameObject.activeInHierarchy)
             {

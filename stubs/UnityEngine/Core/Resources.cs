@@ -32,7 +32,6 @@ namespace UnityEngine
             return o;
         }
         public static T Load<T>(string path) where T : Object => Convert(Load(path), typeof(T)) as T;
-        public static Object Load(string path, Type type) => Convert(Load(path), type);
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true, progress = 1 };
 
         static Object Convert(Object asset, Type type)

@@ -37,7 +37,6 @@ namespace UnityEngine
         public static void LogError(object message) => Engine.Log?.Invoke("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Engine.Log?.Invoke("Exception: " + e);
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
     }
 
     /// <summary>Typed keys kept in a file under Application.persistentDataPath, written on every change.</summary>
@@ -103,7 +102,6 @@ namespace UnityEngine
         public static string ToJson(object obj) => ToJson(obj, false);
         public static string ToJson(object obj, bool pretty) => obj == null ? "" : JsonConvert.SerializeObject(obj, pretty ? Formatting.Indented : Formatting.None, settings);
         public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonConvert.DeserializeObject<T>(json, settings);
-        public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (!string.IsNullOrEmpty(json)) JsonConvert.PopulateObject(json, objectToOverwrite, settings);
@@ -118,7 +116,6 @@ namespace UnityEngine
         public static bool isMobilePlatform => true;
         public static int targetFrameRate { get; set; } = 30;
         public static string bundleIdentifier { get; set; } = "com.game.mobile";
-        public static string version { get; set; } = "1.0";
         /// <summary>The last URL the game asked the phone to open.</summary>
         public static string LastOpenedUrl { get; private set; }
         public static void OpenURL(string url) { LastOpenedUrl = url; Debug.Log("OpenURL: " + url); }
@@ -135,7 +132,6 @@ namespace UnityEngine
         protected readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public T GetStatic<T>(string field) => (T)(object)new AndroidJavaObject(className + "." + field);
-        public T Get<T>(string field) => (T)(object)new AndroidJavaObject(className + "." + field);
         public T Call<T>(string method, params object[] args) => Answer<T>(method, args);
         public void Call(string method, params object[] args) { }
         public T CallStatic<T>(string method, params object[] args) => Answer<T>(method, args);
@@ -190,7 +186,6 @@ namespace UnityEngine.SceneManagement
     {
         public Scene(int index) { buildIndex = index; }
         public int buildIndex { get; }
-        public string name => "Scene" + buildIndex;
     }
 
     /// <summary>Scenes by build index, as the host registers them (Engine.RegisterScene); loads happen at the end of the frame.</summary>

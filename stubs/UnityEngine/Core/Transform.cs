@@ -26,7 +26,6 @@ namespace UnityEngine
             children.AddRange(old.children);
             foreach (Transform c in children) c.parentValue = this;
             CopyLocal(old);
-            if (old.gameObject.inScene && parentValue == null) Engine.ReplaceRoot(old, this);
         }
 
         internal virtual void CopyLocal(Transform from)

@@ -3,10 +3,9 @@
 // Host API (call between Engine.Step calls; a down/up edge answers true during the next frame only):
 //   Input.SetMousePosition(Vector2 pos)            screen pixels, bottom-left origin (as Unity's mousePosition)
 //   Input.SetMouseButton(int button, bool pressed) press/release: GetMouseButtonDown/Up answer true for the next frame
-//   Input.SetKey(KeyCode key, bool pressed)        likewise GetKeyDown/GetKeyUp (also by name: "space", "up", "c")
-//   Input.SetTouches(params Touch[] touches)       the touches of the next frame (fingerId, position, phase); empty = none
+//   Input.SetKey(KeyCode key, bool pressed)        likewise GetKeyDown/GetKeyUp (GetKeyDown also by name: "space", "up", "c")
 //   Input.Clear()                                  release everything (tests)
-//   Screen.SetResolution(int w, int h, bool full) / Screen.dpi (settable)
+//   Screen.dpi (settable); no finger touches the screen (Input.touches is empty)
 // The scene's EventSystem turns the same state into UI pointer events (see EventSystem.cs).
 using System;
 using System.Collections.Generic;
@@ -19,7 +18,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -34,8 +32,7 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
         private static readonly Dictionary<KeyCode, int> s_KeysDown = new Dictionary<KeyCode, int>();
         private static readonly Dictionary<KeyCode, int> s_KeysUp = new Dictionary<KeyCode, int>();
-        private static Touch[] s_Touches = new Touch[0];
-        private static int s_TouchFrame = -10;
+        private static readonly Touch[] s_Touches = new Touch[0];
 
         private static bool ThisFrame(int stamp) { return Time.frameCount == stamp + 1; }
 
@@ -59,14 +56,6 @@ namespace UnityEngine
             if (pressed) s_KeysDown[key] = Time.frameCount; else s_KeysUp[key] = Time.frameCount;
         }
 
-        /// <summary>The touches of the next frame. On later frames (if not set again) Began/Moved read as Stationary and
-        /// Ended/Canceled touches are gone.</summary>
-        public static void SetTouches(params Touch[] touches)
-        {
-            s_Touches = touches ?? new Touch[0];
-            s_TouchFrame = Time.frameCount;
-        }
-
         public static void Clear()
         {
             s_MousePosition = Vector3.zero;
@@ -74,23 +63,6 @@ namespace UnityEngine
             s_Keys.Clear();
             s_KeysDown.Clear();
             s_KeysUp.Clear();
-            s_Touches = new Touch[0];
-            s_TouchFrame = -10;
-        }
-
-        private static Touch[] CurrentTouches()
-        {
-            if (Time.frameCount <= s_TouchFrame + 1) return s_Touches;
-            var kept = new List<Touch>();
-            foreach (Touch t in s_Touches)
-            {
-                if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) continue;
-                Touch next = t;
-                next.phase = TouchPhase.Stationary;
-                next.deltaPosition = Vector2.zero;
-                kept.Add(next);
-            }
-            return kept.ToArray();
         }
 
         // ---------- Unity API ----------
@@ -103,10 +75,9 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { int f; return s_KeysDown.TryGetValue(key, out f) && ThisFrame(f); }
         public static bool GetKeyUp(KeyCode key) { int f; return s_KeysUp.TryGetValue(key, out f) && ThisFrame(f); }
         public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 
-        public static Touch[] touches { get { return (Touch[])CurrentTouches().Clone(); } }
-        public static int touchCount { get { return CurrentTouches().Length; } }
+        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
+        public static int touchCount { get { return s_Touches.Length; } }
 
         /// <summary>Unity's key names: "space", "up", "escape", "a", "1", "[1]"...</summary>
         public static KeyCode KeyFromName(string name)
@@ -148,16 +119,8 @@ namespace UnityEngine
     /// <summary>The device's screen; the host may set it (defaults: a 1080x1920 portrait phone (the game is portrait: Stage.cs scales for 9:16..3:4), 400 dpi).</summary>
     public static class Screen
     {
-        public static int width { get; private set; } = 1080;
-        public static int height { get; private set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
         public static float dpi { get; set; } = 400f;
-        public static bool fullScreen { get; set; } = true;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
     }
 }

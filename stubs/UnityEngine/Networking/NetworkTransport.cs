@@ -66,8 +66,6 @@ namespace UnityEngine.Networking
             return host.id;
         }
 
-        public static int AddHost(HostTopology topology) { return AddHost(topology, 0); }
-
         public static int Connect(int hostId, string address, int port, int exeptionConnectionId, out byte error)
         {
             Host from;

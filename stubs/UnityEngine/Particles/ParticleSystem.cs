@@ -12,12 +12,7 @@ namespace UnityEngine
     {
         public struct Particle
         {
-            public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
             public float remainingLifetime { get; set; }
-            public float startLifetime { get; set; }
-            public float startSize { get; set; }
-            public Color32 startColor { get; set; }
         }
 
         /// <summary>Writes through to its system, as Unity's module structs do.</summary>
@@ -109,14 +104,7 @@ namespace UnityEngine
         {
             for (int i = 0; i < count && Particles.Count < m_MaxParticles; i++)
             {
-                Particles.Add(new Particle
-                {
-                    position = transform.position,
-                    remainingLifetime = m_StartLifetime,
-                    startLifetime = m_StartLifetime,
-                    startSize = 1f,
-                    startColor = new Color32(255, 255, 255, 255),
-                });
+                Particles.Add(new Particle { remainingLifetime = m_StartLifetime });
             }
             Track();
         }
@@ -141,7 +129,6 @@ namespace UnityEngine
             {
                 Particle q = list[i];
                 q.remainingLifetime -= dt;
-                q.position += q.velocity * dt;
                 if (q.remainingLifetime <= 0f) list.RemoveAt(i); else list[i] = q;
             }
             if (!m_Playing) return;

@@ -146,29 +146,24 @@ namespace UnityEngine.UI
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
 
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
-
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
         [SerializeField] private MovementType m_MovementType = MovementType.Elastic;
         [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         [NonSerialized] private Vector2 m_PointerStartLocalCursor;
         [NonSerialized] private Vector2 m_ContentStartPosition;
         [NonSerialized] private bool m_Dragging;
 
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new ScrollRectEvent()); } set { m_OnValueChanged = value; } }
-        public Vector2 velocity { get; set; }
 
         protected RectTransform viewRect
         {
             get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; }
         }
 
-        public void StopMovement() { velocity = Vector2.zero; }
+        /// <summary>There is no inertia, so nothing moves on its own to stop.</summary>
+        public void StopMovement() { }
 
         /// <summary>Min and max corner of a rect in the viewport's local space.</summary>
         private void Bounds(RectTransform rt, out Vector2 min, out Vector2 max)
@@ -209,7 +204,6 @@ namespace UnityEngine.UI
             Vector2 pos = m_Content.anchoredPosition;
             pos[axis] += offset;
             m_Content.anchoredPosition = pos;
-            onValueChanged.Invoke(normalizedPosition);
         }
 
         public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
@@ -247,7 +241,6 @@ namespace UnityEngine.UI
                     if (n < 0f || n > 1f) SetNormalized(Mathf.Clamp01(n), axis);
                 }
             }
-            onValueChanged.Invoke(normalizedPosition);
         }
 
         public virtual void OnEndDrag(PointerEventData eventData)
