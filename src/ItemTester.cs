@@ -103,6 +103,7 @@ public class ItemTester : MonoBehaviour {
         int currentChecked = 0;
         at--;
         if (at== -1) {
+            at = 0;
             for (int i = 0; i < GameData.GetInstance().allItems.Count; i++) {
                 if (GameData.GetInstance().allItems[i].type == checkFor) {
                     at = at + 1;

@@ -37,6 +37,8 @@ namespace Tests
             Assert.True(heroes.All(h => h.anim.IsPlaying()));
             foreach (string press in new[] { "> 1", "> 2", "> 3", "> 1", "< 2" }) Host.Program.Run("gui " + press);
             Assert.All(heroes, h => Assert.Equal(new[] { "LuckyCharm", "SteelSword" }, h.GetUsedItems().Select(t => t.Id)));
+            Host.Program.Run("gui < 2"); // below the first helmet: the last one
+            Assert.All(heroes, h => Assert.Equal("DragonHelmet", h.GetUsedItems().Last().Id));
         }
 
         [Fact]
