@@ -34,20 +34,6 @@ namespace TMPro
 
         public void SetText(string text) { this.text = text; }
 
-        /// <summary>TMP's numeric format: "{0}", "{0:2}" (two decimals) are replaced by the arguments.</summary>
-        public void SetText(string text, float arg0) { SetText(text, arg0, 0f, 0f); }
-        public void SetText(string text, float arg0, float arg1) { SetText(text, arg0, arg1, 0f); }
-        public void SetText(string text, float arg0, float arg1, float arg2)
-        {
-            float[] args = { arg0, arg1, arg2 };
-            this.text = System.Text.RegularExpressions.Regex.Replace(text ?? "", @"\{(\d)(?::(\d))?\}", m =>
-            {
-                int i = m.Groups[1].Value[0] - '0';
-                int decimals = m.Groups[2].Success ? m.Groups[2].Value[0] - '0' : 0;
-                return i < args.Length ? args[i].ToString("F" + decimals, System.Globalization.CultureInfo.InvariantCulture) : m.Value;
-            });
-        }
-
         private TextGenerationSettings Settings(Vector2 extents)
         {
             return new TextGenerationSettings
@@ -89,19 +75,14 @@ namespace TMPro
     }
 
     /// <summary>
-    /// An input field: setting text fires onValueChanged (when it changes; m_CharacterLimit applies). The host types by setting text.
+    /// An input field: setting text shows it on m_TextComponent (m_CharacterLimit applies). The host types by setting text.
     /// </summary>
     public class TMP_InputField : Selectable
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
         [SerializeField] protected TMP_Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] protected int m_CharacterLimit;
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new OnChangeEvent()); } set { m_OnValueChanged = value; } }
 
         public string text
         {
@@ -116,7 +97,6 @@ namespace TMPro
             if (m_Text == value) return;
             m_Text = value;
             UpdateLabel();
-            if (sendCallback) onValueChanged.Invoke(m_Text);
         }
 
         protected override void OnEnable()

@@ -122,8 +122,6 @@ namespace UnityEngine
 
         private static readonly List<Animation> s_Live = new List<Animation>();
 
-        public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-
         private List<AnimationState> States
         {
             get
@@ -208,18 +206,10 @@ namespace UnityEngine
 
         /// <summary>Headless: the fade is immediate.</summary>
         public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 
         public void Stop()
         {
             foreach (AnimationState s in States) StopState(s);
-        }
-
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null) StopState(s);
         }
 
         private static void StopState(AnimationState s)
@@ -313,7 +303,6 @@ namespace UnityEngine
         internal bool looping;
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
-        public float speed { get; internal set; }
     }
 
     /// <summary>
@@ -329,11 +318,8 @@ namespace UnityEngine
 
         [NonSerialized] private string m_State;
         [NonSerialized] private float m_Time;
-        [NonSerialized] private Dictionary<string, object> m_Params;
 
         private static readonly List<Animator> s_Live = new List<Animator>();
-
-        public float speed { get { return m_Speed; } set { m_Speed = value; } }
 
         private AnimationClip Clip(string state)
         {
@@ -350,7 +336,6 @@ namespace UnityEngine
         }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
@@ -370,13 +355,9 @@ namespace UnityEngine
                 name = m_State,
                 looping = c != null && c.isLooping,
                 length = len,
-                speed = m_Speed,
                 normalizedTime = len > 0f ? m_Time / len : 0f,
             };
         }
-
-        private Dictionary<string, object> Params { get { return m_Params ?? (m_Params = new Dictionary<string, object>()); } }
-        private T Get<T>(string name) { object v; return Params.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
 
         private void OnEnable()
         {

@@ -13,8 +13,8 @@ namespace UnityEngine.Audio
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
-    public enum AudioVelocityUpdateMode { Auto = 0, Fixed = 1, Dynamic = 2 }
+    public enum AudioRolloffMode { Logarithmic = 0 }
+    public enum AudioVelocityUpdateMode { Auto = 0 }
 
     public class AudioClip : Object
     {

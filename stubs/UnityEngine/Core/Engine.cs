@@ -19,7 +19,6 @@ namespace UnityEngine
         static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<Object> destroyQueue = new List<Object>();
         static List<Action> nextFrame = new List<Action>();
-        static readonly List<(float at, Action act)> delayed = new List<(float, Action)>();
         static readonly Dictionary<int, string[]> scenes = new Dictionary<int, string[]>();
         static readonly List<(int index, AsyncOperation op)> sceneLoads = new List<(int, AsyncOperation)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -41,7 +40,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject g in roots.ToList()) DestroyNow(g);
-            roots.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrame.Clear(); delayed.Clear();
+            roots.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrame.Clear();
             scenes.Clear(); sceneLoads.Clear(); OnFrame = null; ActiveSceneIndex = -1; QuitRequested = false;
             Time.Reset();
             Input.Clear();
@@ -58,7 +57,6 @@ namespace UnityEngine
             OnFrame -= tick;
             OnFrame += tick;
         }
-        internal static void Delay(float seconds, Action a) => delayed.Add((Time.time + seconds, a));
 
         public static void Step(float dt = 1f / 30f)
         {
@@ -66,7 +64,6 @@ namespace UnityEngine
             nextFrame = new List<Action>();
             foreach (Action a in actions) Guard(a);
             Time.Advance(dt);
-            foreach (var d in delayed.Where(d => d.at <= Time.time).ToList()) { delayed.Remove(d); Guard(d.act); }
             Guard(OnFrame);
             foreach (MonoBehaviour b in LiveBehaviours().Where(b => !b.started))
                 if (b.live && !b.started) { b.started = true; Call(b, "Start", new object[0], false); }

@@ -52,10 +52,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original) => Cloner.Clone(original, null);
 
         public static void Destroy(Object obj) { if (Alive(obj)) Engine.QueueDestroy(obj); }
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0) Destroy(obj); else Engine.Delay(t, () => Destroy(obj));
-        }
         public static void DestroyImmediate(Object obj) { if (Alive(obj)) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {

@@ -33,7 +33,6 @@ namespace UnityEngine
         public static void Log(object message) => Engine.Log?.Invoke(message?.ToString() ?? "Null");
         public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Engine.Log?.Invoke("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Engine.Log?.Invoke("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Engine.Log?.Invoke("Exception: " + e);
@@ -133,7 +132,6 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public T GetStatic<T>(string field) => (T)(object)new AndroidJavaObject(className + "." + field);
         public T Call<T>(string method, params object[] args) => Answer<T>(method, args);
-        public void Call(string method, params object[] args) { }
         public T CallStatic<T>(string method, params object[] args) => Answer<T>(method, args);
         T Answer<T>(string method, object[] args)
         {
@@ -158,7 +156,6 @@ namespace UnityEngine
     public class UnityException : Exception
     {
         public UnityException() { }
-        public UnityException(string message) : base(message) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -174,13 +171,12 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public RequireComponent(Type t) { }
-        public RequireComponent(Type t, Type t2) { }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {

@@ -144,10 +144,6 @@ namespace UnityEngine.EventSystems
                 {
                     gameObject = hits[i].gameObject,
                     eventCamera = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera,
-                    index = i,
-                    depth = hits.Count - i,
-                    sortingOrder = canvas.rootCanvas.sortingOrder,
-                    screenPosition = eventData.position,
                 });
             }
         }
@@ -267,8 +263,6 @@ namespace UnityEngine.EventSystems
         private void ProcessPointer(int id, Vector2 position, bool pressed, bool released, bool held, bool isTouch)
         {
             PointerEventData data = GetPointer(id);
-            data.Reset();
-            data.delta = float.IsNaN(data.position.x) || pressed ? Vector2.zero : position - data.position;
             data.position = position;
             var results = new List<RaycastResult>();
             RaycastAll(data, results);
@@ -288,8 +282,6 @@ namespace UnityEngine.EventSystems
                 GameObject newPressed = ExecuteEvents.ExecuteHierarchy(hit, data, ExecuteEvents.pointerDownHandler);
                 if (newPressed == null) newPressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit);
                 data.pointerPress = newPressed;
-                data.rawPointerPress = hit;
-                data.clickTime = Time.time;
                 data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(hit);
             }
             else if (held && !released)
@@ -307,7 +299,6 @@ namespace UnityEngine.EventSystems
                         ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
                         data.eligibleForClick = false;
                         data.pointerPress = null;
-                        data.rawPointerPress = null;
                     }
                     ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
                 }
@@ -319,7 +310,6 @@ namespace UnityEngine.EventSystems
                 GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit);
                 if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
                 {
-                    data.clickCount++;
                     ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
                 }
                 else if (data.pointerDrag != null && data.dragging)
@@ -332,7 +322,6 @@ namespace UnityEngine.EventSystems
                 }
                 data.eligibleForClick = false;
                 data.pointerPress = null;
-                data.rawPointerPress = null;
                 data.dragging = false;
                 data.pointerDrag = null;
                 if (isTouch)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine text layout: TextGenerator, TextGenerationSettings, UICharInfo, UILineInfo, UIVertex and the text enums.
+// Stand-in for UnityEngine text layout: TextGenerator, TextGenerationSettings, UICharInfo, UIVertex and the text enums.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -8,7 +8,6 @@ namespace UnityEngine
     public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
     public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
     public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
-    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
 
     public struct UIVertex
     {
@@ -32,35 +31,22 @@ namespace UnityEngine
     {
         /// <summary>Top-left of the character, in the generator's space (origin at the rect's pivot).</summary>
         public Vector2 cursorPos;
-        public float charWidth;
-    }
-
-    public struct UILineInfo
-    {
-        public int startCharIdx;
-        public int height;
-        public float topY;
     }
 
     public struct TextGenerationSettings
     {
-        public Font font;
         public Color color;
         public int fontSize;
         public float lineSpacing;
         public bool richText;
-        public float scaleFactor;
-        public FontStyle fontStyle;
         public TextAnchor textAnchor;
         public bool resizeTextForBestFit;
         public int resizeTextMinSize;
         public int resizeTextMaxSize;
-        public bool updateBounds;
         public VerticalWrapMode verticalOverflow;
         public HorizontalWrapMode horizontalOverflow;
         public Vector2 generationExtents;
         public Vector2 pivot;
-        public bool generateOutOfBounds;
     }
 
     /// <summary>
@@ -77,19 +63,16 @@ namespace UnityEngine
 
         private readonly List<UIVertex> m_Verts = new List<UIVertex>();
         private readonly List<UICharInfo> m_Chars = new List<UICharInfo>();
-        private readonly List<UILineInfo> m_Lines = new List<UILineInfo>();
         private string m_LastString;
         private TextGenerationSettings m_LastSettings;
         private bool m_Valid;
 
         public TextGenerator() { }
-        public TextGenerator(int initialCapacity) { }
 
         public IList<UIVertex> verts { get { return m_Verts; } }
         public IList<UICharInfo> characters { get { return m_Chars; } }
         public int characterCountVisible { get; private set; }
         public int fontSizeUsedForBestFit { get; private set; }
-        public Rect rectExtents { get; private set; }
 
         public bool PopulateWithErrors(string str, TextGenerationSettings settings, GameObject context)
         {
@@ -124,7 +107,6 @@ namespace UnityEngine
         {
             m_Verts.Clear();
             m_Chars.Clear();
-            m_Lines.Clear();
 
             float advance = size * AdvancePerSize;
             float lineHeight = size * LineHeightPerSize * (settings.lineSpacing == 0f ? 1f : settings.lineSpacing);
@@ -183,13 +165,10 @@ namespace UnityEngine
                 visibleLines = Math.Min(lineCountAll, (int)Math.Floor((ext.y + 0.001f) / lineHeight));
             }
 
-            float maxWidth = 0f;
-            for (int l = 0; l < visibleLines; l++) maxWidth = Math.Max(maxWidth, widths[l]);
             float totalHeight = visibleLines * lineHeight;
             int h = (int)settings.textAnchor % 3, v = (int)settings.textAnchor / 3;
             float left = -ext.x * settings.pivot.x, top = ext.y * (1f - settings.pivot.y);
             float yStart = top - (ext.y - totalHeight) * (v * 0.5f);
-            rectExtents = new Rect(left + (ext.x - maxWidth) * (h * 0.5f), yStart - totalHeight, maxWidth, totalHeight);
 
             int visible = 0;
             for (int l = 0; l < visibleLines; l++)
@@ -197,12 +176,11 @@ namespace UnityEngine
                 int end = l + 1 < lineCountAll ? starts[l + 1] : str.Length;
                 float x = left + (ext.x - widths[l]) * (h * 0.5f);
                 float y = yStart - l * lineHeight;
-                m_Lines.Add(new UILineInfo { startCharIdx = starts[l], height = (int)lineHeight, topY = y });
                 for (int i = starts[l]; i < end; i++)
                 {
                     bool hidden = zero[i] || str[i] == '\n';
                     float w = hidden ? 0f : advance;
-                    m_Chars.Add(new UICharInfo { cursorPos = new Vector2(x, y), charWidth = w });
+                    m_Chars.Add(new UICharInfo { cursorPos = new Vector2(x, y) });
                     if (!hidden && !char.IsWhiteSpace(str[i])) AddQuad(x, y, w, lineHeight, settings.color);
                     x += w;
                     visible++;

@@ -26,11 +26,6 @@ namespace UnityEngine
             }
         }
 
-        public struct MainModule
-        {
-            internal ParticleSystem system;
-        }
-
         [SerializeField] private float m_Duration = 5f;
         [SerializeField] private bool m_Looping = true;
         [SerializeField] private float m_StartLifetime = 5f;
@@ -49,9 +44,7 @@ namespace UnityEngine
         private List<Particle> Particles { get { return m_Particles ?? (m_Particles = new List<Particle>()); } }
 
         public EmissionModule emission { get { return new EmissionModule { system = this }; } }
-        public MainModule main { get { return new MainModule { system = this }; } }
 
-        public float time { get { return m_Time; } set { m_Time = value; } }
         public int particleCount { get { return m_Particles == null ? 0 : m_Particles.Count; } }
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine rendering assets: Shader, Material, Texture, Texture2D, RenderTexture, Sprite, Mesh, Font, TextAsset (values held, no pixels).
+// Stand-in for UnityEngine rendering assets: Shader, Material, Texture, Texture2D, RenderTexture, Sprite, Mesh, TextAsset (values held, no pixels).
 using System;
 using System.Collections.Generic;
 
@@ -71,13 +71,11 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { Set(ref m_Floats, p => p.name == name, new FloatProperty { name = name, value = value }); }
         public float GetFloat(string name) { int i = Index(m_Floats, p => p.name == name); return i < 0 ? 0f : m_Floats[i].value; }
         public void SetColor(string name, Color value) { Set(ref m_Colors, p => p.name == name, new ColorProperty { name = name, value = value }); }
-        public Color GetColor(string name) { int i = Index(m_Colors, p => p.name == name); return i < 0 ? Color.white : m_Colors[i].value; }
         public void SetVector(string name, Vector4 value) { Set(ref m_Vectors, p => p.name == name, new VectorProperty { name = name, value = value }); }
         public void SetTexture(string name, Texture value) { Set(ref m_Textures, p => p.name == name, new TextureProperty { name = name, value = value }); }
     }
 
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureWrapMode { Repeat = 0 }
 
     public class Texture : Object
     {
@@ -95,7 +93,6 @@ namespace UnityEngine
 
         public Texture2D() { }
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         private Color[] Pixels
         {
@@ -233,15 +230,9 @@ namespace UnityEngine
         public Vector4 border { get { return m_Border; } }
     }
 
-    public class Font : Object
-    {
-    }
-
     public class TextAsset : Object
     {
-        [SerializeField] private string m_Text = "";
         public TextAsset() { }
-        public string text { get { return m_Text; } }
     }
 
     public class Mesh : Object
@@ -250,7 +241,6 @@ namespace UnityEngine
         [SerializeField] private int[] m_Triangles = new int[0];
         [SerializeField] private Vector2[] m_Uv = new Vector2[0];
         [SerializeField] private Vector3[] m_Normals = new Vector3[0];
-        [SerializeField] private Color[] m_Colors = new Color[0];
 
         public Mesh() { }
 
@@ -258,11 +248,6 @@ namespace UnityEngine
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); } }
         public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])(value ?? new int[0]).Clone(); } }
         public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = (Vector2[])(value ?? new Vector2[0]).Clone(); } }
-        public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])(value ?? new Color[0]).Clone(); } }
-
-        /// <summary>Axis-aligned box of the vertices: min and max corner.</summary>
-        public Vector3 boundsMin { get; private set; }
-        public Vector3 boundsMax { get; private set; }
 
         /// <summary>Area-weighted face normals summed per vertex, then normalized.</summary>
         public void RecalculateNormals()
@@ -280,15 +265,6 @@ namespace UnityEngine
 
         public void RecalculateBounds()
         {
-            if (m_Vertices.Length == 0) { boundsMin = boundsMax = Vector3.zero; return; }
-            Vector3 min = m_Vertices[0], max = m_Vertices[0];
-            foreach (Vector3 v in m_Vertices)
-            {
-                min = new Vector3(Mathf.Min(min.x, v.x), Mathf.Min(min.y, v.y), Mathf.Min(min.z, v.z));
-                max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
-            }
-            boundsMin = min;
-            boundsMax = max;
         }
     }
 }

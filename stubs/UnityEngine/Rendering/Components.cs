@@ -7,12 +7,10 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials = new Material[0];
         [SerializeField] private int m_SortingOrder;
         [NonSerialized] private bool m_Instanced;
 
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 
         public Material sharedMaterial

@@ -192,8 +192,6 @@ namespace UnityEngine.UI
             m_Indices.Clear();
         }
 
-        public void AddVert(UIVertex v) { m_Verts.Add(v); }
-
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
         {
             UIVertex v = UIVertex.simpleVert;

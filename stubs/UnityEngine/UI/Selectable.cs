@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         public Color pressedColor;
         public Color disabledColor;
         public float colorMultiplier;
-        public float fadeDuration;
 
         public static ColorBlock defaultColorBlock
         {
@@ -26,7 +25,6 @@ namespace UnityEngine.UI
                     pressedColor = new Color(0.78431374f, 0.78431374f, 0.78431374f, 1f),
                     disabledColor = new Color(0.78431374f, 0.78431374f, 0.78431374f, 0.5019608f),
                     colorMultiplier = 1f,
-                    fadeDuration = 0.1f,
                 };
             }
         }
@@ -49,7 +47,6 @@ namespace UnityEngine.UI
 
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; ApplyTint(); } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         /// <summary>Interactable, and every CanvasGroup above allows interaction (up to one that ignores its parents).</summary>
         public virtual bool IsInteractable()
@@ -111,16 +108,10 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
-
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
-        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); } set { m_OnValueChanged = value; } }
 
         public virtual float value
         {
@@ -134,7 +125,6 @@ namespace UnityEngine.UI
             if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
-            if (sendCallback) onValueChanged.Invoke(v);
         }
     }
 

@@ -9,9 +9,7 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private Font m_Font;
         [SerializeField] private int m_FontSize = 14;
-        [SerializeField] private FontStyle m_FontStyle = FontStyle.Normal;
         [SerializeField] private float m_LineSpacing = 1f;
         [SerializeField] private bool m_RichText = true;
         [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
@@ -51,19 +49,12 @@ namespace UnityEngine.UI
             get { return m_TextCacheForLayout ?? (m_TextCacheForLayout = new TextGenerator()); }
         }
 
-        public float pixelsPerUnit
-        {
-            get { Canvas c = canvas; return c == null ? 1f : c.scaleFactor; }
-        }
-
         public TextGenerationSettings GetGenerationSettings(Vector2 extents)
         {
             return new TextGenerationSettings
             {
                 generationExtents = extents,
-                font = m_Font,
                 fontSize = m_FontSize,
-                fontStyle = m_FontStyle,
                 lineSpacing = m_LineSpacing,
                 richText = m_RichText,
                 textAnchor = m_Alignment,
@@ -73,10 +64,7 @@ namespace UnityEngine.UI
                 horizontalOverflow = m_HorizontalOverflow,
                 verticalOverflow = m_VerticalOverflow,
                 color = color,
-                scaleFactor = pixelsPerUnit,
                 pivot = rectTransform != null ? rectTransform.pivot : new Vector2(0.5f, 0.5f),
-                updateBounds = false,
-                generateOutOfBounds = true,
             };
         }
 
