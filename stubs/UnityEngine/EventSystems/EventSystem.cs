@@ -81,7 +81,7 @@ namespace UnityEngine.EventSystems
     }
 
     /// <summary>
-    /// The scene's event system. Each frame (before the scripts' Update) it reads Input (touches, else the mouse's left button) like Unity's
+    /// The scene's event system. Each frame (before the scripts' Update) it reads Input (the mouse's left button; no finger touches this screen) like Unity's
     /// StandaloneInputModule: raycasts the UI Graphics under the pointer and sends enter/exit, down, up, click,
     /// begin-drag/drag/end-drag and drop to the handlers.
     /// </summary>
@@ -198,26 +198,12 @@ namespace UnityEngine.EventSystems
             return IsPointerOverGameObject(-1);
         }
 
-        /// <summary>True when a UI Graphic is under the mouse (-1) or the touch with that finger id.</summary>
+        /// <summary>True when a UI Graphic is under the mouse (-1); no finger touches this screen, so a finger id answers false.</summary>
         public bool IsPointerOverGameObject(int pointerId)
         {
-            Vector2 pos;
-            if (pointerId < 0)
-            {
-                pos = Input.mousePosition;
-            }
-            else
-            {
-                bool found = false;
-                pos = Vector2.zero;
-                foreach (Touch t in Input.touches)
-                {
-                    if (t.fingerId == pointerId) { pos = t.position; found = true; break; }
-                }
-                if (!found) return false;
-            }
+            if (pointerId >= 0) return false;
             var results = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this) { pointerId = pointerId, position = pos }, results);
+            RaycastAll(new PointerEventData(this) { pointerId = pointerId, position = Input.mousePosition }, results);
             return results.Count > 0;
         }
 
@@ -231,21 +217,11 @@ namespace UnityEngine.EventSystems
 
         private void Process()
         {
-            if (Input.touchCount > 0)
-            {
-                foreach (Touch t in Input.touches)
-                {
-                    bool began = t.phase == TouchPhase.Began;
-                    bool ended = t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled;
-                    ProcessPointer(t.fingerId, t.position, began, ended, !ended, true);
-                }
-                return;
-            }
             Vector2 mouse = Input.mousePosition;
             bool down = Input.GetMouseButtonDown(0), up = Input.GetMouseButtonUp(0), held = Input.GetMouseButton(0);
             bool moved = mouse != m_LastMouse;
             m_LastMouse = mouse;
-            if (down || up || held || moved) ProcessPointer(-1, mouse, down, up, held || down, false);
+            if (down || up || held || moved) ProcessPointer(-1, mouse, down, up, held || down);
         }
 
         private PointerEventData GetPointer(int id)
@@ -260,7 +236,7 @@ namespace UnityEngine.EventSystems
             return data;
         }
 
-        private void ProcessPointer(int id, Vector2 position, bool pressed, bool released, bool held, bool isTouch)
+        private void ProcessPointer(int id, Vector2 position, bool pressed, bool released, bool held)
         {
             PointerEventData data = GetPointer(id);
             data.position = position;
@@ -269,7 +245,7 @@ namespace UnityEngine.EventSystems
             data.pointerCurrentRaycast = results.Count > 0 ? results[0] : new RaycastResult();
             GameObject hit = data.pointerCurrentRaycast.gameObject;
 
-            if (!isTouch || pressed) HandleEnterExit(data, hit);
+            HandleEnterExit(data, hit);
 
             if (pressed)
             {
@@ -324,11 +300,6 @@ namespace UnityEngine.EventSystems
                 data.pointerPress = null;
                 data.dragging = false;
                 data.pointerDrag = null;
-                if (isTouch)
-                {
-                    HandleEnterExit(data, null);
-                    m_Pointers.Remove(id);
-                }
             }
         }
 

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0 }
 
     public struct Touch
     {
