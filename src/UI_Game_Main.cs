@@ -162,7 +162,9 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
         // The home screen runs at 30 frames per second.
         Application.targetFrameRate = 30;
         Init();
-        BottomBar.UpdateIcons();
+        // An outdated client has no bottom bar; Init opened only the update panel.
+        if (GetIsCorrectVersion())
+            BottomBar.UpdateIcons();
     }
 
 	public override void OnShowComplete()

@@ -71,6 +71,7 @@ namespace Tests
             Wait(8);
             Assert.True(Shown<UI_Menu_UpdateNeeded>());
             Assert.False(Shown<UI_Menu_SelectName>());
+            Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
             Call("UI_Menu_UpdateNeeded.ClickedUpdate");
             Assert.StartsWith("market://details?id=", Application.LastOpenedUrl);
         }

@@ -248,6 +248,9 @@ namespace Tests
             Wait(2);
             Assert.Contains(GameAnalyticsSDK.GameAnalytics.RecordedEvents, e => e.EndsWith(":BonusChest")); // given for the watched video
             Assert.Equal(ChestController.ChestType.DailyGift, RewardChest());
+            TapThroughRewards();
+            EndFight(false);
+            Assert.DoesNotContain("NoSlotText: ", Screen()); // it goes with the loot a defeat hides
         }
 
         [Fact]
