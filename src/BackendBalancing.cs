@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 using System.IO;
 using UnityEngine;
@@ -752,6 +753,11 @@ public class BackendBalancing
 		shopPrices.Clear();
 		playerStats.Clear();
 		itemUpgradeXpReward.Clear();
+		arenaXp.Clear();
+		chestUnlockSeconds.Clear();
+		boostAmount.Clear();
+		attackBaseDamage.Clear();
+		itemUpgrades.Clear();
 
 		if(values.ContainsKey("JsonChestDropInfo"))
 		{
@@ -1056,7 +1062,7 @@ public class BackendBalancing
 			for(int i = 0; i < currentString.Length; i++)
 			{
 				float currentFloat = 0;
-				if(!string.IsNullOrEmpty(currentString[i]) && float.TryParse(currentString[i], out currentFloat))
+				if(!string.IsNullOrEmpty(currentString[i]) && float.TryParse(currentString[i], NumberStyles.Float, CultureInfo.InvariantCulture, out currentFloat))
 				{
 					list.Add(currentFloat);
 				}
@@ -1074,7 +1080,7 @@ public class BackendBalancing
 			for(int i = 0; i < currentString.Length; i++)
 			{
 				float currentInt = 0;
-				if(!string.IsNullOrEmpty(currentString[i]) && float.TryParse(currentString[i], out currentInt))
+				if(!string.IsNullOrEmpty(currentString[i]) && float.TryParse(currentString[i], NumberStyles.Float, CultureInfo.InvariantCulture, out currentInt))
 				{
 					list = currentInt;
 				}
@@ -1101,7 +1107,7 @@ public class BackendBalancing
 						if(j == 0)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.x = val;
 							}
@@ -1109,7 +1115,7 @@ public class BackendBalancing
 						else if(j == 1)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.y = val;
 							}
@@ -1117,7 +1123,7 @@ public class BackendBalancing
 						else if(j == 2)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.z = val;
 							}
@@ -1152,7 +1158,7 @@ public class BackendBalancing
 						if(j == 0)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.x = val;
 							}
@@ -1160,7 +1166,7 @@ public class BackendBalancing
 						else if(j == 1)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.y = val;
 							}
@@ -1168,7 +1174,7 @@ public class BackendBalancing
 						else if(j == 2)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.z = val;
 							}
@@ -1177,7 +1183,7 @@ public class BackendBalancing
 						else if(j == 3)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.w = val;
 							}
@@ -1212,7 +1218,7 @@ public class BackendBalancing
 						if(j == 0)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.x = val;
 							}
@@ -1220,7 +1226,7 @@ public class BackendBalancing
 						else if(j == 1)
 						{
 							float val = 0;
-							if(float.TryParse(currentHeroString[j], out val))
+							if(float.TryParse(currentHeroString[j], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 							{
 								currentValue.y = val;
 							}

@@ -29,7 +29,7 @@ public class NameGenerator
             if (nameCategory[i].sectionId == sectionId)
             {
                 NameSection targetSection = nameCategory[i];
-                return GetPreFix(i) + targetSection.names[UnityEngine.Random.Range(0, targetSection.names.Count - 1)] + GetPostFix(i);
+                return GetPreFix(i) + targetSection.names[UnityEngine.Random.Range(0, targetSection.names.Count)] + GetPostFix(i);
             }
         }
         Debug.LogError("Unable to find requested section id " + sectionId);
@@ -42,7 +42,7 @@ public class NameGenerator
         // skipped when the list is empty or nameId is -1.
         if (UnityEngine.Random.Range(0, 100) < 30 || nameId == -1 || nameCategory[nameId].preFixes.Count == 0)
             return string.Empty;
-        else return nameCategory[nameId].preFixes[UnityEngine.Random.Range(0, nameCategory[nameId].preFixes.Count - 1)];
+        else return nameCategory[nameId].preFixes[UnityEngine.Random.Range(0, nameCategory[nameId].preFixes.Count)];
     }
 
     string GetPostFix(int nameId)
@@ -50,6 +50,6 @@ public class NameGenerator
         // The postfix is added only about 20% of the time.
         if (UnityEngine.Random.Range(0, 100) < 80 || nameId == -1 || nameCategory[nameId].postFixes.Count == 0)
             return string.Empty;
-        else return nameCategory[nameId].postFixes[UnityEngine.Random.Range(0, nameCategory[nameId].postFixes.Count - 1)];
+        else return nameCategory[nameId].postFixes[UnityEngine.Random.Range(0, nameCategory[nameId].postFixes.Count)];
     }
 }

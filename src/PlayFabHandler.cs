@@ -2,6 +2,7 @@ using PlayFab;
 using PlayFab.ClientModels;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using FenleLio.Audio;
@@ -229,6 +230,9 @@ public class PlayFabHandler : MonoBehaviour
                 Debug.Log(error.ErrorMessage);
             });
 
+        balancing.itemIds.Clear();
+        balancing.itemRarity.Clear();
+        balancing.itemData.Clear();
         reloadWeapons = true;
         reloadHelmets = true;
         reloadCharms = true;
@@ -364,9 +368,9 @@ public class PlayFabHandler : MonoBehaviour
 
                     if (bonusTexts.Length >= 3)
                     {
-                        float.TryParse(bonusTexts[0], out newSet.damageBonus);
-                        float.TryParse(bonusTexts[1], out newSet.defenceBonus);
-                        float.TryParse(bonusTexts[2], out newSet.hpBonus);
+                        float.TryParse(bonusTexts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out newSet.damageBonus);
+                        float.TryParse(bonusTexts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out newSet.defenceBonus);
+                        float.TryParse(bonusTexts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out newSet.hpBonus);
                     }
 
                     balancing.itemSets.Add(newSet);

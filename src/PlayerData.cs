@@ -658,7 +658,7 @@ public class PlayerData
   public void AddHero(Hero hero)
   {
     if (_boughtHeroes == null)
-      _boughtHeroes = new List<Hero>();
+      _boughtHeroes = this.boughtHeroes;
     this._boughtHeroes.AddAbsent(hero);
     if(this._boughtHeroes.Count == 1)
     {

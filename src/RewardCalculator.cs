@@ -88,7 +88,7 @@ public static class RewardCalculator {
 
         // This pass must repeat the first pass's weights exactly; otherwise num could run past the
         // end of the pool and nothing would be chosen.
-        for (int i = 0; i < dropRates.Count; i++) {
+        for (int i = 0; i < dropRates.Count && selectedReward == null; i++) {
             if (dropRates[i].dropKind != rarity) {
                 continue;
             }

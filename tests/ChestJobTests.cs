@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using FenleLio.UI;
 using UnityEngine;
@@ -281,7 +282,10 @@ namespace Tests
         [Fact]
         public void J18_VideoBoostsRaiseGoldAndXpUpToThree()
         {
-            NewPlayer();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a phone with comma decimals; the backend sends "1.5"
+            try { NewPlayer(); } finally { CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(0.2f, PlayFabHandler.instance.balancing.itemSets[0].damageBonus); // the set catalog's "0.2,0.2,0.2"
             Call("UI_Game_Main.OpenShowIncentivisedAd");
             Wait(1);
             Call("UI_Menu_WatchAdVideo.WatchAd");

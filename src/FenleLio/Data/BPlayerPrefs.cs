@@ -283,7 +283,7 @@ namespace FenleLio.Data
         #region Save and Load
         public static void Save()
         {
-            FileSaver.Encrypt(_simplerAES, path, data);
+            FileSaver.Encrypt(simplerAES, path, data);
         }
 
         private static void Load()
