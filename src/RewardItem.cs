@@ -97,8 +97,9 @@ public class RewardItem : MonoBehaviour {
             }
         }
         // The bar grows at 65 units per second until it reaches progressEnd; the component
-        // disables itself only once both the bar and the fly-in are finished.
-        if (this.progressStart < this.progressEnd) {
+        // disables itself only once both the bar and the fly-in are finished. A tile without a
+        // bar has only the fly-in.
+        if (this.progressbar != null && this.progressStart < this.progressEnd) {
             this.progressStart += Time.deltaTime * 65f;
             this.progressbar.SetWidth(this.progressStart);
         } else if (currentDuration > maxDuration) {

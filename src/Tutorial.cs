@@ -187,8 +187,8 @@ public class Tutorial : MonoBehaviour {
             if (this.infos[i].id == tutorialId) {
                 
 
-                // A step already shown still returns below without running the callback or marking
-                // anything open.
+                // A step already shown is not opened again; like a missing step, it runs the callback
+                // at once so the caller is not blocked.
                 if (!this.infos[i].hasShown || allowMultiShow) {
 
                     for (int a = 0; a < this.infos[i].enableWhenActive.Count; a++) {
@@ -211,7 +211,7 @@ public class Tutorial : MonoBehaviour {
                     }
 
                     // Time.timeScale 0 also freezes TimeManager timers, since they count down by
-                    // scaled time.
+                    // scaled time; TutorialClosed sets it back to 1.
                     if (this.infos[i].pauseTime) {
                         Time.timeScale = 0;
                     }
@@ -234,6 +234,13 @@ public class Tutorial : MonoBehaviour {
                             this.PlaceHand(this.infos[i].shaderInfos[a]);
 
                         }
+                    }
+                }
+                else {
+                    Action shownCb = callback;
+                    callback = null;
+                    if (shownCb != null) {
+                        shownCb();
                     }
                 }
 
@@ -508,6 +515,9 @@ public class Tutorial : MonoBehaviour {
             // Depends on lastOpenedTutorialId being set whenever lastOpenedTutorial is, which
             // happens together when the step opens.
             this.infos[lastOpenedTutorialId].hasShown = true;
+            if (this.infos[lastOpenedTutorialId].pauseTime) {
+                Time.timeScale = 1;
+            }
             if (infos[lastOpenedTutorialId].soundId != null) {
                 FenleLio.Audio.SoundManager.StopSound(infos[lastOpenedTutorialId].soundId);
             }

@@ -143,9 +143,9 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
     {
         bool correctVersion = true;
         // Both version strings are parsed as floats and compared numerically. For example, 1.2
-        // against a live 1.3 counts as outdated. float.Parse follows the current culture's decimal
-        // separator.
-        if (float.Parse(GameData.CURRENT_VERSION) < float.Parse(GameData.GetInstance().LiveVersion))
+        // against a live 1.3 counts as outdated. Both are written with a '.', whatever the
+        // phone's decimal separator.
+        if (float.Parse(GameData.CURRENT_VERSION, System.Globalization.CultureInfo.InvariantCulture) < float.Parse(GameData.GetInstance().LiveVersion, System.Globalization.CultureInfo.InvariantCulture))
         {
             correctVersion = false;
         }
@@ -794,10 +794,11 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
     {
         GameAnalyticsManager.ItemsUpgradableCount();
 
-        if (GameData.GetInstance().playerData.IsShowingTutorial)
+        if (GameData.GetInstance().playerData.IsShowingTutorial && tutorial != null)
         {
             // Opening the items tab during the tutorial removes the home-screen tutorial and its
-            // hand target for good, because the items screen shows its own.
+            // hand target for good, because the items screen shows its own; a later tap finds
+            // them gone.
             Destroy(tutorial.hand.currentTarget.gameObject);
             Destroy(tutorial.gameObject);
         }

@@ -346,10 +346,11 @@ public class UI_Game_Shop : UI_PanelBase
 
         DateTime startDate = new DateTime(2017,9,1);
         TimeSpan daysSince = today.Subtract(startDate);
-        // Days since the reference date are taken modulo a 14-day cycle and rounded. For example,
-        // 16.4 days gives 2.4, which rounds to 2. Values 0 to 2 fall in weekend 1 and values 7 to
-        // 9 fall in weekend 2. A weekend day outside both windows shows no weekend pack.
-        double weekendCount = Mathf.RoundToInt((float)(daysSince.TotalDays % 14));
+        // Days since the reference date (a Friday) are taken modulo a 14-day cycle and rounded
+        // down to whole days. For example, 16.6 days gives 2.6, which is day 2. Values 0 to 2 fall
+        // in weekend 1 and values 7 to 9 fall in weekend 2. A weekend day outside both windows
+        // shows no weekend pack.
+        double weekendCount = Mathf.FloorToInt((float)(daysSince.TotalDays % 14));
         bool isWeek1 = isWeekend && (weekendCount < 3);
         bool isWeek2 = isWeekend && (weekendCount >= 7 && weekendCount < 10);
 

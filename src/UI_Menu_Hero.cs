@@ -143,7 +143,8 @@ public class UI_Menu_Hero : UI_PanelBase
 		            itemSlots[(int) equipment.equipedItems[i].type].sprite = equipment.equipedItems[i].image;
 		            itemSlots[(int) equipment.equipedItems[i].type].color = Color.white;
 		            itemRaritys[(int) equipment.equipedItems[i].type].sprite = rarityImages[(int) equipment.equipedItems[i].dropRate];
-					upgradeValues[(int) equipment.equipedItems[i].type].SetValue(equipment.equipedItems[i].stackCount, equipment.equipedItems[i].GetStackUpgradeCost(), equipment.equipedItems[i].IsMaxUpgraded());
+					if (upgradeValues[(int) equipment.equipedItems[i].type] != null)
+						upgradeValues[(int) equipment.equipedItems[i].type].SetValue(equipment.equipedItems[i].stackCount, equipment.equipedItems[i].GetStackUpgradeCost(), equipment.equipedItems[i].IsMaxUpgraded());
 		            // The rich-text bold tag needs the TextMeshPro label to have rich text
 		            // enabled.
 		            itemLevelCount[(int) equipment.equipedItems[i].type].text = "<b>" + equipment.equipedItems[i].level + "</b>";

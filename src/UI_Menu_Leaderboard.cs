@@ -127,8 +127,8 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 
 	private bool GetMoreAbove()
 	{
-		// Position is zero-based, so positions 0 and 1 count as already at the top.
-		if (firstEntry <= 1)
+		// Position is zero-based, so position 0 is already at the top.
+		if (firstEntry <= 0)
 		{
 			return false;
 		}

@@ -190,8 +190,9 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 		if (allowConnections)
 		{
 			// Rooms are only created or managed while in a lobby, not mid-join, not during the 0.3
-			// s before a search, and not during the block set after a join attempt.
-			if (!isJoiningRoom && PhotonNetwork.connectedAndReady && PhotonNetwork.connectionStateDetailed != ClientState.ConnectedToMaster && PhotonNetwork.connectionStateDetailed != ClientState.ConnectedToGameserver && lobbyInfo != null && !(nextCheckIn < 0.3f) && !(blockOwnRoomFor > 0f))
+			// s before a search, and not during the block set after a join attempt; once a match
+			// has started, no new room is created.
+			if (!isJoiningRoom && PhotonNetwork.connectedAndReady && PhotonNetwork.connectionStateDetailed != ClientState.ConnectedToMaster && PhotonNetwork.connectionStateDetailed != ClientState.ConnectedToGameserver && lobbyInfo != null && !(nextCheckIn < 0.3f) && !(blockOwnRoomFor > 0f) && (!_startedGame || PhotonNetwork.room != null))
 			{
 				if (PhotonNetwork.room == null)
 				{

@@ -104,9 +104,9 @@ public class UI_Menu_SelectName : UI_PanelBase
 		closeButton.interactable = false;
 		PlayFabHandler.instance.UpdateDisplayName(currentName, delegate(UpdateUserTitleDisplayNameResult result)
 		{
-			// A result that equals the stored name is treated as taken, because the stored name is
-			// only replaced after a success.
-			if (result.DisplayName == GameData.GetInstance().playerData.playerName)
+			// A result that differs from the name asked for is treated as taken; the player's own
+			// stored name is accepted like any free one.
+			if (result.DisplayName != currentName)
 			{
 				continueButton.SetText("Check");
 				foundNameThatWorks = false;

@@ -93,8 +93,11 @@ public class UI_Menu_StartingHero : UI_PanelBase
 
     public void ConfirmSkipClicked()
     {
-        // Adds a random hero as bought but, unlike SelectChampion, does not mark it as selected.
-        GameData.GetInstance().AddBoughtHero(GameData.GetInstance().allArenas[0].unlocksHeroes.GetRandom());
+        // Adds a random hero as bought but, unlike SelectChampion, does not mark it as selected;
+        // selectedChampion follows it so ClickedClose reports the hero given.
+        var arena = GameData.GetInstance().allArenas[0].arena;
+        selectedChampion = UnityEngine.Random.Range(0, arena.unlocksHeroes.Count);
+        GameData.GetInstance().AddBoughtHero(arena.unlocksHeroes[selectedChampion]);
         ClickedClose();
     }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using FenleLio.UI;
 using UnityEngine;
@@ -74,6 +75,19 @@ namespace Tests
             Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
             Call("UI_Menu_UpdateNeeded.ClickedUpdate");
             Assert.StartsWith("market://details?id=", Application.LastOpenedUrl);
+
+            // A phone that writes decimals with a comma, at a client newer than the live version.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Boot(0);
+                GameData.CURRENT_VERSION = "1.4";
+                Wait(8);
+                Assert.False(Shown<UI_Menu_UpdateNeeded>());
+                Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -111,6 +125,10 @@ namespace Tests
             Call("UI_Menu_Settings.OpenChangeName");
             Wait(1);
             Assert.True(Shown<UI_Menu_SelectName>());
+            Call("UI_Menu_SelectName.SetName", "Ann"); // types the name the backend already holds
+            Call("UI_Menu_SelectName.CheckName");
+            Wait(1);
+            Assert.Contains("Label: Confirm", Screen());
             Restart();
             Assert.True(FenleLio.Audio.SoundManager.Instance.transform.Find("Music").GetComponent<AudioSource>().mute);
         }

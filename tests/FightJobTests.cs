@@ -18,6 +18,9 @@ namespace Tests
             Call("UI_Game_Main.PlayGameClicked");
             Wait(1);
             Assert.Contains("[Menu_Matchmaking]", Screen());
+            WaitFor(() => Screen().Contains("Opponent found!"), 20);
+            Wait(0.5f);
+            Assert.Null(PhotonNetwork.room); // no room is made for an opponent once the AI match starts
             WaitFor(() => Fight != null, 20);
             Wait(0.1f);
             string screen = Screen();
