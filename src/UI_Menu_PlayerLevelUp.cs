@@ -206,9 +206,9 @@ public class UI_Menu_PlayerLevelUp : UI_PanelBase
 						particlesHasFinished = true;
 					
 
-					// The previous stage is done only when its animation has stopped and none of
-					// its particles is alive.
-					if (!animHasFinished || !particlesHasFinished)
+					// The previous stage is done only when it has played, its animation has stopped
+					// and none of its particles is alive.
+					if (!anims[i - 1].hasPlayed || !animHasFinished || !particlesHasFinished)
 						break;
 					
 				}

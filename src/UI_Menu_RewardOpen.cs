@@ -138,7 +138,7 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 			rewardItem = UnityEngine.Object.Instantiate(this.rewardItem.gameObject).GetComponent<RewardItem>();
 			// Progress is (stack + amount) / upgrade cost, capped at 1; with stack 4, amount 3 and
 			// cost 10 the bar goes from 0.4 to 0.7, and a max-upgraded item shows full.
-			float targetProgress = Mathf.Min(1f, ((!reward.rewardItem.IsMaxUpgraded()) ? (reward.rewardItem.stackCount + reward.amount) : 1f) / reward.rewardItem.GetStackUpgradeCost());
+			float targetProgress = Mathf.Min(1f, (!reward.rewardItem.IsMaxUpgraded()) ? ((float)(reward.rewardItem.stackCount + reward.amount) / reward.rewardItem.GetStackUpgradeCost()) : 1f);
 			float currentProgress = Mathf.Min(1f, (reward.rewardItem.IsMaxUpgraded() ? 1f : ((float)reward.rewardItem.stackCount / (float)reward.rewardItem.GetStackUpgradeCost())));
 			Debug.LogError(reward.rewardItem.stackCount + reward.amount + "/" + reward.rewardItem.GetStackUpgradeCost() + " = " + (float)(reward.rewardItem.stackCount + reward.amount) / reward.rewardItem.GetStackUpgradeCost());
 			GameData.GetInstance().playerData.AddItem(reward.rewardItem, reward.amount);
@@ -215,6 +215,7 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 		if (replacmentChest != null)
 		{
 			UnityEngine.Object.Destroy(replacmentChest);
+			replacmentChest = null;
 		}
 		currentChest = chest;
 		ChestController component = chest.GetComponent<ChestController>();
@@ -339,8 +340,8 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 			{
 				if (rewards.Count > 0)
 				{
-					// This assumes a replacement chest exists once rewards remain to reveal.
-					AnimationManager component = replacmentChest.GetComponent<AnimationManager>();
+					// Without a replacement, the chest itself plays the reopening.
+					AnimationManager component = (replacmentChest != null) ? replacmentChest.GetComponent<AnimationManager>() : anim;
 					if (component != null && !component.IsPlaying("_open"))
 					{
 						SoundManager.PlaySingleFire("OpenChestRepeat");
@@ -368,8 +369,16 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 						};
 					}
 				}
+				else
+				{
+					anim.OnAnimationInvokeDynamic = StartShowNextItem;
+				}
 				hasOpenedChest = true;
-				UnityEngine.Object.Destroy(currentChest);
+				// Without a replacement, the chest itself stays to play its opening and reveals.
+				if (replacmentChest != null)
+				{
+					UnityEngine.Object.Destroy(currentChest);
+				}
 				BottomBar.UpdateIcons();
 			}
 		}
@@ -392,7 +401,7 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 		{
 			ShowReward(rewards[rewards.Count - 1]);
 			rewards.RemoveAt(rewards.Count - 1);
-			AnimationManager component = replacmentChest.GetComponent<AnimationManager>();
+			AnimationManager component = (replacmentChest != null) ? replacmentChest.GetComponent<AnimationManager>() : anim;
 			if (useAnim && component != null && !component.IsPlaying("_open"))
 			{
 				waitFor = component.PlayAnim(component.GetAnimId("ReOpen", false, false), 1f, 0f) + 0.05f;

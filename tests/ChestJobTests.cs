@@ -87,7 +87,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J11_AnOwnedItemsBarGrowsFromItsStackBeforeTheReward()
+        public void J11_AnOwnedItemsBarGrowsFromItsStackBeforeTheRewardAndIsFullOnceMaxUpgraded()
         {
             NewPlayer();
             UnityEngine.Random.InitState(3);
@@ -108,6 +108,24 @@ namespace Tests
             ItemTemplate owned = Player.ownedItems.Single(i => i.stackCount > 1);
             RewardItem shown = Engine.Behaviours<RewardItem>().Single(r => r.gameObject.activeInHierarchy && r.amount.text == "<b>+" + (owned.stackCount - 1) + "</b>");
             Assert.InRange(shown.progressbar.rect.width, 244f * owned.stackCount / owned.GetStackUpgradeCost() - 0.1f, 244f * owned.stackCount / owned.GetStackUpgradeCost() + 3f);
+
+            TapThroughRewards();
+            foreach (ItemTemplate item in Player.ownedItems.Where(i => i.dropRate == ItemTemplate.ItemDropRate.Common))
+                while (!item.IsMaxUpgraded()) Player.LevelUpItem(item, 0);
+            int[] stacks = Player.ownedItems.Select(i => i.stackCount).ToArray();
+            Win();
+            Call("UI_Menu_PlayerLevelUp.ClickedClose");
+            Player.chestCompleted[0] = DateTime.Now;
+            Wait(1);
+            Call("UI_Game_Main.TappedChest0");
+            Wait(1);
+            Call("UI_Menu_RewardOpen.ClickedOpenChest");
+            Wait(2);
+            Call("UI_Menu_RewardOpen.ClickedOpenChest");
+            Wait(4);
+            int at = Enumerable.Range(0, stacks.Length).First(i => Player.ownedItems[i].stackCount > stacks[i]);
+            RewardItem maxed = Engine.Behaviours<RewardItem>().Single(r => r.gameObject.activeInHierarchy && r.amount.text == "<b>+" + (Player.ownedItems[at].stackCount - stacks[at]) + "</b>");
+            Assert.Equal(maxed.greenProgressbar, maxed.progressbar.GetComponent<UnityEngine.UI.Image>().sprite); // a max-upgraded item's bar is full
         }
 
         [Fact]
