@@ -44,18 +44,21 @@ public class MemoryManager : MonoBehaviour
         if (forceCleanUp == MemoryCleanState.CLEANING_MEDIUM)
         {
             // Batches of 10: with 25 entries, frames cover 0-9, 10-19 and 20-24. Then atIndex
-            // wraps to 0 and the list is walked again while the state stays the same.
+            // wraps to 0 and the large list is walked the same way, after which cleaning ends.
             for (int i = atIndex; i < mediumCleanUp.Count && i < atIndex + cleanStepPerFrame; i++)
             {
                 if (mediumCleanUp[i] != null)
                     mediumCleanUp[i]();
-                else mediumCleanUp.RemoveAt(i);
+                else mediumCleanUp.RemoveAt(i--);
             }
             atIndex += cleanStepPerFrame;
             GC.Collect();
 
             if (atIndex >= mediumCleanUp.Count)
+            {
                 atIndex = 0;
+                forceCleanUp = MemoryCleanState.CLEANING_LARGE;
+            }
         }
 
         if (forceCleanUp == MemoryCleanState.CLEANING_LARGE)
@@ -70,7 +73,10 @@ public class MemoryManager : MonoBehaviour
             GC.Collect();
 
             if (atIndex >= largeCleanUp.Count)
+            {
                 atIndex = 0;
+                forceCleanUp = MemoryCleanState.NOT_ACTIVE;
+            }
         }
     }
 

@@ -57,15 +57,15 @@ public class TimeManager : MonoBehaviour {
     }
 
     private void Update() {
-        // The frame guard stops the clock advancing twice when both the getter and Unity call
-        // Update in one frame.
+        // The frame guard stops the clock and the timers advancing twice when both the getter and
+        // Unity call Update in one frame.
         if(lastFrameUpdate != Time.frameCount) {
             lastFrameUpdate = Time.frameCount;
             // Example: with 0.1 s unscaled and timeSpeed 10 the frame would add 1 s, but the cap
             // keeps it at 0.5 s.
             _deltaTime = Mathf.Min(Time.unscaledDeltaTime * timeSpeed, spikeCap);
             _timeSinceLevelStarted += deltaTime;
-        }
+        } else return;
 
         // Timers count down by Unity's scaled deltaTime, not the clock above, so they stop while
         // timeScale is 0.

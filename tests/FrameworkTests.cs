@@ -83,6 +83,16 @@ namespace Tests
             Assert.Equal(new[] { SceneName.GameScene }, entered);
             Assert.True(before == null);
             Assert.True(Open<UI_Game_Main>()); // GameSceneManager.InitializeScene opens the new scene's main panel
+
+            // A stored override scene is the one loaded, and a caller's callback fires for its own entry only.
+            LoadingController.OverrideScene = (int)SceneName.GameScene;
+            LoadingController.LoadScene(SceneName.HeroScene, entered.Add);
+            Wait(3);
+            LoadingController.OverrideScene = (int)SceneName.GameScene;
+            LoadingController.LoadSceneNow(SceneName.HeroScene);
+            Wait(2);
+            Assert.Equal(new[] { SceneName.GameScene, SceneName.GameScene, SceneName.GameScene }, loaded);
+            Assert.Equal(new[] { SceneName.GameScene, SceneName.GameScene }, entered);
         }
 
         [Fact]

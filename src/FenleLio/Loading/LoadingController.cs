@@ -75,9 +75,8 @@ namespace FenleLio.Loading {
 		}
 		public static void LoadSceneNow (SceneName sceneName, Action<SceneName> onEnteredScene = null, bool forceEnableUI = false) {
 			Instance.loadSlider.value = 0f;
-			// Handlers are added and never removed here, so each call with a callback keeps it for
-			// every later scene entry.
-			if (onEnteredScene != null) LoadingController.onEnteredScene += onEnteredScene;
+			// A caller's callback fires on the next scene entry only.
+			if (onEnteredScene != null) LoadingController.onEnteredScene += Once(onEnteredScene);
 			
 			if (!forceEnableUI) {
 				Instance.loadingScene.gameObject.SetActive(true);
@@ -92,7 +91,7 @@ namespace FenleLio.Loading {
 		
 		public static void LoadScene (SceneName sceneName, Action<SceneName> onEnteredScene = null, bool forceEnableUI = false) {
 			Instance.loadSlider.value = 0f;
-			if (onEnteredScene != null) LoadingController.onEnteredScene += onEnteredScene;
+			if (onEnteredScene != null) LoadingController.onEnteredScene += Once(onEnteredScene);
 			if (!forceEnableUI) {
 				// The screen fades out, the loading scene is shown, and the fade is lifted before
 				// loading starts, so the switch is hidden behind the fade.
@@ -111,6 +110,16 @@ namespace FenleLio.Loading {
 					Instance.StartCoroutine(Instance.LoadScene((int)sceneName));
 				});
 			}
+		}
+
+		// Wraps a caller's callback so that it leaves onEnteredScene on its first call.
+		static Action<SceneName> Once (Action<SceneName> action) {
+			Action<SceneName> once = null;
+			once = delegate (SceneName entered) {
+				onEnteredScene -= once;
+				action(entered);
+			};
+			return once;
 		}
 
 		public static void StartupScene (SceneName sceneName) {
@@ -205,9 +214,7 @@ namespace FenleLio.Loading {
 			// being left; both loads are synchronous, so the slider jumps straight to 1.
 			SceneManager.LoadScene(1);
 
-			// Loads sceneIdx as passed, not the local sceneName, so an override chosen above is
-			// consumed here without being applied.
-			SceneManager.LoadScene(sceneIdx);
+			SceneManager.LoadScene((int)sceneName);
 			Instance.loadSlider.value = 1f;
 			
 			// Holds the loading screen for at least minimumLoadDuration seconds, measured from
@@ -244,9 +251,7 @@ namespace FenleLio.Loading {
 			while (!empty.isDone) {
 				yield return null;
 			}
-			// Also loads sceneIdx rather than sceneName, so an OverrideScene value is cleared here
-			// but not used.
-			AsyncOperation task = SceneManager.LoadSceneAsync(sceneIdx);
+			AsyncOperation task = SceneManager.LoadSceneAsync((int)sceneName);
 			while (!task.isDone) {
 				Instance.loadSlider.value = task.progress;
 				yield return null;

@@ -16,10 +16,16 @@ namespace FenleLio.Management
 		#endregion
 
 		#region Create Functions
-		public ObjectPool(T prefab, Transform inactiveParent, int startCount, int maxCount, bool forceGetObject = false) : base(startCount, maxCount, forceGetObject)
+		public ObjectPool(T prefab, Transform inactiveParent, int startCount, int maxCount, bool forceGetObject = false) : base(0, maxCount, forceGetObject)
 		{
 			this.prefab = prefab;
 			this.inactiveParent = inactiveParent;
+			// The start objects are made here, once prefab is set; the base constructor runs first.
+			for (int i = 0; i < startCount; ++i)
+			{
+				pool.Add(CreateNewObject());
+				poolUseTime.Add(Time.time);
+			}
 		}
 	
 		protected override T CreateNewObject()
@@ -59,8 +65,7 @@ namespace FenleLio.Management
 
         public override void DeleteAllObjects()
         {
-            // Destroy only removes the GameObjects; base then clears the list. poolUseTime is not
-            // cleared.
+            // Destroy only removes the GameObjects; base then clears the lists.
             foreach (T pItem in pool)
             {
                 UnityEngine.Object.Destroy(pItem.gameObject);

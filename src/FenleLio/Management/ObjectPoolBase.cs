@@ -128,6 +128,7 @@ namespace FenleLio.Management
 						minIndex = i;
 					}
 				}
+				poolUseTime[minIndex] = Time.time;
 				
 				return pool[minIndex];
 			}
@@ -148,6 +149,7 @@ namespace FenleLio.Management
 		public virtual void DeleteAllObjects()
 		{
 			pool.Clear();
+			poolUseTime.Clear();
 		}
 		
 		#endregion

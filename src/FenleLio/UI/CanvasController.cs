@@ -211,10 +211,8 @@ namespace FenleLio.UI {
 					while(activePanels.Count > 0) {
 						MoveToInactivePanels(activePanels[0]);
 					}
-					// The counter is reset directly, bypassing the setter, because closes cut
-					// short by the scene change would never report back. The blocker's active
-					// state is left as it was.
-					_animatingPanelCount = 0;
+					// The counter is reset through the setter, so the blocker goes off with it.
+					animatingPanelCount = 0;
 				}
 
 				EnumExtension.Foreach<PanelType>(delegate (PanelType pt) {

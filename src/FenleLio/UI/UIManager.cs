@@ -751,7 +751,7 @@ namespace FenleLio.UI
             // no link or underline tags.
             TTList ttl = TTList.FromString(text);
             TextGenerator textGen = textComp.cachedTextGenerator;
-            TextGenerationSettings tgs = textComp.GetGenerationSettings(textComp.rectTransform.sizeDelta);
+            TextGenerationSettings tgs = textComp.GetGenerationSettings(textComp.rectTransform.rect.size);
             // formattedText is the text rebuilt from the tree and may differ from the input,
             // because a and u tags are dropped.
             string formattedText = ttl.fullText;
@@ -780,7 +780,7 @@ namespace FenleLio.UI
                 string newStr = ttl.fullText;
                 if(!TextFitsInArea(textGen, tgs, newStr))
                 {
-                    Debug.LogError("????");
+                    return ttl.GetTextMinusChars(charsToRemove + 1) + endString;
                 }
                 return newStr;
             }
