@@ -127,7 +127,10 @@ public class ComboEffect : MonoBehaviour
         playingEffects = false;
         for (int i = 0; i < this.Effects.Count; i++)
         {
-            Effects[i].effect.SetActive(false);
+            if (Effects[i].effect != null)
+            {
+                Effects[i].effect.SetActive(false);
+            }
             Effects[i].hasPlayed = false;
         }
         playingEffects = true;
@@ -140,7 +143,10 @@ public class ComboEffect : MonoBehaviour
         playingEffects = false;
         for (int i = 0; i < this.Effects.Count; i++)
         {
-            Effects[i].effect.SetActive(false);
+            if (Effects[i].effect != null)
+            {
+                Effects[i].effect.SetActive(false);
+            }
             Effects[i].hasPlayed = false;
         }
     }
@@ -151,7 +157,10 @@ public class ComboEffect : MonoBehaviour
 
         for (int i = 0; i < this.Effects.Count; i++)
         {
-            Effects[i].effect.SetActive(false);
+            if (Effects[i].effect != null)
+            {
+                Effects[i].effect.SetActive(false);
+            }
             Effects[i].hasPlayed = false;
         }
 

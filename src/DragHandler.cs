@@ -394,9 +394,9 @@ public class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 			// Only the component is destroyed here, not its game object.
 			Destroy (this);
 		} else {
-			dragged.RemoveAt (foundIddragging);
-			draggedFrom.RemoveAt (foundIddragging);
-			draggedFingers.RemoveAt (foundIddragging);
+			dragged.RemoveAt (foundIdIn);
+			draggedFrom.RemoveAt (foundIdIn);
+			draggedFingers.RemoveAt (foundIdIn);
 		}
 	}
 	public void OnDrop(PointerEventData eventData)

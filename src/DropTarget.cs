@@ -100,6 +100,11 @@ public class DropTarget : MonoBehaviour, IDropHandler
     {
         System.Collections.Generic.List<GameObject> objs = new System.Collections.Generic.List<GameObject>();
         GameObject btn = toRelease.transform.parent.parent.gameObject;
+        foreach (Transform sibling in btn.transform.parent)
+        {
+            if (sibling.gameObject != btn)
+                objs.Add(sibling.gameObject);
+        }
         Destroy(btn);
         foreach (GameObject obj in objs)
         {

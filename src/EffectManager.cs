@@ -179,7 +179,12 @@ public class EffectManager : ScriptableObject
 
 	public void StopEffect(Transform parent, int effectId)
 	{
-		// Stops every pooled instance of this id that was played on the given transform.
+		// Stops every pooled instance of this id that was played on the given transform. Ids
+		// outside the pool range, including -1 from a failed lookup, do nothing.
+		if (effectId < 0 || pooledEffects.Count <= effectId)
+		{
+			return;
+		}
 		for (int i = 0; i < pooledEffects[effectId].Count; i++)
 		{
 			if (pooledEffects[effectId][i].owner == parent)

@@ -545,12 +545,12 @@ public class InGameManager : MonoBehaviour
         if (aAttack <= 0)
             offset = 2;
         #region Check for Rage
-        // Attack ids above 3 are rage attacks. They need a full rage bar of at least 100 and a
-        // fighter who is not stunned. Rage is spent only when the attack is accepted here, so a
-        // rage attack that the timeline then refuses still costs the bar.
+        // Attack ids above 3 are rage attacks. They need a full rage bar of at least 100, a
+        // fighter who is not stunned and no attack queued after the target frame, so the bar is
+        // spent only on an attack the timeline takes.
         if (aAttack > 3)
         {
-            if (Players[(int)aPlayerIndex].Rage >= 100.0f && Players[(int)aPlayerIndex].IsStunned() == false)
+            if (Players[(int)aPlayerIndex].Rage >= 100.0f && Players[(int)aPlayerIndex].IsStunned() == false && TimeLine.instance.CheckIfAttackQueuedAfterFrame(TimeLine.GlobalFrameNumber + offset) == false)
             {
                 Players[(int)aPlayerIndex].Rage = 0;
                 Players[(int)aPlayerIndex].rageBarObj.Reset(aPlayerIndex);

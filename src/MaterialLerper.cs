@@ -85,10 +85,11 @@ public class MaterialLerper : MonoBehaviour
 	}
 
 	public void LerpTo (float target, float duration=1) {
-		// A zero or negative duration sets the value at once and avoids dividing by zero in
-		// Update.
+		// A zero or negative duration sets the value at once, ends a running lerp and avoids
+		// dividing by zero in Update.
 		if (duration <= 0) {
 			SetColor (target);
+			currentDuration = maxDuration;
 			return;
 		}
 		// The start value is the last value set, not one read from a material.

@@ -29,6 +29,8 @@ public class PositionLerper : MonoBehaviour
     /// </summary>
     void OnDisable()
     {
+        if (currentDuration >= maxDuration)
+            return;
         currentDuration = maxDuration;
         target.anchoredPosition = targetPosition;
     }
@@ -71,8 +73,8 @@ public class PositionLerper : MonoBehaviour
         {
             targetPosition = endPosition;
         }
-        // With a duration of zero or less, Update never moves the panel. Only OnDisable snaps it.
-        maxDuration = duration;
+        // With a duration of zero or less, the next Update snaps the panel to the target.
+        maxDuration = Mathf.Max(duration, float.Epsilon);
         currentDuration = 0;
         enabled = true;
     }

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
 [RequireComponent(typeof(RectTransform))]
-public class PressableButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
+public class PressableButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler {
 	bool isDown;
 	public UnityEvent onDown = new UnityEvent();
 	public UnityEvent onPressed= new UnityEvent();

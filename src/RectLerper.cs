@@ -41,6 +41,8 @@ public class RectLerper : MonoBehaviour
     /// </summary>
     void OnDisable()
     {
+        if (currentDuration >= maxDuration)
+            return;
         currentDuration = maxDuration;
         if (usedType == LerpType.Position)
         {
@@ -110,9 +112,8 @@ public class RectLerper : MonoBehaviour
             targetPosition = endPosition;
             targetSize = endSize;
         }
-        // With a duration of zero or less, Update never animates. Only OnDisable applies the
-        // target.
-        maxDuration = duration;
+        // With a duration of zero or less, the next Update applies the target.
+        maxDuration = Mathf.Max(duration, float.Epsilon);
         currentDuration = 0;
         enabled = true;
     }

@@ -49,7 +49,7 @@ public class Scaler : MonoBehaviour
 		
 		// The callback is cleared before it runs, so a callback that starts a new scale can set a
 		// new doneCallback.
-		if (currentScaleTime > maxScaleTime)
+		if (isScaling && currentScaleTime > maxScaleTime)
 		{
 			enabled = false;
 			isScaling = false;
@@ -71,6 +71,7 @@ public class Scaler : MonoBehaviour
 	{
 		enabled = false;
 		delay = 0;
+		isScaling = false;
 		isScaledUp = false;
 		transform.localScale = minScale;
 	}
@@ -87,9 +88,9 @@ public class Scaler : MonoBehaviour
 		enabled = true;
 		if (isScaling)
 		{
-			// Mirrors the elapsed fraction onto the new duration: 0.3 s of 1 s with duration 2
-			// gives 1.4 s.
-			currentScaleTime = Mathf.Max(duration - ((currentScaleTime / maxScaleTime) * duration), 0);
+			// Keeps the elapsed fraction on the new duration: 0.3 s of 1 s with duration 2
+			// gives 0.6 s.
+			currentScaleTime = Mathf.Max((currentScaleTime / maxScaleTime) * duration, 0);
 			maxScaleTime = duration;
 			isScaling = true;
 		}
@@ -110,7 +111,7 @@ public class Scaler : MonoBehaviour
         enabled = true;
         if (isScaling)
         {
-            currentScaleTime = Mathf.Max(duration - ((currentScaleTime / maxScaleTime) * duration), 0);
+            currentScaleTime = Mathf.Max((currentScaleTime / maxScaleTime) * duration, 0);
             maxScaleTime = duration;
             isScaling = true;
         }

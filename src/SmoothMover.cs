@@ -11,7 +11,7 @@ public class SmoothMover : MonoBehaviour {
     private Quaternion startRotation;
     private GameObject moveTo;
     public float maxDuration = 1f;
-    private float duration = 1f;
+    private float duration = float.MaxValue;
 
     // Use this for initialization
     void Start() {
@@ -20,7 +20,7 @@ public class SmoothMover : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
-        // Runs only between a MoveTo call and the end of the move; duration starts equal to
+        // Runs only between a MoveTo call and the end of the move; duration starts above any
         // maxDuration, so nothing moves until MoveTo is called.
         if (this.duration < this.maxDuration) {
             this.duration += Time.deltaTime;

@@ -206,9 +206,9 @@ public class TextShadow : BaseMeshEffect
 			verts[i+5] = f;
 		}
 
-		// Later triangles draw over earlier ones. The restored text goes first, then the tinted
-		// copies, then the scaled copies appended to verts2.
-		vh.AddUIVertexTriangleStream(verts);
+		// Later triangles draw over earlier ones. The tinted copies go first, then the scaled
+		// copies appended to verts2, then the restored text on top.
 		vh.AddUIVertexTriangleStream(verts2);
+		vh.AddUIVertexTriangleStream(verts);
     }
 }

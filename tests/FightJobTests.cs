@@ -181,6 +181,11 @@ namespace Tests
             PhotonNetwork.RemoteRpcForTest(Me.NetworkProxyClient.pv, "AddEventRPC", "remote1", TimeLine.GlobalFrameNumber + 3, (int)AnimationEventEnum.Attack1, false);
             Wait(1);
             Assert.True(Me.Health < health);
+            Me.AddRage(100);
+            PhotonNetwork.RemoteRpcForTest(Me.NetworkProxyClient.pv, "AddEventRPC", "remote1", TimeLine.GlobalFrameNumber + 40, (int)AnimationEventEnum.Attack1, false);
+            Wait(0.1f);
+            Draw(Triangle);
+            Assert.Equal(100, Me.Rage);
             PhotonNetwork.RemoteRpcForTest(NetworkConnection.instance.pv, "WinMessageRPC", "remote1");
             Wait(0.1f);
             Assert.Equal(GameStatusEnum.Defeated, Fight.GameStatus);
