@@ -76,8 +76,8 @@ public static class EldaniaExtensions
         int count;
         if (!Read(blockFile, out count, ref startPos)) return false;
 
-        // Succeeds only when at least one byte is left in the array after the string.
-        if (startPos + count >= blockFile.Length) return false;
+        // Succeeds only when the whole string lies inside the array.
+        if (startPos + count > blockFile.Length) return false;
 
         value = System.Text.Encoding.UTF8.GetString(blockFile, startPos, count);
         startPos += count;
@@ -87,9 +87,9 @@ public static class EldaniaExtensions
     {
         value = 0;
 
-        // Succeeds only when at least one byte is left after the 4 read bytes. The 64-bit readers
-        // below keep the same rule with 8 bytes.
-        if (startPos + 4 >= blockFile.Length) return false;
+        // Succeeds only when the 4 bytes lie inside the array. The 64-bit readers below keep the
+        // same rule with 8 bytes.
+        if (startPos + 4 > blockFile.Length) return false;
 
         value = BitConverter.ToInt32(blockFile, startPos);
         startPos += 4;
@@ -101,7 +101,7 @@ public static class EldaniaExtensions
     {
         value = 0;
 
-        if (startPos + 8 >= blockFile.Length) return false;
+        if (startPos + 8 > blockFile.Length) return false;
 
         value = BitConverter.ToInt64(blockFile, startPos);
         startPos += 8;
@@ -111,7 +111,7 @@ public static class EldaniaExtensions
     {
         value = 0;
 
-        if (startPos + 8 >= blockFile.Length) return false;
+        if (startPos + 8 > blockFile.Length) return false;
 
         value = BitConverter.ToUInt64(blockFile, startPos);
         startPos += 8;
@@ -122,7 +122,7 @@ public static class EldaniaExtensions
     {
         value = 0;
 
-        if (startPos + 8 >= blockFile.Length) return false;
+        if (startPos + 8 > blockFile.Length) return false;
 
         value = BitConverter.ToDouble(blockFile, startPos);
         startPos += 8;
@@ -177,11 +177,12 @@ public static class EldaniaExtensions
         return true;
     }
     /// <summary>
-    /// The prefix is the char count of text, while the payload is its UTF-8 bytes.
+    /// The prefix is the UTF-8 byte count of text and the payload its UTF-8 bytes, as
+    /// Read(out string) reads them.
     /// </summary>
     public static void GetByte(this string text, ref List<byte> info)
     {
-        text.Length.GetByte(ref info);
+        Encoding.UTF8.GetByteCount(text).GetByte(ref info);
         info.AddRange(new UTF8Encoding(true).GetBytes(text));
     }
     public static void GetByte(this int thisVal, ref List<byte> info)
@@ -917,7 +918,7 @@ public static class EldaniaExtensions
             }
             else
             {
-                clone.RemoveAt(clone.GetId(other[i]));
+                clone.RemoveAt(clone.FindIndex(c => new List<TypeVal> { c }.Compare(other[i])));
             }
         }
         return clone.Count == 0;
@@ -1020,7 +1021,7 @@ public static class EldaniaExtensions
         {
             Transform trans = thisVal.transform.parent.GetChild(i);
             if (trans.gameObject == thisVal) continue;
-            if (!searchInactive && trans.gameObject.activeInHierarchy) continue;
+            if (!searchInactive && !trans.gameObject.activeInHierarchy) continue;
             Type hit = trans.GetComponent<Type>();
             if (hit != null) return hit;
         }
@@ -1028,11 +1029,11 @@ public static class EldaniaExtensions
     }
     public static Type[] GetComponentsInNeighbors<Type>(this MonoBehaviour thisVal, bool searchInactive = false) where Type : Component
     {
-        return thisVal.gameObject.GetComponentsInNeighbors<Type>(false);
+        return thisVal.gameObject.GetComponentsInNeighbors<Type>(searchInactive);
     }
     public static Type[] GetComponentsInNeighbors<Type>(this Transform thisVal, bool searchInactive = false) where Type : Component
     {
-        return thisVal.gameObject.GetComponentsInNeighbors<Type>(false);
+        return thisVal.gameObject.GetComponentsInNeighbors<Type>(searchInactive);
     }
     public static Type[] GetComponentsInNeighbors<Type>(this GameObject thisVal, bool searchInactive = false) where Type : Component
     {
@@ -1042,7 +1043,7 @@ public static class EldaniaExtensions
         {
             Transform trans = thisVal.transform.parent.GetChild(i);
             if (trans.gameObject == thisVal) continue;
-            if (!searchInactive && trans.gameObject.activeInHierarchy) continue;
+            if (!searchInactive && !trans.gameObject.activeInHierarchy) continue;
             Type hit = trans.GetComponent<Type>();
             if (hit != null) hits.Add(hit);
         }
@@ -1160,8 +1161,8 @@ public static class EldaniaExtensions
     }
     public static void SetLossyScale(this Transform thisValue, Vector3 lossyScale)
     {
-        // lossy/local is the parent's scale, so each axis of localScale must be non-zero.
-        thisValue.localScale = thisValue.lossyScale.Div(thisValue.localScale).Mul(lossyScale);
+        // local/lossy divides out the parent's scale, so each axis of lossyScale must be non-zero.
+        thisValue.localScale = thisValue.localScale.Div(thisValue.lossyScale).Mul(lossyScale);
     }
     public static void ResetVal(this Transform thisVal)
     {
@@ -1899,10 +1900,10 @@ public static class EldaniaExtensions
 
         mesh.uv = new Vector2[4]
         {
+                new Vector2(0, 0),
+                new Vector2(1, 0),
                 new Vector2(0, 1),
-                new Vector2(1, 1),
-                new Vector2(0, 1),
-                new Vector2(1, 0)
+                new Vector2(1, 1)
         };
 
         mesh.triangles = new int[6]
@@ -2208,7 +2209,7 @@ public static class EldaniaExtensions
     }
     public static T ClassFromByteArray<T>(this byte[] array, ref int at) where T : class
     {
-        int size = InteropServices.Marshal.SizeOf(typeof(T));
+        int size = array.Length - at;
         return JsonUtility.FromJson<T>(Encoding.UTF8.GetString(array, at, size));
     }
     /// <summary>
@@ -2239,7 +2240,6 @@ public static class EldaniaExtensions
             Rect adjustedRect = cam.rect;
             Vector2 windowSize = new Vector2(Screen.width * 2, Screen.height);
             float aspect = cam.aspect;
-            aspect *= cam.pixelWidth / cam.pixelHeight;
             left *= aspect;
             right *= aspect;
 

@@ -30,7 +30,7 @@ public class ObjectGrid2D<Type> {
         // Cell = size * (coord - min) / max, clamped to edge cells. Example: xSize 10, min.x 0,
         // max.x 100, x 35 gives cell 3. The grid's y axis uses world z.
         int tempX = Mathf.Clamp((int)(xSize * ((position.x - min.x) / max.x)), 0, xSize - 1);
-        int tempY = Mathf.Clamp((int)(ySize * (position.y - min.z) / max.z), 0, ySize - 1);
+        int tempY = Mathf.Clamp((int)(ySize * (position.z - min.z) / max.z), 0, ySize - 1);
         // After the clamp above, this check always passes when both sizes are at least 1.
         if (tempX >= 0 && tempX < xSize && tempY >= 0 && tempY < ySize)
             return objectList[tempX + tempY * xSize];
@@ -39,7 +39,7 @@ public class ObjectGrid2D<Type> {
 
     public void Get(ref List<Type> returnVal, Vector3 position, float radius)
     {
-        Get(ref returnVal, position.GetVector2Z(), radius);
+        Get(ref returnVal, position.GetVector2Y(), radius);
     }
 
     public void Get(ref List<Type> returnVal, Vector2 position, float radius)
@@ -47,13 +47,13 @@ public class ObjectGrid2D<Type> {
         int tempX = Mathf.Clamp((int)(xSize * ((position.x - min.x) / max.x)), 0, xSize - 1);
         int tempY = Mathf.Clamp((int)(ySize * (position.y - min.z) / max.z), 0, ySize - 1);
 
-        // The search reaches radius/max.x cells plus one extra on each side. Example: radius 250
-        // and max.x 100 give 3 cells each way.
-        int minIndexX = Mathf.Max(0, tempX - (int)(radius / max.x) - 1);
-        int maxIndexX = Mathf.Min(xSize - 1, tempX + (int)(radius / max.x) + 1);
+        // The search reaches radius over the cell width (max.x / xSize) cells plus one extra on each
+        // side. Example: radius 25, xSize 10 and max.x 100 give 3 cells each way.
+        int minIndexX = Mathf.Max(0, tempX - (int)(radius * xSize / max.x) - 1);
+        int maxIndexX = Mathf.Min(xSize - 1, tempX + (int)(radius * xSize / max.x) + 1);
 
-        int minIndexY = Mathf.Max(0, tempY - (int)(radius / max.z) - 1);
-        int maxIndexY = Mathf.Min(ySize - 1, tempY + (int)(radius / max.z) + 1);
+        int minIndexY = Mathf.Max(0, tempY - (int)(radius * ySize / max.z) - 1);
+        int maxIndexY = Mathf.Min(ySize - 1, tempY + (int)(radius * ySize / max.z) + 1);
 
         if(!(maxIndexX + maxIndexY * xSize).IsInBound(0, objectList.Count - 1) || objectList.Count == 0)
             return;
@@ -71,17 +71,17 @@ public class ObjectGrid2D<Type> {
         int tempX = Mathf.Clamp((int)(xSize * ((position.x - min.x) / max.x)), 0, xSize - 1);
         int tempY = Mathf.Clamp((int)(ySize * (position.y - min.z) / max.z), 0, ySize - 1);
 
-        int minIndexX = Mathf.Max(0, tempX - (int)(maxRadius / max.x) - 1);
-        int maxIndexX = Mathf.Min(xSize - 1, tempX + (int)(maxRadius / max.x) + 1);
+        int minIndexX = Mathf.Max(0, tempX - (int)(maxRadius * xSize / max.x) - 1);
+        int maxIndexX = Mathf.Min(xSize - 1, tempX + (int)(maxRadius * xSize / max.x) + 1);
 
-        int minIndexY = Mathf.Max(0, tempY - (int)(maxRadius / max.z) - 1);
-        int maxIndexY = Mathf.Min(ySize - 1, tempY + (int)(maxRadius / max.z) + 1);
+        int minIndexY = Mathf.Max(0, tempY - (int)(maxRadius * ySize / max.z) - 1);
+        int maxIndexY = Mathf.Min(ySize - 1, tempY + (int)(maxRadius * ySize / max.z) + 1);
 
-        int minIndexX2 = Mathf.Max(0, tempX - (int)(minRadius / max.x) - 1);
-        int maxIndexX2 = Mathf.Min(xSize - 1, tempX + (int)(minRadius / max.x) + 1);
+        int minIndexX2 = Mathf.Max(0, tempX - (int)(minRadius * xSize / max.x) - 1);
+        int maxIndexX2 = Mathf.Min(xSize - 1, tempX + (int)(minRadius * xSize / max.x) + 1);
 
-        int minIndexY2 = Mathf.Max(0, tempY - (int)(minRadius / max.z) - 1);
-        int maxIndexY2 = Mathf.Min(ySize - 1, tempY + (int)(minRadius / max.z) + 1);
+        int minIndexY2 = Mathf.Max(0, tempY - (int)(minRadius * ySize / max.z) - 1);
+        int maxIndexY2 = Mathf.Min(ySize - 1, tempY + (int)(minRadius * ySize / max.z) + 1);
 
         if (!(maxIndexX + maxIndexY * xSize).IsInBound(0, objectList.Count - 1) || objectList.Count == 0)
             return;
@@ -108,7 +108,7 @@ public class ObjectGrid2D<Type> {
     public void AddNoCheck(Type obj, Vector3 position)
     {
         int tempX = Mathf.Clamp((int)(xSize * ((position.x - min.x) / max.x)), 0, xSize - 1);
-        int tempY = Mathf.Clamp((int)(ySize * (position.y - min.z) / max.z), 0, ySize - 1);
+        int tempY = Mathf.Clamp((int)(ySize * (position.z - min.z) / max.z), 0, ySize - 1);
         if (tempX >= 0 && tempX < xSize && tempY >= 0 && tempY < ySize)
             objectList[tempX + tempY * xSize].Add(obj);
     }
