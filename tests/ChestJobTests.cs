@@ -47,6 +47,19 @@ namespace Tests
             Assert.False(Shown<UI_Menu_RewardOpen>());
         }
 
+        /// <summary>Makes the first slot's chest ready, opens it and shows its first reward.</summary>
+        static void OpenReadyChest()
+        {
+            Player.chestCompleted[0] = DateTime.Now;
+            Wait(1);
+            Call("UI_Game_Main.TappedChest0");
+            Wait(1);
+            Call("UI_Menu_RewardOpen.ClickedOpenChest");
+            Wait(2);
+            Call("UI_Menu_RewardOpen.ClickedOpenChest");
+            Wait(4);
+        }
+
         static ChestController.ChestType RewardChest() =>
             Panel<UI_Menu_RewardOpen>().chestPosition.GetComponentsInChildren<ChestController>(true).Last().chestType;
 
@@ -98,14 +111,7 @@ namespace Tests
                 for (int i = 0; i < 3; i++) Player.LevelUpItem(item, 0);
             }
             Win();
-            Player.chestCompleted[0] = DateTime.Now;
-            Wait(1);
-            Call("UI_Game_Main.TappedChest0");
-            Wait(1);
-            Call("UI_Menu_RewardOpen.ClickedOpenChest");
-            Wait(2);
-            Call("UI_Menu_RewardOpen.ClickedOpenChest");
-            Wait(4);
+            OpenReadyChest();
             ItemTemplate owned = Player.ownedItems.Single(i => i.stackCount > 1);
             RewardItem shown = Engine.Behaviours<RewardItem>().Single(r => r.gameObject.activeInHierarchy && r.amount.text == "<b>+" + (owned.stackCount - 1) + "</b>");
             Assert.InRange(shown.progressbar.rect.width, 244f * owned.stackCount / owned.GetStackUpgradeCost() - 0.1f, 244f * owned.stackCount / owned.GetStackUpgradeCost() + 3f);
@@ -116,14 +122,7 @@ namespace Tests
             int[] stacks = Player.ownedItems.Select(i => i.stackCount).ToArray();
             Win();
             Call("UI_Menu_PlayerLevelUp.ClickedClose");
-            Player.chestCompleted[0] = DateTime.Now;
-            Wait(1);
-            Call("UI_Game_Main.TappedChest0");
-            Wait(1);
-            Call("UI_Menu_RewardOpen.ClickedOpenChest");
-            Wait(2);
-            Call("UI_Menu_RewardOpen.ClickedOpenChest");
-            Wait(4);
+            OpenReadyChest();
             int at = Enumerable.Range(0, stacks.Length).First(i => Player.ownedItems[i].stackCount > stacks[i]);
             RewardItem maxed = Engine.Behaviours<RewardItem>().Single(r => r.gameObject.activeInHierarchy && r.amount.text == "<b>+" + (Player.ownedItems[at].stackCount - stacks[at]) + "</b>");
             Assert.Equal(maxed.greenProgressbar, maxed.progressbar.GetComponent<UnityEngine.UI.Image>().sprite); // a max-upgraded item's bar is full
