@@ -841,12 +841,12 @@ public class BackendBalancing
         // separates rarity groups, ',' separates levels and '|' separates stack cost from gold
         // cost. For example "10|100,20|250-5|50" gives two groups, the first being
         // (10,100),(20,250).
-        string[] tempFullItemCosts = values["UpgradeItemsCost"].Split('-');
-        string[] tempTempFullItemCosts;
-		for(int j = 0  ; j < tempFullItemCosts.Length  ; j++){
+        string[] rarityCosts = values["UpgradeItemsCost"].Split('-');
+        string[] levelCosts;
+		for(int j = 0  ; j < rarityCosts.Length  ; j++){
 			List<Vector2I> tempItemUpgradeCost = new List<Vector2I>();
-			tempTempFullItemCosts = tempFullItemCosts[j].Split(',');
-			Fill(ref tempItemUpgradeCost, tempTempFullItemCosts);
+			levelCosts = rarityCosts[j].Split(',');
+			Fill(ref tempItemUpgradeCost, levelCosts);
 			itemUpgrades.Add(tempItemUpgradeCost);
 		}
 
@@ -890,24 +890,24 @@ public class BackendBalancing
 						string[] tempString = itemString[j].Split('|');
 						if(tempString != null)
 						{
-							Vector2I tempInt = new Vector2I();
-							if(!int.TryParse(tempString[0], out tempInt.x))
+							Vector2I entry = new Vector2I();
+							if(!int.TryParse(tempString[0], out entry.x))
 							{
-								tempInt.x = 0;
+								entry.x = 0;
 							}
 							if(tempString.Length > 1)
 							{
-								if(!int.TryParse(tempString[1], out tempInt.y))
+								if(!int.TryParse(tempString[1], out entry.y))
 								{
-									tempInt.y = tempInt.x;
+									entry.y = entry.x;
 								}
 							}
 							else
 							{
-								tempInt.y = tempInt.x;
+								entry.y = entry.x;
 							}
 
-							list[i].Add(tempInt);
+							list[i].Add(entry);
 						}
 					}
 				}
@@ -931,23 +931,23 @@ public class BackendBalancing
 					string[] tempString = currentString[i].Split('|');
 					if(tempString != null)
 					{
-						Vector2I tempInt = new Vector2I();
-						if(!int.TryParse(tempString[0], out tempInt.x))
+						Vector2I entry = new Vector2I();
+						if(!int.TryParse(tempString[0], out entry.x))
 						{
-							tempInt.x = 0;
+							entry.x = 0;
 						}
 						if(tempString.Length > 1)
 						{
-							if(!int.TryParse(tempString[1], out tempInt.y))
+							if(!int.TryParse(tempString[1], out entry.y))
 							{
-								tempInt.y = tempInt.x;
+								entry.y = entry.x;
 							}
 						}
 						else
 						{
-							tempInt.y = tempInt.x;
+							entry.y = entry.x;
 						}
-						list.Add(tempInt);
+						list.Add(entry);
 					}
 				}
 			}
@@ -970,49 +970,49 @@ public class BackendBalancing
 					string[] tempString = currentString[i].Split('|');
 					if(tempString != null)
 					{
-						Vector3I tempInt = new Vector3I();
-						int num;
-						if(!int.TryParse(tempString[0], out num))
+						Vector3I entry = new Vector3I();
+						int parsed;
+						if(!int.TryParse(tempString[0], out parsed))
 						{
-							tempInt.x = defaultVal;
+							entry.x = defaultVal;
 						}
 						else
 						{
-							tempInt.x = num;
+							entry.x = parsed;
 						}
 						if(tempString.Length > 1)
 						{
-							if(!int.TryParse(tempString[1], out num))
+							if(!int.TryParse(tempString[1], out parsed))
 							{
-								tempInt.y = defaultVal;
+								entry.y = defaultVal;
 							}
 							else
 							{
-								tempInt.y = num;
+								entry.y = parsed;
 							}
 
 							if(tempString.Length > 2)
 							{
-								if(!int.TryParse(tempString[2], out num))
+								if(!int.TryParse(tempString[2], out parsed))
 								{
-									tempInt.z = defaultVal;
+									entry.z = defaultVal;
 								}
 								else
 								{
-									tempInt.z = num;
+									entry.z = parsed;
 								}
 							}
 							else
 							{
-								tempInt.z = defaultVal;
+								entry.z = defaultVal;
 							}
 						}
 						else
 						{
-							tempInt.y = defaultVal;
-							tempInt.z = defaultVal;
+							entry.y = defaultVal;
+							entry.z = defaultVal;
 						}
-						list.Add(tempInt);
+						list.Add(entry);
 					}
 				}
 			}
@@ -1031,24 +1031,24 @@ public class BackendBalancing
 				string[] tempString = info[i].Split('|');
 				if(tempString != null)
 				{
-					Vector2I tempInt = new Vector2I();
-					if(!int.TryParse(tempString[0], out tempInt.x))
+					Vector2I entry = new Vector2I();
+					if(!int.TryParse(tempString[0], out entry.x))
 					{
-						tempInt.x = 0;
+						entry.x = 0;
 					}
 					if(tempString.Length > 1)
 					{
-						if(!int.TryParse(tempString[1], out tempInt.y))
+						if(!int.TryParse(tempString[1], out entry.y))
 						{
-							tempInt.y = tempInt.x;
+							entry.y = entry.x;
 						}
 					}
 					else
 					{
-						tempInt.y = tempInt.x;
+						entry.y = entry.x;
 					}
 
-					list.Add(tempInt);
+					list.Add(entry);
 				}
 			}
 		}
@@ -1072,17 +1072,17 @@ public class BackendBalancing
 	/// <summary>
 	/// Every parsable entry overwrites the target, so the last valid value in the string wins.
 	/// </summary>
-	private void Fill(Dictionary<string,string> values, ref float list, string key)
+	private void Fill(Dictionary<string,string> values, ref float target, string key)
 	{
 		if(values.ContainsKey(key))
 		{
 			string[] currentString = values[key].Split(',');
 			for(int i = 0; i < currentString.Length; i++)
 			{
-				float currentInt = 0;
-				if(!string.IsNullOrEmpty(currentString[i]) && float.TryParse(currentString[i], NumberStyles.Float, CultureInfo.InvariantCulture, out currentInt))
+				float currentFloat = 0;
+				if(!string.IsNullOrEmpty(currentString[i]) && float.TryParse(currentString[i], NumberStyles.Float, CultureInfo.InvariantCulture, out currentFloat))
 				{
-					list = currentInt;
+					target = currentFloat;
 				}
 			}
 		}
