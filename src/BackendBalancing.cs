@@ -331,7 +331,7 @@ public class BackendBalancing
 	{
 		if(playerStats.Count == 0)
 		{
-			Debug.LogError(("Hero stats are missing"));
+			Debug.LogError("Hero stats are missing");
 			return new Vector3(240f, 10f, 10f);
 		}
 
@@ -352,7 +352,7 @@ public class BackendBalancing
 	{
 		if(playerStats.Count == 0)
 		{
-			Debug.LogError(("Hero stats are missing"));
+			Debug.LogError("Hero stats are missing");
 			return new Vector3(240f, 10f, 10f);
 		}
 
@@ -648,7 +648,7 @@ public class BackendBalancing
 			return chestUnlockSeconds[qualityIndex];
 		}
 
-		Debug.LogError(("Chest unlock duration for " + chestQuality.ToString() + " could not be found, Add it to Playfab Content->Title Data ChestUnlockTimes"));
+		Debug.LogError("Chest unlock duration for " + chestQuality.ToString() + " could not be found, Add it to Playfab Content->Title Data ChestUnlockTimes");
 		// Fallback of 4 * 60 * 60 = 14400 seconds, four hours.
 		return 4 * 60 * 60;
 	}
@@ -732,7 +732,7 @@ public class BackendBalancing
 		}
 		else
 		{
-			Debug.LogError(("No file available to load"));
+			Debug.LogError("No file available to load");
 			return this;
 		}
 	}
@@ -767,7 +767,7 @@ public class BackendBalancing
 		}
 		else
 		{
-			Debug.LogError(("Unable to find json chest drop info"));
+			Debug.LogError("Unable to find json chest drop info");
 		}
 
 		if(values.ContainsKey("JsonGenericInfo"))
@@ -778,7 +778,7 @@ public class BackendBalancing
 		}
 		else
 		{
-			Debug.LogError(("Unable to find json generic info"));
+			Debug.LogError("Unable to find json generic info");
 		}
 
 
@@ -834,7 +834,7 @@ public class BackendBalancing
 		for (int i = 0; i < 5; i++)
 		{
 			List<float> currentAttackDamage = new List<float>();
-			Fill(values, ref currentAttackDamage, ("Attack" + (i + 1) + "BaseDamage"));
+			Fill(values, ref currentAttackDamage, "Attack" + (i + 1) + "BaseDamage");
 			attackBaseDamage.Add(currentAttackDamage);
 		}
         // Indexed directly, so a missing "UpgradeItemsCost" key throws KeyNotFoundException. '-'
@@ -1136,7 +1136,7 @@ public class BackendBalancing
 		}
 		if(list.Count == 0)
 		{
-			Debug.LogError(("Unable to find id for hero " + key));
+			Debug.LogError("Unable to find id for hero " + key);
 		}
 	}
 	/// <summary>
@@ -1195,7 +1195,7 @@ public class BackendBalancing
 		}
 		if(list.Count == 0)
 		{
-			Debug.LogError(("Unable to find id for hero " + key));
+			Debug.LogError("Unable to find id for hero " + key);
 		}
 	}
 
@@ -1239,7 +1239,7 @@ public class BackendBalancing
 		}
 		if(list.Count == 0)
 		{
-			Debug.LogError(("Unable to find id for " + key));
+			Debug.LogError("Unable to find id for " + key);
 		}
 	}
 }

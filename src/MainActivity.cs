@@ -294,7 +294,7 @@ public class MainActivity : MonoBehaviour
                             pos.y = Screen.height - pos.y;
                             Vector3 pos2D = new Vector3(pos.x, pos.y, 50);
                             Vector3 wp = Camera.main.ScreenToWorldPoint(pos2D);
-                            GameObject go = (GameObject)Instantiate(effect, wp, Quaternion.identity);
+                            GameObject go = Instantiate(effect, wp, Quaternion.identity);
                             // Parenting to _effectParent lets the next stroke destroy all of these
                             // at once.
                             go.transform.parent = _effectParent.transform;

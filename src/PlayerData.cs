@@ -116,12 +116,12 @@ public class PlayerData
     if (string.IsNullOrEmpty(chestListString))
     {
       Debug.LogError("Unable to find datat for Chest reward order");
-      return (ChestController.ChestType)(ChestController.ChestType.None);
+      return ChestController.ChestType.None;
     }
     var list = chestListString.Split(',');
     if (list.Length == 0 || list[0] == string.Empty)
     {
-      return (ChestController.ChestType.None);
+      return ChestController.ChestType.None;
     }
     return (ChestController.ChestType)list[0].ToInt();
   }
@@ -626,7 +626,7 @@ public class PlayerData
     {
       var json = PlayFabHandler.instance.GetDataFor(PlayFabHandler.UserDataEnum.DAILY_CHALLENGE);
       if (string.IsNullOrEmpty(json))
-        return (default(BackendBalancing.DailyChallenge));
+        return default(BackendBalancing.DailyChallenge);
       return JsonUtility.FromJson<BackendBalancing.DailyChallenge>(json);
     }
     set
