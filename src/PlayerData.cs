@@ -246,22 +246,22 @@ public class PlayerData
     chestTypes.Clear();
     if (string.IsNullOrEmpty(chestInfo) == false)
     {
-      var native = chestInfo.Split(',');
-      for (int index = 0; index < native.Length; index += 3)
+      var fields = chestInfo.Split(',');
+      for (int index = 0; index < fields.Length; index += 3)
       {
         var chestType = -1;
-        if (int.TryParse(native[index], out chestType) == false)
+        if (int.TryParse(fields[index], out chestType) == false)
           chestType = -1;
         if (chestType != -1)
         {
           int level = -1;
-          long unixTime = 0;
-          if (int.TryParse(native[index + 1], out level) == false)
+          long binaryTime = 0;
+          if (int.TryParse(fields[index + 1], out level) == false)
             level = -1;
-          if (long.TryParse(native[index + 2], out unixTime) == false)
-            unixTime = -1;
+          if (long.TryParse(fields[index + 2], out binaryTime) == false)
+            binaryTime = -1;
           chestLevels.Add(level);
-          chestCompleted.Add(DateTime.FromBinary(unixTime));
+          chestCompleted.Add(DateTime.FromBinary(binaryTime));
           chestTypes.Add((ChestController.ChestType)chestType);
         }
         else
@@ -333,19 +333,19 @@ public class PlayerData
         var mergedInfo = PlayFabHandler.instance.GetDataFor(PlayFabHandler.UserDataEnum.EQUIPMENT);
         if (string.IsNullOrEmpty(mergedInfo) == false)
         {
-          var native = mergedInfo.Split(',');
-          for (int index = 0; index < native.Length; index += 4)
+          var fields = mergedInfo.Split(',');
+          for (int index = 0; index < fields.Length; index += 4)
           {
-            if (string.IsNullOrEmpty(native[index]) == false)
+            if (string.IsNullOrEmpty(fields[index]) == false)
             {
               var equiped = new HeroEquipment();
-              var heroName = native[index];
+              var heroName = fields[index];
               equiped.heroName = heroName;
               for (int armorIndex = 0; armorIndex < 3; armorIndex++)
               {
-                if (string.IsNullOrEmpty(native[index + 1 + armorIndex]) == false)
+                if (string.IsNullOrEmpty(fields[index + 1 + armorIndex]) == false)
                 {
-                  equiped.equipedItems.Add(GameData.GetInstance().GetItem(native[index + 1 + armorIndex]));
+                  equiped.equipedItems.Add(GameData.GetInstance().GetItem(fields[index + 1 + armorIndex]));
                 }
               }
               _equipedItems.Add(equiped);
@@ -364,7 +364,7 @@ public class PlayerData
   }
   public void SaveEquipment()
   {
-    var equipedItems = string.Empty;
+    var mergedInfo = string.Empty;
     for (int index = 0; index < this.equipedItems.Count; index++)
     {
       var item = this.equipedItems[index];
@@ -372,29 +372,29 @@ public class PlayerData
       {
         if (index != 0)
         {
-          equipedItems += ",";
+          mergedInfo += ",";
         }
-        equipedItems += item.heroName;
+        mergedInfo += item.heroName;
         for (int innerindex = 0; innerindex < 3; innerindex++)
         {
           if (innerindex < item.equipedItems.Count)
           {
-            equipedItems = equipedItems + "," + item.equipedItems[innerindex].Id;
+            mergedInfo = mergedInfo + "," + item.equipedItems[innerindex].Id;
           }
           else
           {
-            equipedItems = equipedItems + ",";
+            mergedInfo = mergedInfo + ",";
           }
         }
       }
     }
-    PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.EQUIPMENT, equipedItems);
+    PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.EQUIPMENT, mergedInfo);
   }
   public void ClearEquipment()
   {
-    var equipedItems = string.Empty;
+    var mergedInfo = string.Empty;
     this.equipedItems.Clear();
-    PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.EQUIPMENT, equipedItems);
+    PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.EQUIPMENT, mergedInfo);
   }
 
   /// <summary>
@@ -671,18 +671,18 @@ public class PlayerData
         }
       }
     }
-    var boughtHeroes = string.Empty;
+    var mergedHeroes = string.Empty;
     for (int index = 0; index < this._boughtHeroes.Count; index++)
     {
       if (index != 0)
       {
-        boughtHeroes += ",";
+        mergedHeroes += ",";
       }
-      boughtHeroes += this._boughtHeroes[index].Id;
+      mergedHeroes += this._boughtHeroes[index].Id;
     }
     if (!PlayFabHandler.instance.isFakeConnected)
     {
-      PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.OWNED_HEROES, boughtHeroes, null);
+      PlayFabHandler.instance.SetDataFor(PlayFabHandler.UserDataEnum.OWNED_HEROES, mergedHeroes, null);
     }
   }
   #region
