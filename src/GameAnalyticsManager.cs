@@ -39,8 +39,8 @@ public static class GameAnalyticsManager
         {
             // Throws if Initialize has not stored the ticks first, since an empty string cannot be
             // parsed.
-            long date = long.Parse(initialBootup.value);
-            DateTime newDate = new DateTime(date);
+            long ticks = long.Parse(initialBootup.value);
+            DateTime newDate = new DateTime(ticks);
 
             return (float)DateTime.Now.Subtract(newDate).TotalHours;
         }

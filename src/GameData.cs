@@ -164,9 +164,9 @@ public class GameData : MonoBehaviour {
                 }  
             }
 
-            bool discountHero = cash >= PlayFabHandler.instance.balancing.genericInfo.GetPurchaseCost(h.Id);
+            bool canAfford = cash >= PlayFabHandler.instance.balancing.genericInfo.GetPurchaseCost(h.Id);
 
-            if (!this.IsHeroBought(h) && isUnlocked && discountHero)
+            if (!this.IsHeroBought(h) && isUnlocked && canAfford)
             {
                 return true;
             }
@@ -363,10 +363,10 @@ public class GameData : MonoBehaviour {
     private void SortBoughtFirst()
     {
         var hero = playerData.GetSelectedHero();
-        List<Hero> newHero = new List<Hero>();
-        newHero.AddRange(playerData.boughtHeroes);
-        newHero.AddRangeAbsent(this.allHeroes);
-        allHeroes = newHero;
+        List<Hero> sortedHeroes = new List<Hero>();
+        sortedHeroes.AddRange(playerData.boughtHeroes);
+        sortedHeroes.AddRangeAbsent(this.allHeroes);
+        allHeroes = sortedHeroes;
         playerData.SetSelected(hero);
     }
 

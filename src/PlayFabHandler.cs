@@ -167,12 +167,12 @@ public class PlayFabHandler : MonoBehaviour
     public void UpdateLeaderboardPosition()
     {
         UpdatePlayerStatisticsRequest request = new UpdatePlayerStatisticsRequest();
-        StatisticUpdate stats = new StatisticUpdate();
-        stats.StatisticName = "Trophies";
-        stats.Value = Int32.Parse(GetDataFor(UserDataEnum.THROPIES));
-        List<StatisticUpdate> stat = new List<StatisticUpdate>();
-        stat.Add(stats);
-        request.Statistics = stat;
+        StatisticUpdate trophyStat = new StatisticUpdate();
+        trophyStat.StatisticName = "Trophies";
+        trophyStat.Value = Int32.Parse(GetDataFor(UserDataEnum.THROPIES));
+        List<StatisticUpdate> stats = new List<StatisticUpdate>();
+        stats.Add(trophyStat);
+        request.Statistics = stats;
         PlayFabClientAPI.UpdatePlayerStatistics(request, UpdateUserStatsCallback, SharedErrorCallback);
     }
     

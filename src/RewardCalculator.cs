@@ -84,9 +84,9 @@ public static class RewardCalculator {
         }
 
         ItemTemplate selectedReward = null;
-        float num = UnityEngine.Random.Range(0, totalChancePool);
+        float roll = UnityEngine.Random.Range(0, totalChancePool);
 
-        // This pass must repeat the first pass's weights exactly; otherwise num could run past the
+        // This pass must repeat the first pass's weights exactly; otherwise roll could run past the
         // end of the pool and nothing would be chosen.
         for (int i = 0; i < dropRates.Count && selectedReward == null; i++) {
             if (dropRates[i].dropKind != rarity) {
@@ -98,8 +98,8 @@ public static class RewardCalculator {
                 float r = Mathf.Max(((int)averageAmountOwnedInKind - stack) / averageAmountOwnedInKind * 0.5f, 0);
                 r += ((int)averageAmountOwnedInKind - stack) / averageAmountOwnedInKind;
                 float boost = Mathf.Clamp(dropRates[i].boostLowCount * r, 0, dropRates[i].maxBoost) * GetBonusBoost(tempCombined[j], ownsWeapon, ownsHelm, ownsAmulet);
-                num -= Mathf.Max(dropRates[i].dropRate + boost, 0);
-                if (num <= 0) {
+                roll -= Mathf.Max(dropRates[i].dropRate + boost, 0);
+                if (roll <= 0) {
                     selectedReward = tempCombined[j];
                     break;
                 }
