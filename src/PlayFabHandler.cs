@@ -776,8 +776,7 @@ public class PlayFabHandler : MonoBehaviour
     
     public void SaveInventory()
     {
-        string test = MergeInventory();
-        SetDataFor(UserDataEnum.INVENTORY, test);
+        SetDataFor(UserDataEnum.INVENTORY, MergeInventory());
     }
 
     public void SetDataFor(UserDataEnum aItem, string aValue, Action<bool> callback = null)

@@ -51,8 +51,6 @@ public static class RewardCalculator {
             }
         }
 
-        int aCount = tempCombined.Count;
-
         for (int i = 0; i < tempCombined.Count; i++) {
             // Stacks count as at least 1 when averaging. For example, stacks 0, 2 and 4 give an
             // average of (1+2+4)/3 ≈ 2.33.

@@ -20,8 +20,7 @@ namespace FenleLio.Data
             FileStream filestream = new FileStream(path, FileMode.Open, FileAccess.Read);
             byte[] decrypted = simplerAES.Decrypt(ReadFully(filestream));
 			filestream.Close();
-            T result = Deserialize<T>(decrypted);
-			return result;
+            return Deserialize<T>(decrypted);
         }
 
         private static byte[] ReadFully(Stream input)
@@ -64,8 +63,7 @@ namespace FenleLio.Data
                 var binForm = new BinaryFormatter();
                 memStream.Write(byteArray, 0, byteArray.Length);
                 memStream.Seek(0, SeekOrigin.Begin);
-                var obj = (T)binForm.Deserialize(memStream);
-                return obj;
+                return (T)binForm.Deserialize(memStream);
             }
         }
     }
