@@ -17,14 +17,14 @@ public class FyberManager : FenleLio.Singletons.SingletonCreate<FyberManager>
     {
       // True while an ad is held, and also for 7 seconds after lastWatchedAdTick was last stamped.
       // For example, it is still true 3 s after a show with no ad held.
-      return FenleLio.Singletons.SingletonCreate<FyberManager>.Instance.rewardedVideoAd != null || (FenleLio.Singletons.SingletonCreate<FyberManager>.Instance.rewardedVideoAd == null && DateTime.Now.Subtract(lastWatchedAdTick).TotalSeconds < 7.0);
+      return Instance.rewardedVideoAd != null || (Instance.rewardedVideoAd == null && DateTime.Now.Subtract(lastWatchedAdTick).TotalSeconds < 7.0);
     }
   }
   public static bool HasRewardedVideoAd
   {
     get
     {
-      return FenleLio.Singletons.SingletonCreate<FyberManager>.Instance.rewardedVideoAd != null;
+      return Instance.rewardedVideoAd != null;
     }
   }
 
@@ -61,10 +61,10 @@ public class FyberManager : FenleLio.Singletons.SingletonCreate<FyberManager>
     {
       // check if a rewarded video ad is available
       // show it
-      FenleLio.Singletons.SingletonCreate<FyberManager>.Instance.rewardedVideoAd.Start();
+      Instance.rewardedVideoAd.Start();
       // Clearing the reference right after Start makes HasRewardedVideoAd false, so the request
       // below is not skipped. The stamp keeps RewardedVideoAvailable true for the next 7 s.
-      FenleLio.Singletons.SingletonCreate<FyberManager>.Instance.rewardedVideoAd = null;
+      Instance.rewardedVideoAd = null;
       FyberManager.RequestRewardedVideoAd();
       FyberManager.lastWatchedAdTick = DateTime.Now;
       // Listeners should re-read RewardedVideoAvailable rather than assume a value, since the
