@@ -331,7 +331,7 @@ public class BackendBalancing
 	{
 		if(playerStats.Count == 0)
 		{
-			Debug.LogError(("Hero stats are missing"));
+			Debug.LogError("Hero stats are missing");
 			return new Vector3(240f, 10f, 10f);
 		}
 
@@ -352,7 +352,7 @@ public class BackendBalancing
 	{
 		if(playerStats.Count == 0)
 		{
-			Debug.LogError(("Hero stats are missing"));
+			Debug.LogError("Hero stats are missing");
 			return new Vector3(240f, 10f, 10f);
 		}
 
@@ -648,7 +648,7 @@ public class BackendBalancing
 			return chestUnlockSeconds[qualityIndex];
 		}
 
-		Debug.LogError(("Chest unlock duration for " + chestQuality.ToString() + " could not be found, Add it to Playfab Content->Title Data ChestUnlockTimes"));
+		Debug.LogError("Chest unlock duration for " + chestQuality.ToString() + " could not be found, Add it to Playfab Content->Title Data ChestUnlockTimes");
 		// Fallback of 4 * 60 * 60 = 14400 seconds, four hours.
 		return 4 * 60 * 60;
 	}
@@ -732,7 +732,7 @@ public class BackendBalancing
 		}
 		else
 		{
-			Debug.LogError(("No file available to load"));
+			Debug.LogError("No file available to load");
 			return this;
 		}
 	}
@@ -767,7 +767,7 @@ public class BackendBalancing
 		}
 		else
 		{
-			Debug.LogError(("Unable to find json chest drop info"));
+			Debug.LogError("Unable to find json chest drop info");
 		}
 
 		if(values.ContainsKey("JsonGenericInfo"))
@@ -778,7 +778,7 @@ public class BackendBalancing
 		}
 		else
 		{
-			Debug.LogError(("Unable to find json generic info"));
+			Debug.LogError("Unable to find json generic info");
 		}
 
 
@@ -834,19 +834,19 @@ public class BackendBalancing
 		for (int i = 0; i < 5; i++)
 		{
 			List<float> currentAttackDamage = new List<float>();
-			Fill(values, ref currentAttackDamage, ("Attack" + (i + 1) + "BaseDamage"));
+			Fill(values, ref currentAttackDamage, "Attack" + (i + 1) + "BaseDamage");
 			attackBaseDamage.Add(currentAttackDamage);
 		}
         // Indexed directly, so a missing "UpgradeItemsCost" key throws KeyNotFoundException. '-'
         // separates rarity groups, ',' separates levels and '|' separates stack cost from gold
         // cost. For example "10|100,20|250-5|50" gives two groups, the first being
         // (10,100),(20,250).
-        string[] tempFullItemCosts = values["UpgradeItemsCost"].Split('-');
-        string[] tempTempFullItemCosts;
-		for(int j = 0  ; j < tempFullItemCosts.Length  ; j++){
+        string[] rarityCosts = values["UpgradeItemsCost"].Split('-');
+        string[] levelCosts;
+		for(int j = 0  ; j < rarityCosts.Length  ; j++){
 			List<Vector2I> tempItemUpgradeCost = new List<Vector2I>();
-			tempTempFullItemCosts = tempFullItemCosts[j].Split(',');
-			Fill(ref tempItemUpgradeCost, tempTempFullItemCosts);
+			levelCosts = rarityCosts[j].Split(',');
+			Fill(ref tempItemUpgradeCost, levelCosts);
 			itemUpgrades.Add(tempItemUpgradeCost);
 		}
 
@@ -890,24 +890,24 @@ public class BackendBalancing
 						string[] tempString = itemString[j].Split('|');
 						if(tempString != null)
 						{
-							Vector2I tempInt = new Vector2I();
-							if(!int.TryParse(tempString[0], out tempInt.x))
+							Vector2I entry = new Vector2I();
+							if(!int.TryParse(tempString[0], out entry.x))
 							{
-								tempInt.x = 0;
+								entry.x = 0;
 							}
 							if(tempString.Length > 1)
 							{
-								if(!int.TryParse(tempString[1], out tempInt.y))
+								if(!int.TryParse(tempString[1], out entry.y))
 								{
-									tempInt.y = tempInt.x;
+									entry.y = entry.x;
 								}
 							}
 							else
 							{
-								tempInt.y = tempInt.x;
+								entry.y = entry.x;
 							}
 
-							list[i].Add(tempInt);
+							list[i].Add(entry);
 						}
 					}
 				}
@@ -931,23 +931,23 @@ public class BackendBalancing
 					string[] tempString = currentString[i].Split('|');
 					if(tempString != null)
 					{
-						Vector2I tempInt = new Vector2I();
-						if(!int.TryParse(tempString[0], out tempInt.x))
+						Vector2I entry = new Vector2I();
+						if(!int.TryParse(tempString[0], out entry.x))
 						{
-							tempInt.x = 0;
+							entry.x = 0;
 						}
 						if(tempString.Length > 1)
 						{
-							if(!int.TryParse(tempString[1], out tempInt.y))
+							if(!int.TryParse(tempString[1], out entry.y))
 							{
-								tempInt.y = tempInt.x;
+								entry.y = entry.x;
 							}
 						}
 						else
 						{
-							tempInt.y = tempInt.x;
+							entry.y = entry.x;
 						}
-						list.Add(tempInt);
+						list.Add(entry);
 					}
 				}
 			}
@@ -970,49 +970,49 @@ public class BackendBalancing
 					string[] tempString = currentString[i].Split('|');
 					if(tempString != null)
 					{
-						Vector3I tempInt = new Vector3I();
-						int num;
-						if(!int.TryParse(tempString[0], out num))
+						Vector3I entry = new Vector3I();
+						int parsed;
+						if(!int.TryParse(tempString[0], out parsed))
 						{
-							tempInt.x = defaultVal;
+							entry.x = defaultVal;
 						}
 						else
 						{
-							tempInt.x = num;
+							entry.x = parsed;
 						}
 						if(tempString.Length > 1)
 						{
-							if(!int.TryParse(tempString[1], out num))
+							if(!int.TryParse(tempString[1], out parsed))
 							{
-								tempInt.y = defaultVal;
+								entry.y = defaultVal;
 							}
 							else
 							{
-								tempInt.y = num;
+								entry.y = parsed;
 							}
 
 							if(tempString.Length > 2)
 							{
-								if(!int.TryParse(tempString[2], out num))
+								if(!int.TryParse(tempString[2], out parsed))
 								{
-									tempInt.z = defaultVal;
+									entry.z = defaultVal;
 								}
 								else
 								{
-									tempInt.z = num;
+									entry.z = parsed;
 								}
 							}
 							else
 							{
-								tempInt.z = defaultVal;
+								entry.z = defaultVal;
 							}
 						}
 						else
 						{
-							tempInt.y = defaultVal;
-							tempInt.z = defaultVal;
+							entry.y = defaultVal;
+							entry.z = defaultVal;
 						}
-						list.Add(tempInt);
+						list.Add(entry);
 					}
 				}
 			}
@@ -1031,24 +1031,24 @@ public class BackendBalancing
 				string[] tempString = info[i].Split('|');
 				if(tempString != null)
 				{
-					Vector2I tempInt = new Vector2I();
-					if(!int.TryParse(tempString[0], out tempInt.x))
+					Vector2I entry = new Vector2I();
+					if(!int.TryParse(tempString[0], out entry.x))
 					{
-						tempInt.x = 0;
+						entry.x = 0;
 					}
 					if(tempString.Length > 1)
 					{
-						if(!int.TryParse(tempString[1], out tempInt.y))
+						if(!int.TryParse(tempString[1], out entry.y))
 						{
-							tempInt.y = tempInt.x;
+							entry.y = entry.x;
 						}
 					}
 					else
 					{
-						tempInt.y = tempInt.x;
+						entry.y = entry.x;
 					}
 
-					list.Add(tempInt);
+					list.Add(entry);
 				}
 			}
 		}
@@ -1072,17 +1072,17 @@ public class BackendBalancing
 	/// <summary>
 	/// Every parsable entry overwrites the target, so the last valid value in the string wins.
 	/// </summary>
-	private void Fill(Dictionary<string,string> values, ref float list, string key)
+	private void Fill(Dictionary<string,string> values, ref float target, string key)
 	{
 		if(values.ContainsKey(key))
 		{
 			string[] currentString = values[key].Split(',');
 			for(int i = 0; i < currentString.Length; i++)
 			{
-				float currentInt = 0;
-				if(!string.IsNullOrEmpty(currentString[i]) && float.TryParse(currentString[i], NumberStyles.Float, CultureInfo.InvariantCulture, out currentInt))
+				float currentFloat = 0;
+				if(!string.IsNullOrEmpty(currentString[i]) && float.TryParse(currentString[i], NumberStyles.Float, CultureInfo.InvariantCulture, out currentFloat))
 				{
-					list = currentInt;
+					target = currentFloat;
 				}
 			}
 		}
@@ -1136,7 +1136,7 @@ public class BackendBalancing
 		}
 		if(list.Count == 0)
 		{
-			Debug.LogError(("Unable to find id for hero " + key));
+			Debug.LogError("Unable to find id for hero " + key);
 		}
 	}
 	/// <summary>
@@ -1195,7 +1195,7 @@ public class BackendBalancing
 		}
 		if(list.Count == 0)
 		{
-			Debug.LogError(("Unable to find id for hero " + key));
+			Debug.LogError("Unable to find id for hero " + key);
 		}
 	}
 
@@ -1239,7 +1239,7 @@ public class BackendBalancing
 		}
 		if(list.Count == 0)
 		{
-			Debug.LogError(("Unable to find id for " + key));
+			Debug.LogError("Unable to find id for " + key);
 		}
 	}
 }
