@@ -51,7 +51,7 @@ public class TutorialRectToShaderSetter : MonoBehaviour, ICanvasRaycastFilter {
                     this.tempMaterial.SetVector("_IgnoreUVCircle", circleDimensions);
                     // Height over width lets the shader keep the circle round on screens that are
                     // not square.
-                    this.tempMaterial.SetFloat("aspectRatio", (float)Screen.height / (float)Screen.width);
+                    this.tempMaterial.SetFloat("aspectRatio", (float)Screen.height / Screen.width);
                 }
 
                 Image i = this.target.GetComponent<Image>();

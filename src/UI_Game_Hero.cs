@@ -456,7 +456,7 @@ public class UI_Game_Hero : UI_PanelBase
 		HeroEquipment equipment = GameData.GetInstance().GetEquipment(playerHero.Id);
 		LoadEquipment(equipment);
 
-		GameObject heroObj = (GameObject)Instantiate(heroTemplate);
+		GameObject heroObj = Instantiate(heroTemplate);
 		heroObj.SetActive(true);
 		Image heroImg = heroObj.transform.GetChild(0).GetComponent<Image>();
 		heroImg.sprite = playerHero.icon;
@@ -535,7 +535,7 @@ public class UI_Game_Hero : UI_PanelBase
 						{
 							if (playerHero.Id != GameData.GetInstance().playerData.GetSelectedHero().Id)
 							{
-								GameObject heroObj = (GameObject)Instantiate(heroTemplate);
+								GameObject heroObj = Instantiate(heroTemplate);
 								heroObj.SetActive(true);
 								Image heroImg = heroObj.transform.GetChild(0).GetComponent<Image>();
 								heroImg.sprite = playerHero.icon;
@@ -594,7 +594,7 @@ public class UI_Game_Hero : UI_PanelBase
 				// LoadItems finds it. Otherwise it stores the equipment's own template.
 				skipItems.Add(ourItem == null ? equipment.equipedItems[i] : ourItem);
 
-				GameObject itemObj = (GameObject)Instantiate(itemTemplate);
+				GameObject itemObj = Instantiate(itemTemplate);
 				Item item = itemObj.GetComponent<Item>();
 				itemObj.SetActive(true);
 				if (item.itemIcon != null)
@@ -691,7 +691,7 @@ public class UI_Game_Hero : UI_PanelBase
 			{
 				if (current != null)
 				{
-					GameObject itemObj = (GameObject)Instantiate(itemTemplate);
+					GameObject itemObj = Instantiate(itemTemplate);
 					Item item = itemObj.GetComponent<Item>();
 					itemObj.SetActive(true);
 					if (item.itemIcon != null)
@@ -1481,7 +1481,7 @@ public class UI_Game_Hero : UI_PanelBase
 		GenericBackendInfo.HeroMissionSpecific specificInfo = PlayFabHandler.instance.balancing.genericInfo.GetMissionForHero(heroTypes[selectedHero].Id);
 		// The chest type is indexed by the current claim count, which is then advanced and saved.
 		ChestController.ChestType typeOfChest = specificInfo.chestType[heroProg.highestClaimed];
-		GameObject ourChest = (GameObject)Instantiate(GameData.GetChest(typeOfChest).gameObject);
+		GameObject ourChest = Instantiate(GameData.GetChest(typeOfChest).gameObject);
 		if (rewardPanel != null)
 		{
 			rewardPanel.AddChest(ourChest);
@@ -1551,13 +1551,13 @@ public class UI_Game_Hero : UI_PanelBase
 				minValue = items[i].transform.GetSiblingIndex();
 			}
 		}
-		float percentage = (float)minValue / (float)itemGrid.transform.childCount;
+		float percentage = (float)minValue / itemGrid.transform.childCount;
 		itemScroller.verticalNormalizedPosition = 1f - percentage;
 	}
 
 	public void Focus(GameObject obj)
 	{
-		float percentage = (float)obj.transform.GetSiblingIndex() / (float)itemGrid.transform.childCount;
+		float percentage = (float)obj.transform.GetSiblingIndex() / itemGrid.transform.childCount;
 		itemScroller.verticalNormalizedPosition = 1f - percentage;
 	}
 

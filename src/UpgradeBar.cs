@@ -28,7 +28,7 @@ public class UpgradeBar : MonoBehaviour
 
         // The fill fraction is clamped to 0–1; for example, 3 of 4 gives a width 75% of the way
         // between the two rectSizes values.
-        this.rectToUse.SetWidth(this.rectSizes.Lerp(Mathf.Clamp01((float)minVal / (float)maxVal)));
+        this.rectToUse.SetWidth(this.rectSizes.Lerp(Mathf.Clamp01((float)minVal / maxVal)));
 
         if (isMaxUpgraded) {
             this.label.text = minVal.ToBoldString();
