@@ -1042,24 +1042,24 @@ public class UI_Game_Hero : UI_PanelBase
 			{
 				continue;
 			}
-			Image[] cursorImages = heroes[i].GetComponentsInChildren<Image>();
+			Image[] heroImages = heroes[i].GetComponentsInChildren<Image>();
 			bool canBuyHero = GameData.GetInstance().CanBuyHero(heroTypes[i]);
 			if (GameData.GetInstance().IsHeroBought(heroTypes[i]) == false)
 			{
 				
-				for (int j = 0; j < cursorImages.Length; j++)
+				for (int j = 0; j < heroImages.Length; j++)
 				{
 					// For unbought heroes only child image 1 is tinted: grey if the hero can be
 					// bought, black otherwise. This relies on the child order of heroTemplate.
-					cursorImages[j].color = j == 1 ? (canBuyHero ? CanBuyHeroColor : Color.black) : Color.white;
+					heroImages[j].color = j == 1 ? (canBuyHero ? CanBuyHeroColor : Color.black) : Color.white;
 				}
 			}
 			else
 			{
 				
-				for (int j = 0; j < cursorImages.Length; j++)
+				for (int j = 0; j < heroImages.Length; j++)
 				{
-					cursorImages[j].color = new Color(1, 1, 1, 1);
+					heroImages[j].color = new Color(1, 1, 1, 1);
 				}
 			}
 		}
@@ -1128,15 +1128,15 @@ public class UI_Game_Hero : UI_PanelBase
 			}
 		}
 		fillers.Clear();
-		List<Item> purchasedSword = new List<Item>();
-		List<Item> purchasedHelmet = new List<Item>();
-		List<Item> purchasedOther = new List<Item>();
+		List<Item> swordColumn = new List<Item>();
+		List<Item> helmetColumn = new List<Item>();
+		List<Item> otherColumn = new List<Item>();
 		List<Item> swords = new List<Item>();
 		List<Item> helmet = new List<Item>();
 		List<Item> other = new List<Item>();
 		// The last non-null item. It is used as the template for padding fillers, so it is null
 		// only when items has no views.
-		Item randomItem = null;
+		Item lastItem = null;
 		for (int i = 0; i < items.Count; i++)
 		{
 			if (items[i] == null)
@@ -1147,21 +1147,21 @@ public class UI_Game_Hero : UI_PanelBase
 			{
 				continue;
 			}
-			randomItem = items[i];
-			// Despite the names, the purchased* lists collect items the player does not own.
+			lastItem = items[i];
+			// The *Column lists first collect items the player does not own.
 			if (GameData.GetInstance().playerData.ownedItems.Contains(items[i].template) == false)
 			{
 				if (items[i].template.type == ItemTemplate.ItemType.Sword)
 				{
-					purchasedSword.Add(items[i]);
+					swordColumn.Add(items[i]);
 				}
 				else if (items[i].template.type == ItemTemplate.ItemType.Helmet)
 				{
-					purchasedHelmet.Add(items[i]);
+					helmetColumn.Add(items[i]);
 				}
 				else if (items[i].template.type == ItemTemplate.ItemType.Other)
 				{
-					purchasedOther.Add(items[i]);
+					otherColumn.Add(items[i]);
 				}
 			}
 		}
@@ -1203,76 +1203,76 @@ public class UI_Game_Hero : UI_PanelBase
 			}
 		}
 
-		SortyByRarity(ref purchasedSword);
-		SortyByRarity(ref purchasedHelmet);
-		SortyByRarity(ref purchasedOther);
+		SortyByRarity(ref swordColumn);
+		SortyByRarity(ref helmetColumn);
+		SortyByRarity(ref otherColumn);
 		SortyByRarity(ref swords);
 		SortyByRarity(ref helmet);
 		SortyByRarity(ref other);
-		purchasedSword.AddRange(swords);
-		purchasedHelmet.AddRange(helmet);
-		purchasedOther.AddRange(other);
+		swordColumn.AddRange(swords);
+		helmetColumn.AddRange(helmet);
+		otherColumn.AddRange(other);
 
 
 		row = 0;
 		// Row count = the longest column. For example, 5 swords, 2 helmets and 3 others give 5
 		// rows with 3 and 2 padding fillers.
-		int maxX = Mathf.Max(purchasedSword.Count, Mathf.Max(purchasedHelmet.Count, purchasedOther.Count));
-		for (int i = 0; i < maxX; i++)
+		int rowCount = Mathf.Max(swordColumn.Count, Mathf.Max(helmetColumn.Count, otherColumn.Count));
+		for (int i = 0; i < rowCount; i++)
 		{
-			if (purchasedSword.Count <= i)
+			if (swordColumn.Count <= i)
 			{
-				AddFillerItem(randomItem, rootParent, ref purchasedSword);
+				AddFillerItem(lastItem, rootParent, ref swordColumn);
 			}
 			else
 			{
-				if (IsEquipped(purchasedSword[i]))
+				if (IsEquipped(swordColumn[i]))
 				{
-					AddFillerItem(purchasedSword[i], rootParent, ref purchasedSword);
+					AddFillerItem(swordColumn[i], rootParent, ref swordColumn);
 				}
 				else
 				{
-					purchasedSword[i].transform.SetParent(rootParent, false);
+					swordColumn[i].transform.SetParent(rootParent, false);
 				}
 			}
-			if (purchasedHelmet.Count <= i)
+			if (helmetColumn.Count <= i)
 			{
-				AddFillerItem(randomItem, rootParent, ref purchasedHelmet);
+				AddFillerItem(lastItem, rootParent, ref helmetColumn);
 			}
 			else
 			{
-				if (IsEquipped(purchasedHelmet[i]))
+				if (IsEquipped(helmetColumn[i]))
 				{
-					AddFillerItem(purchasedHelmet[i], rootParent, ref purchasedHelmet);
+					AddFillerItem(helmetColumn[i], rootParent, ref helmetColumn);
 				}
 				else
 				{
-					purchasedHelmet[i].transform.SetParent(rootParent, false);
+					helmetColumn[i].transform.SetParent(rootParent, false);
 				}
 			}
-			if (purchasedOther.Count <= i)
+			if (otherColumn.Count <= i)
 			{
-				AddFillerItem(randomItem, rootParent, ref purchasedOther);
+				AddFillerItem(lastItem, rootParent, ref otherColumn);
 			}
 			else
 			{
-				if (IsEquipped(purchasedOther[i]))
+				if (IsEquipped(otherColumn[i]))
 				{
-					AddFillerItem(purchasedOther[i], rootParent, ref purchasedOther);
+					AddFillerItem(otherColumn[i], rootParent, ref otherColumn);
 				}
 				else
 				{
-					purchasedOther[i].transform.SetParent(rootParent, false);
+					otherColumn[i].transform.SetParent(rootParent, false);
 				}
 			}
 		}
 	}
 
 	/// <summary>
-	/// Clones the item as a "Filler" marked as equipped. Appending to tempItems extends the column,
+	/// Clones the item as a "Filler" marked as equipped. Appending to column extends the column,
 	/// so the row loop in SortItems sees the new length.
 	/// </summary>
-	private void AddFillerItem(Item obj, Transform rootParent, ref List<Item> tempItems)
+	private void AddFillerItem(Item obj, Transform rootParent, ref List<Item> column)
 	{
 		GameObject dummy = Instantiate(obj.gameObject);
 		Item tempItem = dummy.GetComponent<Item>();
@@ -1301,7 +1301,7 @@ public class UI_Game_Hero : UI_PanelBase
 		});
 		dummy.name = "Filler";
 		dummy.transform.SetParent(rootParent, false);
-		tempItems.Add(obj);
+		column.Add(obj);
 		fillers.Add(tempItem);
 	}
 
@@ -1720,21 +1720,21 @@ public class UI_Game_Hero : UI_PanelBase
 	/// </summary>
 	public List<Item> GetEquipedWithout(ItemTemplate.ItemType type)
 	{
-		List<Item> ourWay = new List<Item>();
+		List<Item> otherSlotItems = new List<Item>();
 		if (type != ItemTemplate.ItemType.Helmet && EquippmentSlots[(int)ItemTemplate.ItemType.Helmet] != null)
 		{
-			ourWay.Add(EquippmentSlots[(int)ItemTemplate.ItemType.Helmet].GetComponentInChildren<Item>());
+			otherSlotItems.Add(EquippmentSlots[(int)ItemTemplate.ItemType.Helmet].GetComponentInChildren<Item>());
 		}
 		if ((int)type != (int)ItemTemplate.ItemType.Sword && EquippmentSlots[(int)ItemTemplate.ItemType.Sword] != null)
 		{
-			ourWay.Add(EquippmentSlots[(int)ItemTemplate.ItemType.Sword].GetComponentInChildren<Item>());
+			otherSlotItems.Add(EquippmentSlots[(int)ItemTemplate.ItemType.Sword].GetComponentInChildren<Item>());
 		}
 		if (type != ItemTemplate.ItemType.Other && EquippmentSlots[(int)ItemTemplate.ItemType.Other] != null)
 		{
-			ourWay.Add(EquippmentSlots[(int)ItemTemplate.ItemType.Other].GetComponentInChildren<Item>());
+			otherSlotItems.Add(EquippmentSlots[(int)ItemTemplate.ItemType.Other].GetComponentInChildren<Item>());
 		}
 
-		return ourWay;
+		return otherSlotItems;
 	}
 
 	public void BackClicked()
