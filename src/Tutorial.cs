@@ -389,8 +389,8 @@ public class Tutorial : MonoBehaviour {
             if (this.hand.textFollower != null) {
                 // Whether the item glow is on decides which set of layouts is used; with no home panel
                 // (as when a scene is loading) it counts as off.
-                var m= CanvasController.GetPanel<UI_Game_Main>()?.currentBotBar.itemGlow.enabled == true;
-                if (m)
+                var itemGlowOn = CanvasController.GetPanel<UI_Game_Main>()?.currentBotBar.itemGlow.enabled == true;
+                if (itemGlowOn)
                 {
 
 

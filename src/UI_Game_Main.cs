@@ -1111,14 +1111,14 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
 
     public void ClickedDailyChallenge()
     {
-        BackendBalancing.DailyChallenge iScore = GameData.GetInstance().playerData.dailyChallenge;
+        BackendBalancing.DailyChallenge challenge = GameData.GetInstance().playerData.dailyChallenge;
         
         // Ten won matches complete the challenge and give a gold chest. The win count is reset and
         // written back to player data before the reward opens.
-        if(iScore.matchesWon >= 10)
+        if(challenge.matchesWon >= 10)
         {
-            iScore.matchesWon = 0;
-            GameData.GetInstance().playerData.dailyChallenge = iScore;
+            challenge.matchesWon = 0;
+            GameData.GetInstance().playerData.dailyChallenge = challenge;
             GameAnalyticsManager.DailyChallengeCompleted();
 
             FenleLio.UI.CanvasController.OpenPanel(FenleLio.UI.Panels.Menu.RewardOpen);
@@ -1130,7 +1130,7 @@ public class UI_Game_Main : FenleLio.UI.UI_PanelBase
                 reward.AddChest(chest);
             }
         }
-        else if(!iScore.isChallengeReady)
+        else if(!challenge.isChallengeReady)
         {
             popupTextBox.Open(dailyChallengeTopbarRect, "Game_Main_DailyChallengeCooldown_InfoBox", false, true);
         }

@@ -350,9 +350,9 @@ public class UI_Game_Shop : UI_PanelBase
         // down to whole days. For example, 16.6 days gives 2.6, which is day 2. Values 0 to 2 fall
         // in weekend 1 and values 7 to 9 fall in weekend 2. A weekend day outside both windows
         // shows no weekend pack.
-        double weekendCount = Mathf.FloorToInt((float)(daysSince.TotalDays % 14));
-        bool isWeek1 = isWeekend && (weekendCount < 3);
-        bool isWeek2 = isWeekend && (weekendCount >= 7 && weekendCount < 10);
+        double dayInCycle = Mathf.FloorToInt((float)(daysSince.TotalDays % 14));
+        bool isWeek1 = isWeekend && (dayInCycle < 3);
+        bool isWeek2 = isWeekend && (dayInCycle >= 7 && dayInCycle < 10);
 
         DateTime countDownTime = DateTime.Now;
         // This steps forward to the next Monday, or stays on today if it is already Monday.
@@ -417,11 +417,11 @@ public class UI_Game_Shop : UI_PanelBase
 
             // A copy is made so the template chest from GameData is never handed to the reward
             // screen itself. If the panel is not found, the copy is still created but never added.
-            var obj = Instantiate(GameData.GetChest(ChestController.ChestType.SuperMagic).gameObject);
+            var chest = Instantiate(GameData.GetChest(ChestController.ChestType.SuperMagic).gameObject);
 
             if(rewardOpen != null)
             {
-                rewardOpen.AddChest(obj);
+                rewardOpen.AddChest(chest);
             }
         });
     }
@@ -436,11 +436,11 @@ public class UI_Game_Shop : UI_PanelBase
             CanvasController.OpenPanel(Panels.Menu.RewardOpen);
             var rewardOpen = CanvasController.GetPanel<UI_Menu_RewardOpen>();
 
-            var obj = Instantiate(GameData.GetChest(ChestController.ChestType.Magic).gameObject);
+            var chest = Instantiate(GameData.GetChest(ChestController.ChestType.Magic).gameObject);
 
             if(rewardOpen != null)
             {
-                rewardOpen.AddChest(obj);
+                rewardOpen.AddChest(chest);
             }
         });
     }
