@@ -26,7 +26,7 @@ public class ItemModifierPopup : MonoBehaviour {
     public void SetModifier(int value, int upgradeValue, float setBonus)
     {
         string normalHex = ColorUtility.ToHtmlStringRGBA(normalColor);
-        string stringToLookAtVH = ColorUtility.ToHtmlStringRGBA(SetBonusValue);
+        string setBonusHex = ColorUtility.ToHtmlStringRGBA(SetBonusValue);
 
         // A zero upgradeValue picks the minus colour, but it then wraps no text.
         string hex = upgradeValue > 0 ? ColorUtility.ToHtmlStringRGBA(plusValue) : ColorUtility.ToHtmlStringRGBA(minusValue);
@@ -34,7 +34,7 @@ public class ItemModifierPopup : MonoBehaviour {
         string upgradePart = "<color=#" + hex + ">" + (upgradeValue != 0 ? (Mathf.Abs(upgradeValue)) + (upgradeValue > 0 ? "+" : "-") + "</color>" : "</color>");
         // The set bonus shows one decimal in brackets, e.g. 2 gives "(2.0)", and is left out when
         // it is 0.
-        string setPart = setBonus != 0f ? "<color=#" + stringToLookAtVH + ">(" + setBonus.ToString("0.0") + ")</color>" : string.Empty;
+        string setPart = setBonus != 0f ? "<color=#" + setBonusHex + ">(" + setBonus.ToString("0.0") + ")</color>" : string.Empty;
         string finalValue = upgradePart + setPart + "<color=#" + normalHex + ">" + value + "</color>";
 
         this.value.text = "<b>" + finalValue + "</b>";

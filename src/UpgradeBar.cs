@@ -21,19 +21,19 @@ public class UpgradeBar : MonoBehaviour
         this.rectToUse = this.transform as RectTransform;
     }
 
-    public void SetValue(int minVal, int maxVal, bool isMaxUpgraded = false) {
+    public void SetValue(int value, int maxVal, bool isMaxUpgraded = false) {
         for (int i = 0; i < images.Count; i++) {
-            this.images[i].color = minVal < maxVal ? notFull : full;
+            this.images[i].color = value < maxVal ? notFull : full;
         }
 
         // The fill fraction is clamped to 0–1; for example, 3 of 4 gives a width 75% of the way
         // between the two rectSizes values.
-        this.rectToUse.SetWidth(this.rectSizes.Lerp(Mathf.Clamp01((float)minVal / maxVal)));
+        this.rectToUse.SetWidth(this.rectSizes.Lerp(Mathf.Clamp01((float)value / maxVal)));
 
         if (isMaxUpgraded) {
-            this.label.text = minVal.ToBoldString();
+            this.label.text = value.ToBoldString();
         } else {
-            this.label.text = (minVal.ToString() + " / " + maxVal.ToString()).ToBoldString();
+            this.label.text = (value.ToString() + " / " + maxVal.ToString()).ToBoldString();
         }
     }
 }
