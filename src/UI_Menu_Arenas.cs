@@ -46,14 +46,14 @@ public class UI_Menu_Arenas : UI_PanelBase
         heroTemplate.gameObject.SetActive(false);
         for (int i = 0; i < GameData.GetInstance().allArenas.Count; i++)
         {
-            var obj = Instantiate(arenaTemplate);
-            obj.SetActive(true);
-            var img = obj.GetComponentInChildren<Image>(true);
+            var arenaEntry = Instantiate(arenaTemplate);
+            arenaEntry.SetActive(true);
+            var img = arenaEntry.GetComponentInChildren<Image>(true);
             if (img != null)
             {
                 img.sprite = GameData.GetInstance().allArenas[i].arena.icon;
             }
-            var text = obj.GetComponentInChildren<TextMeshProUGUI>(true);
+            var text = arenaEntry.GetComponentInChildren<TextMeshProUGUI>(true);
             if (text != null)
             {
                 text.text = Localizer.GetString(GameData.GetInstance().allArenas[i].arena.ArenaName).ToBoldString();
@@ -63,8 +63,8 @@ public class UI_Menu_Arenas : UI_PanelBase
             var lockText = img.GetComponentInChildren<TextLocalizer>();
             // Positive means the player still needs that many trophies. For example, unlocking at
             // 400 with 250 trophies gives 150, so the arena is locked.
-            var curTrophies = GameData.GetInstance().allArenas[i].unlockedAtTrophie - GameData.GetInstance().playerData.trophies;
-            if (curTrophies > 0)
+            var missingTrophies = GameData.GetInstance().allArenas[i].unlockedAtTrophie - GameData.GetInstance().playerData.trophies;
+            if (missingTrophies > 0)
             {
                 img.material = areaLockedMaterial;
                 lockText.SetTextParams(GameData.GetInstance().allArenas[i].unlockedAtTrophie + string.Empty);
@@ -75,9 +75,9 @@ public class UI_Menu_Arenas : UI_PanelBase
                 // Hides the whole lock badge, which is the label's parent, not just the label.
                 lockText.transform.parent.gameObject.SetActive(false);
             }
-            obj.transform.SetParent(grid.transform);
+            arenaEntry.transform.SetParent(grid.transform);
             // Runs after reparenting so the local transform is reset relative to the grid.
-            obj.transform.ResetVal();
+            arenaEntry.transform.ResetVal();
             arenaScroller.AddScalableObject(img);
         }
         var rect = grid.GetComponentInParent<ScrollRect>();
@@ -130,7 +130,7 @@ public class UI_Menu_Arenas : UI_PanelBase
             header.SetTextParams((id + 1).ToString());
             arena = id;
         }
-        var curTrophies = GameData.GetInstance().allArenas[id].arena.unlockedAtTrophie - GameData.GetInstance().playerData.trophies;
+        var missingTrophies = GameData.GetInstance().allArenas[id].arena.unlockedAtTrophie - GameData.GetInstance().playerData.trophies;
         // Trims the pooled hero slots down to the number this arena unlocks. Destroyed children
         // stay counted until the frame ends, which is why the loop below still adds slots beyond
         // the current childCount.
@@ -142,8 +142,8 @@ public class UI_Menu_Arenas : UI_PanelBase
         {
             for (int i = heroGrid.transform.childCount; i < GameData.GetInstance().allArenas[id].unlocksHeroes.Count; i++)
             {
-                GameObject obj = Instantiate(heroTemplate);
-                obj.transform.SetParent(heroGrid.transform, false);
+                GameObject heroSlot = Instantiate(heroTemplate);
+                heroSlot.transform.SetParent(heroGrid.transform, false);
             }
         }
         for (int i = 0; i < GameData.GetInstance().allArenas[id].unlocksHeroes.Count; i++)
@@ -152,20 +152,20 @@ public class UI_Menu_Arenas : UI_PanelBase
             if (heroGrid.transform.GetChild(i).childCount > 0)
             {
                 var img = heroGrid.transform.GetChild(i).GetChild(0).GetComponent<Image>();
-                var img2 = heroGrid.transform.GetChild(i).GetComponent<Image>();
+                var slotImage = heroGrid.transform.GetChild(i).GetComponent<Image>();
                 img.sprite = GameData.GetInstance().allArenas[id].unlocksHeroes[i].icon;
                 // Every hero slot takes the arena's lock state, so it follows the same trophy rule
                 // as the arena list.
-                if (curTrophies > 0)
+                if (missingTrophies > 0)
                 {
                     img.material = heroLockedMaterial;
-                    img2.material = heroLockedMaterial;
+                    slotImage.material = heroLockedMaterial;
                 }
                 else
                 {
 
                     img.material = null;
-                    img2.material = null;
+                    slotImage.material = null;
                 }
             }
         }
