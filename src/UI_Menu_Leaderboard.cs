@@ -134,10 +134,10 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 		}
 		// Steps back by listMax - 8 so 8 rows overlap the current page, e.g. first 250 with
 		// listMax 100 gives a start of 158.
-		int num = firstEntry - (listMax - 8);
-		if (num < 0)
+		int startPosition = firstEntry - (listMax - 8);
+		if (startPosition < 0)
 		{
-			num = 0;
+			startPosition = 0;
 		}
 		// The scroller stays disabled and drags are cancelled until LeaderboardResponse or
 		// SharedErrorCallback re-enables it.
@@ -145,7 +145,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 		scroller.cancelCurrentDrag = true;
 		scroller.enabled = false;
 		loaderOverlay.SetActive(value: true);
-		GetLeaderboard(num, delegate(GetLeaderboardResult response)
+		GetLeaderboard(startPosition, delegate(GetLeaderboardResult response)
 		{
 			LeaderboardResponse(response, new Vector2(0f, 0f));
 		});
@@ -161,12 +161,12 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 		}
 		// Moves forward by listMax - 8 from the first row, keeping 8 rows of overlap, e.g. 158
 		// gives 250.
-		int num = firstEntry + (listMax - 8);
+		int startPosition = firstEntry + (listMax - 8);
 		scroller.StopMovement();
 		scroller.cancelCurrentDrag = true;
 		scroller.enabled = false;
 		loaderOverlay.SetActive(value: true);
-		GetLeaderboard(num, delegate(GetLeaderboardResult response)
+		GetLeaderboard(startPosition, delegate(GetLeaderboardResult response)
 		{
 			LeaderboardResponse(response, new Vector2(0f, 1f));
 		});
@@ -202,7 +202,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 				hasCentered = true;
 				// Maps the row index to a normalized position, e.g. row 50 of 100 gives 1 - 50/99
 				// ≈ 0.495; a single-row list divides by zero.
-				scroller.normalizedPosition = new Vector2(0f, 1f - (float)i / (float)(currentList.Count - 1));
+				scroller.normalizedPosition = new Vector2(0f, 1f - (float)i / (currentList.Count - 1));
 			}
 		}
 	}
