@@ -96,9 +96,9 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 
 	public override void OnShowComplete()
 	{
-		NetworkConnection component = GameObject.Find("NetworkConnection").GetComponent<NetworkConnection>();
-		component.DoneSendingUserInfo.Clear();
-		component.userInfos.Clear();
+		NetworkConnection networkConnection = GameObject.Find("NetworkConnection").GetComponent<NetworkConnection>();
+		networkConnection.DoneSendingUserInfo.Clear();
+		networkConnection.userInfos.Clear();
 		SoundManager.PlayLooping("SearchingForOponent");
 	}
 
@@ -116,19 +116,19 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 	{
 		blockOwnRoomFor -= Time.deltaTime;
 		_timer += Time.deltaTime;
-		string @string = Localizer.GetString("Menu_MatchMaking_Searching");
+		string searching = Localizer.GetString("Menu_MatchMaking_Searching");
 		if (_timer > 1.5f)
 		{
-			SearchingText.text = "<b>" + @string + "...</b>";
+			SearchingText.text = "<b>" + searching + "...</b>";
 			_timer = 0f;
 		}
 		else if (_timer > 1f)
 		{
-			SearchingText.text = "<b>" + @string + "..</b>" + ".".AddColor(new Color(0f, 0f, 0f, 0f)).ToBoldString();
+			SearchingText.text = "<b>" + searching + "..</b>" + ".".AddColor(new Color(0f, 0f, 0f, 0f)).ToBoldString();
 		}
 		else if (_timer > 0.5f)
 		{
-			SearchingText.text = "<b>" + @string + ".</b>" + "..".AddColor(new Color(0f, 0f, 0f, 0f)).ToBoldString();
+			SearchingText.text = "<b>" + searching + ".</b>" + "..".AddColor(new Color(0f, 0f, 0f, 0f)).ToBoldString();
 		}
 		CheckOwnRoom();
 		TryFindMatch();
@@ -158,7 +158,7 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 	{
 		SearchingText.text = Localizer.GetString("Menu_MatchMaking_FoundOpponent");
 		GameData.GetInstance().playerData.SuggestedLevel = Random.Range(0, GameData.GetInstance().GetHighestUnlockedArenaLevel() + 1);
-		string text = hideSoundName;
+		string hideSound = hideSoundName;
 		hideSoundName = string.Empty;
 		if (PhotonNetwork.room != null)
 		{
@@ -166,7 +166,7 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 			PhotonNetwork.LeaveRoom();
 		}
 		SoundManager.StopSound("SearchingForOponent");
-		hideSoundName = text;
+		hideSoundName = hideSound;
 		GameData.GetInstance().Singelplayer = true;
 		_startedGame = true;
 		TrackStartMatch(online: false);
@@ -241,33 +241,33 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 								nc = GameObject.Find("NetworkConnection").GetComponent<NetworkConnection>();
 							}
 							SearchingText.text = Localizer.GetString("Menu_MatchMaking_FoundOpponent");
-							List<string> list = new List<string>();
-							list.Add(GameData.GetInstance().playerData.GetSelectedHero().Id);
-							list.Add(GameData.GetInstance().playerData.playerName);
-							list.Add(GameData.GetInstance().playerData.trophies.ToString());
-							list.Add(GameData.GetInstance().playerData.level.ToString());
+							List<string> userInfo = new List<string>();
+							userInfo.Add(GameData.GetInstance().playerData.GetSelectedHero().Id);
+							userInfo.Add(GameData.GetInstance().playerData.playerName);
+							userInfo.Add(GameData.GetInstance().playerData.trophies.ToString());
+							userInfo.Add(GameData.GetInstance().playerData.level.ToString());
 							GameData.GetInstance().playerData.SuggestedLevel = Random.Range(0, GameData.GetInstance().GetHighestUnlockedArenaLevel() + 1);
-							list.Add(GameData.GetInstance().playerData.SuggestedLevel.ToString());
-							List<ItemTemplate> list2 = new List<ItemTemplate>();
+							userInfo.Add(GameData.GetInstance().playerData.SuggestedLevel.ToString());
+							List<ItemTemplate> equippedItems = new List<ItemTemplate>();
 							if (GameData.GetInstance().playerData.GetSelectedHeroEquipment() != null)
 							{
-								list2 = GameData.GetInstance().playerData.GetSelectedHeroEquipment().equipedItems;
+								equippedItems = GameData.GetInstance().playerData.GetSelectedHeroEquipment().equipedItems;
 							}
 							// The set bonus is sent with four significant digits ("G4").
-							list.Add(PlayFabHandler.instance.balancing.GetSetBonus(list2, GameData.GetInstance().playerData.GetSelectedHero().Id).ToString("G4"));
-							for (int i = 0; i < list2.Count; i++)
+							userInfo.Add(PlayFabHandler.instance.balancing.GetSetBonus(equippedItems, GameData.GetInstance().playerData.GetSelectedHero().Id).ToString("G4"));
+							for (int i = 0; i < equippedItems.Count; i++)
 							{
-								list.Add(list2[i].level.ToString() + "," + list2[i].Id);
+								userInfo.Add(equippedItems[i].level.ToString() + "," + equippedItems[i].Id);
 							}
 							// The RPC is sent again each frame until two DoneSendingUserInfo
 							// entries exist; only then does the scene load.
 							if (nc.DoneSendingUserInfo.Count < 2)
 							{
-								nc.pv.RPC("DoneSendingUserInfoRPC", PhotonTargets.All, PhotonNetwork.player.UserId, list.ToArray());
+								nc.pv.RPC("DoneSendingUserInfoRPC", PhotonTargets.All, PhotonNetwork.player.UserId, userInfo.ToArray());
 							}
 							else
 							{
-								nc.pv.RPC("DoneSendingUserInfoRPC", PhotonTargets.All, PhotonNetwork.player.UserId, list.ToArray());
+								nc.pv.RPC("DoneSendingUserInfoRPC", PhotonTargets.All, PhotonNetwork.player.UserId, userInfo.ToArray());
 								GameData.GetInstance().Singelplayer = false;
 								SoundManager.StopSound("SearchingForOponent");
 								LoadingController.LoadSceneNow(SceneName.InGameScene);
@@ -340,8 +340,8 @@ public class UI_Menu_Matchmaking : UI_PanelBase
 			Hashtable expectedCustomRoomProperties = new Hashtable();
 			// The window is trophies plus a lerp from optimalTarget to maxDifForTarget over 10 s,
 			// e.g. 500 trophies with (-50, 50) to (-200, 200) after 5 s gives 375 < C0 < 625.
-			Vector2 vector = new Vector2(GameData.GetInstance().playerData.trophies, GameData.GetInstance().playerData.trophies) + Vector2.Lerp(optimalTarget, maxDifForTarget, Mathf.Clamp01(searchDuration / 10f));
-			string sqlLikeLobbyFilter = "C0 > " + (int)vector.x + " AND C0 < " + (int)vector.y;
+			Vector2 trophyWindow = new Vector2(GameData.GetInstance().playerData.trophies, GameData.GetInstance().playerData.trophies) + Vector2.Lerp(optimalTarget, maxDifForTarget, Mathf.Clamp01(searchDuration / 10f));
+			string sqlLikeLobbyFilter = "C0 > " + (int)trophyWindow.x + " AND C0 < " + (int)trophyWindow.y;
 			PhotonNetwork.GetCustomRoomList(lobbyInfo, sqlLikeLobbyFilter);
 			enableJoinFromUpdate = true;
 			PhotonNetwork.JoinRandomRoom(expectedCustomRoomProperties, 2, MatchmakingMode.RandomMatching, lobbyInfo, sqlLikeLobbyFilter);

@@ -40,8 +40,8 @@ public class UI_Menu_NoConnection : UI_PanelBase
 	{
 		// Update disables the component after reconnecting, so each show turns it back on.
 		base.enabled = true;
-		string @string = Localizer.GetString("Menu_MatchMaking_Searching");
-		SearchingText.text = "<b>" + @string + "...</b>";
+		string searching = Localizer.GetString("Menu_MatchMaking_Searching");
+		SearchingText.text = "<b>" + searching + "...</b>";
 	}
 
 	public override void OnShowComplete()
@@ -59,19 +59,19 @@ public class UI_Menu_NoConnection : UI_PanelBase
 	public void Update()
 	{
 		_timer += Time.deltaTime;
-		string @string = Localizer.GetString("Menu_MatchMaking_Searching");
+		string searching = Localizer.GetString("Menu_MatchMaking_Searching");
 		if (_timer > 1.5f)
 		{
-			SearchingText.text = "<b>" + @string + "...</b>";
+			SearchingText.text = "<b>" + searching + "...</b>";
 			_timer = 0f;
 		}
 		else if (_timer > 1f)
 		{
-			SearchingText.text = "<b>" + @string + "..</b>" + ".".AddColor(new Color(0f, 0f, 0f, 0f)).ToBoldString();
+			SearchingText.text = "<b>" + searching + "..</b>" + ".".AddColor(new Color(0f, 0f, 0f, 0f)).ToBoldString();
 		}
 		else if (_timer > 0.5f)
 		{
-			SearchingText.text = "<b>" + @string + ".</b>" + "..".AddColor(new Color(0f, 0f, 0f, 0f)).ToBoldString();
+			SearchingText.text = "<b>" + searching + ".</b>" + "..".AddColor(new Color(0f, 0f, 0f, 0f)).ToBoldString();
 		}
 		reconnectIn -= Time.deltaTime;
 		if (reconnectIn < 0f)
