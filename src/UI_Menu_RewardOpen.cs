@@ -47,7 +47,7 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 
 	private List<Reward> rewards = new List<Reward>();
 
-	private List<GameObject> tempObj = new List<GameObject>();
+	private List<GameObject> spawnedRewardItems = new List<GameObject>();
 
 	public RectTransform ClaimButton;
 
@@ -80,10 +80,10 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 	public override void OnShowStarted()
 	{
 		// Clears reward items spawned on the last showing so they do not pile up across chests.
-		while (tempObj.Count > 0)
+		while (spawnedRewardItems.Count > 0)
 		{
-			UnityEngine.Object.Destroy(tempObj[0]);
-			tempObj.RemoveAt(0);
+			UnityEngine.Object.Destroy(spawnedRewardItems[0]);
+			spawnedRewardItems.RemoveAt(0);
 		}
 		ClaimButton.gameObject.SetActive(false);
 		arenaLevelName.text = GetCurrentBestArenaName();
@@ -139,7 +139,7 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 			// Progress is (stack + amount) / upgrade cost, capped at 1; with stack 4, amount 3 and
 			// cost 10 the bar goes from 0.4 to 0.7, and a max-upgraded item shows full.
 			float targetProgress = Mathf.Min(1f, (!reward.rewardItem.IsMaxUpgraded()) ? ((float)(reward.rewardItem.stackCount + reward.amount) / reward.rewardItem.GetStackUpgradeCost()) : 1f);
-			float currentProgress = Mathf.Min(1f, (reward.rewardItem.IsMaxUpgraded() ? 1f : ((float)reward.rewardItem.stackCount / (float)reward.rewardItem.GetStackUpgradeCost())));
+			float currentProgress = Mathf.Min(1f, (reward.rewardItem.IsMaxUpgraded() ? 1f : ((float)reward.rewardItem.stackCount / reward.rewardItem.GetStackUpgradeCost())));
 			Debug.LogError(reward.rewardItem.stackCount + reward.amount + "/" + reward.rewardItem.GetStackUpgradeCost() + " = " + (float)(reward.rewardItem.stackCount + reward.amount) / reward.rewardItem.GetStackUpgradeCost());
 			GameData.GetInstance().playerData.AddItem(reward.rewardItem, reward.amount);
 			rewardItem.AnimateItemProgress(currentProgress, targetProgress, targetProgress >= 1f);
@@ -162,7 +162,7 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 		}
 		if (rewardItem != null)
 		{
-			tempObj.Add(rewardItem.gameObject);
+			spawnedRewardItems.Add(rewardItem.gameObject);
 			rewardItem.transform.SetParent(this.rewardItem.transform.parent, false);
 			if (reward.rewardHero != null)
 			{
@@ -181,8 +181,8 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 			// Rewards are popped from the end, so the index counts up from 0; with totalRewards 4
 			// and 3 left in the list, this is reward 2.
 			int currentId = totalRewards - (rewards.Count - 1);
-			float rowSpacing = (rightPosition.y - leftPosition.y) / (float)Mathf.Max(totalRewards / 3, 1);
-			float newY = leftPosition.y + rowSpacing * (float)(currentId / 3);
+			float rowSpacing = (rightPosition.y - leftPosition.y) / Mathf.Max(totalRewards / 3, 1);
+			float newY = leftPosition.y + rowSpacing * (currentId / 3);
 			leftPosition.y = newY;
 			rightPosition.y = newY;
 			// Up to three cards share a row, and the divisor of 2 spreads positions 0, 1 and 2
@@ -192,11 +192,11 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 			{
 				if (currentSectionSize == 2)
 				{
-					rewardItem.AnimateTo(Vector2.Lerp(leftPosition, rightPosition, (float)(currentId % 3) / (float)currentSectionSize), animationSpeed);
+					rewardItem.AnimateTo(Vector2.Lerp(leftPosition, rightPosition, (float)(currentId % 3) / currentSectionSize), animationSpeed);
 				}
 				else if (currentSectionSize == 1)
 				{
-					rewardItem.AnimateTo(Vector2.Lerp(leftPosition, rightPosition, 0.25f + (float)(currentId % 3) / (float)currentSectionSize * 0.5f), animationSpeed);
+					rewardItem.AnimateTo(Vector2.Lerp(leftPosition, rightPosition, 0.25f + (float)(currentId % 3) / currentSectionSize * 0.5f), animationSpeed);
 				}
 				else
 				{
@@ -218,12 +218,12 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 			replacmentChest = null;
 		}
 		currentChest = chest;
-		ChestController component = chest.GetComponent<ChestController>();
+		ChestController chestController = chest.GetComponent<ChestController>();
 		// Indexed by the chest type's number, so replacements needs an entry, possibly null, for
 		// every chest type that reaches here.
-		if (component != null && replacements[(int)component.chestType] != null)
+		if (chestController != null && replacements[(int)chestController.chestType] != null)
 		{
-			replacmentChest = UnityEngine.Object.Instantiate(replacements[(int)component.chestType]);
+			replacmentChest = UnityEngine.Object.Instantiate(replacements[(int)chestController.chestType]);
 		}
 		Button button;
 		if (replacmentChest != null)
@@ -275,8 +275,8 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 		else
 		{
 			rewards.Clear();
-			var rewardDrops = PlayFabHandler.instance.balancing.combinedChestDropInfo.GetDrop(component);
-			rewardDrops.AddRewards(component, ref rewards);
+			var rewardDrops = PlayFabHandler.instance.balancing.combinedChestDropInfo.GetDrop(chestController);
+			rewardDrops.AddRewards(chestController, ref rewards);
 		}
 		// This is the index of the last reward, not the count; the grid layout depends on that.
 		totalRewards = rewards.Count - 1;
@@ -341,12 +341,12 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 				if (rewards.Count > 0)
 				{
 					// Without a replacement, the chest itself plays the reopening.
-					AnimationManager component = (replacmentChest != null) ? replacmentChest.GetComponent<AnimationManager>() : anim;
-					if (component != null && !component.IsPlaying("_open"))
+					AnimationManager chestAnim = (replacmentChest != null) ? replacmentChest.GetComponent<AnimationManager>() : anim;
+					if (chestAnim != null && !chestAnim.IsPlaying("_open"))
 					{
 						SoundManager.PlaySingleFire("OpenChestRepeat");
-						waitFor = component.PlayAnim(component.GetAnimId("ReOpen", false, false), 1f, 0f) + 0.05f;
-						component.OnAnimationInvokeDynamic = StartShowNextItem;
+						waitFor = chestAnim.PlayAnim(chestAnim.GetAnimId("ReOpen", false, false), 1f, 0f) + 0.05f;
+						chestAnim.OnAnimationInvokeDynamic = StartShowNextItem;
 					}
 				}
 			}
@@ -401,10 +401,10 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 		{
 			ShowReward(rewards[rewards.Count - 1]);
 			rewards.RemoveAt(rewards.Count - 1);
-			AnimationManager component = (replacmentChest != null) ? replacmentChest.GetComponent<AnimationManager>() : anim;
-			if (useAnim && component != null && !component.IsPlaying("_open"))
+			AnimationManager chestAnim = (replacmentChest != null) ? replacmentChest.GetComponent<AnimationManager>() : anim;
+			if (useAnim && chestAnim != null && !chestAnim.IsPlaying("_open"))
 			{
-				waitFor = component.PlayAnim(component.GetAnimId("ReOpen", false, false), 1f, 0f) + 0.05f;
+				waitFor = chestAnim.PlayAnim(chestAnim.GetAnimId("ReOpen", false, false), 1f, 0f) + 0.05f;
 			}
 		}
 	}
@@ -439,11 +439,11 @@ public class UI_Menu_RewardOpen : UI_PanelBase
 	private string GetCurrentBestArenaName()
 	{
 		GameData.ArenaInfo arenaInfo = null;
-		foreach (GameData.ArenaInfo allArena in GameData.GetInstance().allArenas)
+		foreach (GameData.ArenaInfo arena in GameData.GetInstance().allArenas)
 		{
-			if (allArena.unlockedAtTrophie <= GameData.GetInstance().playerData.trophies && (arenaInfo == null || allArena.unlockedAtTrophie > arenaInfo.unlockedAtTrophie))
+			if (arena.unlockedAtTrophie <= GameData.GetInstance().playerData.trophies && (arenaInfo == null || arena.unlockedAtTrophie > arenaInfo.unlockedAtTrophie))
 			{
-				arenaInfo = allArena;
+				arenaInfo = arena;
 			}
 		}
 		if (arenaInfo == null)
