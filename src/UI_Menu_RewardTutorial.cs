@@ -123,22 +123,22 @@ public class UI_Menu_RewardTutorial : UI_PanelBase
 			currentChest.transform.SetParent(chestPosition.transform, false);
 			anim = currentChest.GetComponent<AnimationManager>();
 			hasOpenedChest = false;
-			ChestController component = currentChest.GetComponent<ChestController>();
+			ChestController chestController = currentChest.GetComponent<ChestController>();
 			int freeChestSlot = PlayerData.GetFreeChestSlot();
 			if (freeChestSlot != -1)
 			{
 				GameData.GetInstance().playerData.chestCompleted[freeChestSlot] = DateTime.MinValue;
 				GameData.GetInstance().playerData.chestLevels[freeChestSlot] = GameData.GetInstance().GetHighestUnlockedArenaLevel();
-				GameData.GetInstance().playerData.chestTypes[freeChestSlot] = component.chestType;
+				GameData.GetInstance().playerData.chestTypes[freeChestSlot] = chestController.chestType;
 				GameData.GetInstance().playerData.SaveChests();
 				// The chest is saved to the free slot and stays in colour. With no free slot, it
 				// is blacked out to show it cannot be kept.
 				return;
 			}
-			Image[] componentsInChildren = currentChest.GetComponentsInChildren<Image>(true);
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			Image[] images = currentChest.GetComponentsInChildren<Image>(true);
+			for (int i = 0; i < images.Length; i++)
 			{
-				componentsInChildren[i].color = Color.black;
+				images[i].color = Color.black;
 			}
 		}
 		else
