@@ -87,12 +87,12 @@ public class RewardItem : MonoBehaviour {
 
                     // The callback is cleared before it is invoked, so a callback that starts
                     // AnimateTo again installs its own callback without it being wiped afterwards.
-                    var temp = currentCallback;
+                    var callback = currentCallback;
                     currentCallback = null;
-                    temp?.Invoke();
+                    callback?.Invoke();
                 } else {
-                    ((RectTransform)transform).anchoredPosition = Vector2.Lerp(startPos, targetPos, curve.Evaluate(currentDuration / (float)maxDuration));
-                    transform.localScale = Vector2.Lerp(new Vector3(1.5f, 1.5f, 1.5f), Vector3.one, curve.Evaluate(currentDuration / (float)maxDuration));
+                    ((RectTransform)transform).anchoredPosition = Vector2.Lerp(startPos, targetPos, curve.Evaluate(currentDuration / maxDuration));
+                    transform.localScale = Vector2.Lerp(new Vector3(1.5f, 1.5f, 1.5f), Vector3.one, curve.Evaluate(currentDuration / maxDuration));
                 }
             }
         }
