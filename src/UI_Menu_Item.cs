@@ -381,9 +381,9 @@ public class UI_Menu_Item : UI_PanelBase
 				GameAnalyticsManager.ItemEquip(usingTemplate.template.type, usingTemplate.template.Id);
 				CanvasController.ClosePanel(Panels.Menu.TopBar,() => {
 					// Remove from stack
-					UI_Game_Main HeroScreen = CanvasController.GetPanel<UI_Game_Main>();
+					UI_Game_Main mainPanel = CanvasController.GetPanel<UI_Game_Main>();
 					CanvasController.ReturnToPreviousPanel(() => {
-						HeroScreen.ItemObjectBar.GetComponent<UI_Game_Hero>().UpdateStatsSummary(true);
+						mainPanel.ItemObjectBar.GetComponent<UI_Game_Hero>().UpdateStatsSummary(true);
 					});
 				});
 			}
