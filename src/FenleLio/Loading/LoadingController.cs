@@ -30,7 +30,7 @@ namespace FenleLio.Loading {
 		/// Persisted defaults are 2 for the last scene and -1, meaning no override, for the
 		/// override scene.
 		/// </summary>
-		static PersistentData<int> lastScene = new PersistentData<int> ("LoadingController:LastSceneOpen", 2);
+		static PersistentData<int> lastScene = new PersistentData<int> ("LoadingController:LastSceneOpen", (int)SceneName.GameScene);
 		static PersistentData<int> overrideScene = new PersistentData<int>("LoadingController:OverrideSceneOpen", -1);
 		public static SceneName LastSceneOpen {
 			get {
@@ -132,7 +132,7 @@ namespace FenleLio.Loading {
 			SoundManager.Instance.OnLoadedScene(sceneName);
 			// Callbacks and asset unloading are skipped for index 0 and LoadingScene, so listeners
 			// only see real destination scenes.
-			if (sceneName != SceneName.LoadingScene && (int)sceneName != 0) {
+			if (sceneName != SceneName.LoadingScene && sceneName != SceneName.PreloaderScene) {
 				if (onLoadedScene != null) onLoadedScene(sceneName);
 				Resources.UnloadUnusedAssets();
 			}
@@ -167,7 +167,7 @@ namespace FenleLio.Loading {
 			// never trigger the override.
 			if (sceneName != SceneName.GameScene &&
 				sceneName != SceneName.LoadingScene &&
-				(int)sceneName != 0) {
+				sceneName != SceneName.PreloaderScene) {
 				LastSceneOpen = sceneName;
 
 				// A stored override of zero or more replaces the target once and is then reset to
@@ -200,7 +200,7 @@ namespace FenleLio.Loading {
 
 			if (sceneName != SceneName.GameScene &&
 				sceneName != SceneName.LoadingScene &&
-				(int)sceneName != 0) {
+				sceneName != SceneName.PreloaderScene) {
 				LastSceneOpen = sceneName;
 
 				if (OverrideScene >= 0) {
@@ -212,7 +212,7 @@ namespace FenleLio.Loading {
 
 			// Scene index 1 is loaded first so the target scene replaces it rather than the scene
 			// being left; both loads are synchronous, so the slider jumps straight to 1.
-			SceneManager.LoadScene(1);
+			SceneManager.LoadScene((int)SceneName.LoadingScene);
 
 			SceneManager.LoadScene((int)sceneName);
 			Instance.loadSlider.value = 1f;
@@ -234,7 +234,7 @@ namespace FenleLio.Loading {
 
 			if (sceneName != SceneName.GameScene &&
 				sceneName != SceneName.LoadingScene &&
-				(int)sceneName != 0) {
+				sceneName != SceneName.PreloaderScene) {
 				LastSceneOpen = sceneName;
 
 				if (OverrideScene >= 0) {
@@ -247,7 +247,7 @@ namespace FenleLio.Loading {
 
 			// The scene at build index 1 is loaded fully before the target begins, so the previous
 			// scene is released before the next one loads.
-			AsyncOperation empty = SceneManager.LoadSceneAsync(1);
+			AsyncOperation empty = SceneManager.LoadSceneAsync((int)SceneName.LoadingScene);
 			while (!empty.isDone) {
 				yield return null;
 			}
