@@ -194,10 +194,10 @@ public class SortingLayerOrderer : MonoBehaviour
 	[ContextMenu("Remove")]
 	public void RemoveComponent()
 	{
-		SyncSpriteLayerToDepth[] renderers = GetComponentsInChildren<SyncSpriteLayerToDepth>(true);
-		for(int i = 0; i < renderers.Length; ++i)
+		SyncSpriteLayerToDepth[] syncs = GetComponentsInChildren<SyncSpriteLayerToDepth>(true);
+		for(int i = 0; i < syncs.Length; ++i)
 		{
-			DestroyImmediate(renderers[i]);
+			DestroyImmediate(syncs[i]);
 		}
 		DestroyImmediate(this);
 	}
