@@ -1016,8 +1016,8 @@ namespace FenleLio.UI
                     }
                     else // This is just a simple string
                     {
-                        TTString tag = new TTString(str);
-                        currentList.content.Add(tag);
+                        TTString plainText = new TTString(str);
+                        currentList.content.Add(plainText);
                     }
                 }
                 return startList;
