@@ -630,13 +630,13 @@ namespace FenleLio.UI {
 				return false;
 			}
 
-			int x = (int)panelType;
+			int layerIndex = (int)panelType;
 			for(int i = 0; i < activePanels.Count; i++) {
 				if(PanelManager.uiPanelTypesList.Contains( activePanels[i].panelType )) {
 					continue;
 				}
 
-				if((int)activePanels[i].panelType > x) {
+				if((int)activePanels[i].panelType > layerIndex) {
 					return true;
 				}
 			}
@@ -664,9 +664,9 @@ namespace FenleLio.UI {
 			return false;
 		}
 
-		public bool IsPanelActive <TypeOne>() {
+		public bool IsPanelActive <U>() {
 			foreach(var panel in activePanels) {
-				if(panel.GetType() == typeof(TypeOne)) {
+				if(panel.GetType() == typeof(U)) {
 					return true;
 				}
 			}
