@@ -32,7 +32,6 @@ public class FitUIToCamera : MonoBehaviour
         // Takes the camera's corners at the canvas distance, so the size matches the view at that
         // plane.
         uiToFit.worldCamera.GetWorldCorners(ref vecs, (uiToFit.transform.position - uiToFit.worldCamera.transform.position).magnitude);
-        Rect rect = new Rect(uiToFit.transform.position, (vecs[0] - vecs[2]).GetVector2Y().Abs());
         Vector2 sise = (vecs[0] - vecs[2]).GetVector2Y().Abs();
         // Turns the size by the camera's yaw. The absolute value is taken afterwards, so the
         // result is never negative.

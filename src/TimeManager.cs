@@ -90,7 +90,6 @@ public class TimeManager : MonoBehaviour {
         timer.callback = callback;
         timer.owner = owner;
 
-        DateTime now = DateTime.Now;
         timer.delay = duration;
 
         timers.Add(timer);
