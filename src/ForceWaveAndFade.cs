@@ -48,14 +48,14 @@ public class ForceWaveAndFade : MonoBehaviour
 			return;
 		}
 		duration += Time.deltaTime;
-		float num = Mathf.Lerp(minSize, maxSize, duration / maxDuration);
-		base.transform.localScale = new Vector3(num, num, num);
+		float size = Mathf.Lerp(minSize, maxSize, duration / maxDuration);
+		base.transform.localScale = new Vector3(size, size, size);
 		if (duration >= fadeOutAfter)
 		{
 			// Fades linearly to zero. With fadeOutAfter 0.5, maxDuration 1 and duration 0.75, the
 			// factor is 0.5, so the strength is 7.5.
-			float num2 = 1f - (duration - fadeOutAfter) / (maxDuration - fadeOutAfter);
-			renderersMaterial.SetFloat("_BumpAmt", maxStrength * num2);
+			float fade = 1f - (duration - fadeOutAfter) / (maxDuration - fadeOutAfter);
+			renderersMaterial.SetFloat("_BumpAmt", maxStrength * fade);
 		}
 	}
 
@@ -63,8 +63,8 @@ public class ForceWaveAndFade : MonoBehaviour
 	{
 		base.enabled = true;
 		duration = 0f;
-		float num = Mathf.Lerp(minSize, maxSize, duration / maxDuration);
-		base.transform.localScale = new Vector3(num, num, num);
+		float size = Mathf.Lerp(minSize, maxSize, duration / maxDuration);
+		base.transform.localScale = new Vector3(size, size, size);
 		renderersMaterial.SetFloat("_BumpAmt", maxStrength);
 	}
 
