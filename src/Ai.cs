@@ -241,25 +241,25 @@ public class Ai : MonoBehaviour {
 
         // The integer overload excludes the upper bound, so 0 to 4 picks one of the five
         // sequences.
-        int Random = UnityEngine.Random.Range(0, 5);
-        if (Random == 0)
+        int sequenceIndex = UnityEngine.Random.Range(0, 5);
+        if (sequenceIndex == 0)
         {
             AddSeq1();
 
         }
-        if (Random == 1)
+        if (sequenceIndex == 1)
         {
             AddSeq2();
         }
-        if (Random == 2)
+        if (sequenceIndex == 2)
         {
             AddSeq3();
         }
-        if (Random == 3)
+        if (sequenceIndex == 3)
         {
             AddSeq4();
         }
-        if (Random == 4)
+        if (sequenceIndex == 4)
         {
             AddSeq5();
         }
