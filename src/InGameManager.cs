@@ -259,13 +259,13 @@ public class InGameManager : MonoBehaviour
 
         #region Arena stuffs
         signs.sprite = GameData.GetInstance().allArenas[arenaId].arena.signIcon;
-        Rect newSprite = signs.sprite.rect;
+        Rect newSpriteRect = signs.sprite.rect;
         
         // Scales the arena's sign icon so it keeps the on-screen size of the sprite set up in the
         // scene. If the new sprite is 200x100 and the captured rect was 100x100, newX is
         // 1/(200/100) = 0.5 and newY is 1.0, so the wider sprite is drawn half as wide.
-        float newX = 1.0f / (newSprite.width / signRect.width);
-        float newY = 1.0f / (newSprite.height / signRect.height);
+        float newX = 1.0f / (newSpriteRect.width / signRect.width);
+        float newY = 1.0f / (newSpriteRect.height / signRect.height);
         signs.transform.localScale = EldaniaExtensions.Mul(originalSize, new Vector3(newX, newY, 1.0f));
 
         currentStage = Instantiate(stages[arenaId]).GetComponent<Stage>();
@@ -288,13 +288,13 @@ public class InGameManager : MonoBehaviour
         {
             if (ids[i] == null)
                 continue;
-            string[] newSplitString = ids[i].Split(','); //int level,string name
-            if (newSplitString.Length < 2)
+            string[] levelAndItemId = ids[i].Split(','); //int level,string name
+            if (levelAndItemId.Length < 2)
                 continue;
-            int intFromSplit = 0;
-            ItemTemplate newItem = Instantiate(GameData.GetInstance().GetItem(newSplitString[1]));
-            if (int.TryParse(newSplitString[0],out intFromSplit))
-                newItem.level = intFromSplit;
+            int level = 0;
+            ItemTemplate newItem = Instantiate(GameData.GetInstance().GetItem(levelAndItemId[1]));
+            if (int.TryParse(levelAndItemId[0],out level))
+                newItem.level = level;
             else
                 newItem.level=1;
             player2Items.AddAbsent(newItem);
@@ -1300,23 +1300,23 @@ public class InGameManager : MonoBehaviour
         parts.Add("Izabella");
 
         //--------------------
-        string newTotalString = parts.GetRandom();
+        string aiName = parts.GetRandom();
         if (UnityEngine.Random.Range(0, 100) < 50)
-            newTotalString += parts.GetRandom();
+            aiName += parts.GetRandom();
         if (UnityEngine.Random.Range(0, 100) < 20)
-            newTotalString += parts.GetRandom();
+            aiName += parts.GetRandom();
         if (UnityEngine.Random.Range(0, 100) < 90)
         {
             if (UnityEngine.Random.Range(0, 100) < 20)
-                newTotalString += (UnityEngine.Random.Range(0, int.MaxValue) % 1000).ToString();
+                aiName += (UnityEngine.Random.Range(0, int.MaxValue) % 1000).ToString();
             else if (UnityEngine.Random.Range(0, 100) < 20)
-                newTotalString += (UnityEngine.Random.Range(0, int.MaxValue) % 100).ToString();
+                aiName += (UnityEngine.Random.Range(0, int.MaxValue) % 100).ToString();
             else if (UnityEngine.Random.Range(0, 100) < 20)
-                newTotalString += (UnityEngine.Random.Range(0, int.MaxValue) % 10).ToString();
+                aiName += (UnityEngine.Random.Range(0, int.MaxValue) % 10).ToString();
         }
 
         //--------------------
-        return newTotalString;
+        return aiName;
     }
 
     //--------------------------------------------------------------
