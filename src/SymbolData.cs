@@ -39,7 +39,7 @@ public class SymbolData : ScriptableObject
             {
                 continue;
             }
-            int result = 0;
+            int failures = 0;
             for (int j = 0; j < 100; j++)
             {
                 // With 41 nodes the step is 0.4: j=50 gives index 20 and j=99 gives 40. An empty
@@ -50,10 +50,10 @@ public class SymbolData : ScriptableObject
                 float dot = Vector2.Dot(dir2, dir1);
                 if (dot < 0 || angle > 20)
                 {
-                    result++;
+                    failures++;
                 }
             }
-            int result2 = 0;
+            int reversedFailures = 0;
             for (int j = 0; j < 100; j++)
             {
                 // Reading the stroke backwards with negated directions lets a symbol drawn in the
@@ -64,13 +64,13 @@ public class SymbolData : ScriptableObject
                 float dot = Vector2.Dot(dir2, dir1);
                 if (dot < 0 || angle > 20)
                 {
-                    result2++;
+                    reversedFailures++;
                 }
             }
 
-            if (result2 < result)
+            if (reversedFailures < failures)
             {
-                result = result2;
+                failures = reversedFailures;
             }
             // Line templates only match line strokes, and curved templates only match curved
             // strokes.
@@ -80,9 +80,9 @@ public class SymbolData : ScriptableObject
             }
             // The score must beat both the best so far and the template's own Percentage; on a tie
             // the earlier template wins.
-            if (100 - result > aScore && 100 - result > Symbols[i].Percentage)
+            if (100 - failures > aScore && 100 - failures > Symbols[i].Percentage)
             {
-                aScore = 100 - result;
+                aScore = 100 - failures;
                 aName = Symbols[i].ShapeName;
                 aSymbol = Symbols[i].ShapeSymbol;
             }
@@ -128,7 +128,7 @@ public class SymbolData : ScriptableObject
         string result = string.Empty;
         for (int x = 0; x < Symbols.Count; x++)
         {
-            int aScore = 0;
+            int failures = 0;
             for (int i = 0; i < 100; i++)
             {
                 int index1 = Mathf.RoundToInt(((aNodeList.Count - 1) / 100f) * i);
@@ -143,10 +143,10 @@ public class SymbolData : ScriptableObject
                 float dot = Vector2.Dot(dir2, dir1);
                 if (dot < 0 || angle > 20)
                 {
-                    aScore++;
+                    failures++;
                 }
             }
-            int aScore2 = 0;
+            int reversedFailures = 0;
             for (int i = 0; i < 100; i++)
             {
                 Vector2 dir1 = -aNodeList[Mathf.RoundToInt(((aNodeList.Count - 1) / 100f) * (99 - i))].Direction;
@@ -155,15 +155,15 @@ public class SymbolData : ScriptableObject
                 float dot = Vector2.Dot(dir2, dir1);
                 if (dot < 0 || angle > 20)
                 {
-                    aScore2++;
+                    reversedFailures++;
                 }
             }
 
-            if (aScore2 < aScore)
+            if (reversedFailures < failures)
             {
-                aScore = aScore2;
+                failures = reversedFailures;
             }
-            result += "Tested Shape: " + Symbols[x].ShapeName + "%" + (100 - aScore).ToString() + "\n";
+            result += "Tested Shape: " + Symbols[x].ShapeName + "%" + (100 - failures).ToString() + "\n";
         }
 
 
