@@ -211,12 +211,12 @@ public class PointDrawer : MonoBehaviour {
 
         // Half the base length times the distance from the base midpoint to the third point.
         // Example: base 2 and distance 3 give 3. Needs at least three targets and three points.
-        float targetIntersectionPoint = (Vector3.Lerp(targets[0], targets[1], 0.5f) - targets[2]).magnitude * (targets[0] - targets[1]).magnitude * 0.5f;
-        float propetyIntersectionPoint = (Vector3.Lerp(points[0], points[1], 0.5f) - points[2]).magnitude * (points[0] - points[1]).magnitude * 0.5f;
+        float targetArea = (Vector3.Lerp(targets[0], targets[1], 0.5f) - targets[2]).magnitude * (targets[0] - targets[1]).magnitude * 0.5f;
+        float pointArea = (Vector3.Lerp(points[0], points[1], 0.5f) - points[2]).magnitude * (points[0] - points[1]).magnitude * 0.5f;
 
         // The average of the two values times the distance between the two triangles' reference
         // centres.
-        volume = Mathf.Lerp(targetIntersectionPoint, propetyIntersectionPoint, 0.5f) * (Vector3.Lerp(points[2], Vector3.Lerp(points[0], points[1], 0.5f), 0.5f) - Vector3.Lerp(targets[2], Vector3.Lerp(targets[0], targets[1], 0.5f), 0.5f)).magnitude;
+        volume = Mathf.Lerp(targetArea, pointArea, 0.5f) * (Vector3.Lerp(points[2], Vector3.Lerp(points[0], points[1], 0.5f), 0.5f) - Vector3.Lerp(targets[2], Vector3.Lerp(targets[0], targets[1], 0.5f), 0.5f)).magnitude;
     }
 
     [ContextMenu("Fill")]
