@@ -13,9 +13,9 @@ public class ItemTester : MonoBehaviour {
     List<Hero> createdHeroes = new List<Hero>();
 
     void Start() {
-        var temp = GameData.GetInstance().allHeroes;
-        for (int i = 0; i < temp.Count; i++) {
-            GameObject toAdd = Instantiate(temp[i].gameObject);
+        var heroes = GameData.GetInstance().allHeroes;
+        for (int i = 0; i < heroes.Count; i++) {
+            GameObject toAdd = Instantiate(heroes[i].gameObject);
             createdHeroes.Add(toAdd.GetComponent<Hero>());
         }
 
