@@ -88,7 +88,7 @@ public class EffectGroup
             for (int i = 0; i < particles[particleId].effectObjects.Count; ++i)
             {
                 // Copies are centred on the root so the whole effect shares one pivot.
-                GameObject inst = GameObject.Instantiate(particles[particleId].effectObjects[i].gameObject) as GameObject;
+                GameObject inst = GameObject.Instantiate(particles[particleId].effectObjects[i].gameObject);
                 inst.transform.parent = empty.transform;
                 inst.transform.localPosition = Vector3.zero;
                 component.particles.Add(inst.GetComponent<ParticleSystem>());
@@ -98,7 +98,7 @@ public class EffectGroup
         {
             for (int i = 0; i < forceWaves[forceWavesId].effectObjects.Count; ++i)
             {
-                GameObject inst = GameObject.Instantiate(forceWaves[forceWavesId].effectObjects[i].gameObject) as GameObject;
+                GameObject inst = GameObject.Instantiate(forceWaves[forceWavesId].effectObjects[i].gameObject);
                 inst.transform.parent = empty.transform;
                 inst.transform.localPosition = Vector3.zero;
                 component.forceWaves.Add(inst.GetComponent<ForceWaveAndFade>());

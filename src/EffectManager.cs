@@ -41,7 +41,7 @@ public class EffectManager : ScriptableObject
 
 	public static void Init()
 	{
-		if (!(ourInstance == null))
+		if (ourInstance != null)
 		{
 			return;
 		}

@@ -92,12 +92,12 @@ public class Stage : MonoBehaviour
 
     public void CompensateForCamera()
     {
-        float minAr = (9.0f / 16.0f) + 0.0f;
-        float maxAr = (3.0f / 4.0f) + 0.0f;
-        float ar = ((float)Screen.width / (float)Screen.height);
+        float minAr = 9.0f / 16.0f;
+        float maxAr = 3.0f / 4.0f;
+        float ar = ((float)Screen.width / Screen.height);
         // Scale runs from 1 at 9:16 up to 1.351351 at 3:4, so a 3:4 screen makes objects about 35%
         // bigger.
-        float s = Mathf.Lerp(1.0f, 1.351351f, ((float)ar).ReverseLerp(minAr, maxAr));
+        float s = Mathf.Lerp(1.0f, 1.351351f, ar.ReverseLerp(minAr, maxAr));
 
         for (int i = 0; i < shakableObjects.Count; ++i)
         {
