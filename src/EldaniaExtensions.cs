@@ -8,7 +8,6 @@ using Points = System.Collections.Generic.List<UnityEngine.Vector3>;
 using UnityEngine;
 using EventSystems = UnityEngine.EventSystems;
 
-using Character = System.Char;
 using Runtime = System.Runtime;
 using Serialization = System.Runtime.Serialization;
 using Formatters = System.Runtime.Serialization.Formatters;
@@ -1350,7 +1349,7 @@ public static class EldaniaExtensions
         {
             for (int i = 0; i < compareTo.Length; i++)
             {
-                if (Character.IsUpper(compareTo[i]) || i == 0)
+                if (char.IsUpper(compareTo[i]) || i == 0)
                 {
                     if (i + 1 == compareTo.Length)
                     {
@@ -1364,7 +1363,7 @@ public static class EldaniaExtensions
                     {
                         for (int j = i + 1; j < compareTo.Length; j++)
                         {
-                            if (Character.IsUpper(compareTo[j]) || j + 1 == compareTo.Length)
+                            if (char.IsUpper(compareTo[j]) || j + 1 == compareTo.Length)
                             {
                                 found = true;
                                 if (!Compare(value, compareTo.GetString(i, j), caseSensetive, matchFull))
@@ -1483,12 +1482,12 @@ public static class EldaniaExtensions
             {
                 for (int i = 0; i < baseString.Length - (removeSection.Length - 1); i++)
                 {
-                    if (Character.ToLower(baseString[i]) == Character.ToLower(removeSection[0]))
+                    if (char.ToLower(baseString[i]) == char.ToLower(removeSection[0]))
                     {
                         bool failed = false;
                         for (int j = 1; j < removeSection.Length; j++)
                         {
-                            if (Character.ToLower(baseString[i + j]) != Character.ToLower(removeSection[j]))
+                            if (char.ToLower(baseString[i + j]) != char.ToLower(removeSection[j]))
                             {
                                 failed = true;
                                 break;
