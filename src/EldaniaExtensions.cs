@@ -254,27 +254,19 @@ public static class EldaniaExtensions
     }
     public static Vector3 GetVector3X(this Vector2 thisVal)
     {
-        Vector3 retunVal = new Vector3(0, thisVal.x, thisVal.y);
-
-        return retunVal;
+        return new Vector3(0, thisVal.x, thisVal.y);
     }
     public static Vector3 GetVector3Y(this Vector2 thisVal)
     {
-        Vector3 retunVal = new Vector3(thisVal.x, 0, thisVal.y);
-
-        return retunVal;
+        return new Vector3(thisVal.x, 0, thisVal.y);
     }
     public static Vector3 GetVector3Z(this Vector2 thisVal, float zVal = 0)
     {
-        Vector3 retunVal = new Vector3(thisVal.x, thisVal.y, zVal);
-
-        return retunVal;
+        return new Vector3(thisVal.x, thisVal.y, zVal);
     }
     public static Vector3 GetVector3Y(this Vector3 thisVal)
     {
-        Vector3 retunVal = new Vector3(thisVal.x, 0, thisVal.z);
-
-        return retunVal;
+        return new Vector3(thisVal.x, 0, thisVal.z);
     }
     public static Vector3 Random(float Random)
     {
