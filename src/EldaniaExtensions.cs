@@ -1103,21 +1103,21 @@ public static class EldaniaExtensions
     public static bool MoveTowards(this Transform thisValue, Vector3 target, float time, float speed)
     {
         Vector3 dif = target - thisValue.position;
-        float dif2 = speed * time;
-        if (dif.sqrMagnitude < dif2 * dif2)
+        float step = speed * time;
+        if (dif.sqrMagnitude < step * step)
         {
             thisValue.position = target;
             return true;
         }
-        thisValue.position += dif.normalized * dif2;
+        thisValue.position += dif.normalized * step;
         return false;
     }
 
     public static bool WithinDistance(this Transform thisValue, Vector3 target, float time, float speed)
     {
         Vector3 dif = target - thisValue.position;
-        float dif2 = speed * time;
-        if (dif.sqrMagnitude < dif2 * dif2)
+        float step = speed * time;
+        if (dif.sqrMagnitude < step * step)
         {
             return true;
         }
@@ -1541,8 +1541,8 @@ public static class EldaniaExtensions
         {
             return (boldUsed ? thisVal.ToBoldString() : thisVal);
         }
-        int char85precent = (int)(maxSize * 0.7f);
-        for (int i = char85precent; i <= maxSize; i++)
+        int breakSearchStart = (int)(maxSize * 0.7f);
+        for (int i = breakSearchStart; i <= maxSize; i++)
         {
             if (i >= thisVal.Length)
             {
@@ -1559,13 +1559,13 @@ public static class EldaniaExtensions
                 return boldUsed ? newVal.ToBoldString() : newVal;
             }
         }
-        string TestValue = string.Empty;
+        string truncated = string.Empty;
         for (int i = 0; i <= maxSize; i++)
         {
-            TestValue += thisVal[i];
+            truncated += thisVal[i];
         }
-        TestValue += "...";
-        return boldUsed ? TestValue.ToBoldString() : TestValue;
+        truncated += "...";
+        return boldUsed ? truncated.ToBoldString() : truncated;
     }
 
     /// <summary>
