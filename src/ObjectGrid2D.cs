@@ -129,24 +129,24 @@ public class ObjectGrid2D<Type> {
     /// </summary>
     public void ReAdd(Type obj, Vector3 oldPos, Vector3 newPos)
     {
-        List<Type> target0 = Get(newPos);
-        List<Type> target1 = Get(oldPos);
+        List<Type> newCell = Get(newPos);
+        List<Type> oldCell = Get(oldPos);
 
-        if (target1 == null)
+        if (oldCell == null)
         {
-            target0.Add(obj);
+            newCell.Add(obj);
             return;
         }
-        if (target0 == null)
+        if (newCell == null)
         {
-            target1.Remove(obj);
+            oldCell.Remove(obj);
             return;
         }
 
-        if (target0.Equals(target1))
+        if (newCell.Equals(oldCell))
             return;
 
-        target1.Remove(obj);
-        target0.Add(obj);
+        oldCell.Remove(obj);
+        newCell.Add(obj);
     }
 }
