@@ -107,7 +107,7 @@ public class TextShadow : BaseMeshEffect
             return;
 
         var verts = new List<UIVertex>();
-		var verts2 = new List<UIVertex>();
+		var shadowVerts = new List<UIVertex>();
         vh.GetUIVertexStream(verts);
 
         var text = GetComponent<Text>();
@@ -153,7 +153,7 @@ public class TextShadow : BaseMeshEffect
 			verts[i+4] = e;
 			verts[i+5] = f;
 
-			// Copied before positions are restored, so verts2 keeps the size-scaled positions.
+			// Copied before positions are restored, so shadowVerts keeps the size-scaled positions.
 			for(int j = 0; j < 6; j++)
 			{
 				UIVertex v;
@@ -164,13 +164,13 @@ public class TextShadow : BaseMeshEffect
 				v.tangent = verts[i+j].tangent;
 				v.uv0 = verts[i+j].uv0;
 				v.uv1 = verts[i+j].uv1;
-				verts2.Add(v);
+				shadowVerts.Add(v);
 			}
 		}
 
 		var start = 0;
-		// verts2 has as many vertices as verts, so this range covers all of it.
-		ApplyShadow(verts2, effectColor, start, verts.Count, x, y);
+		// shadowVerts has as many vertices as verts, so this range covers all of it.
+		ApplyShadow(shadowVerts, effectColor, start, verts.Count, x, y);
 
 		// Cleared only after both lists are built from its stream.
 		vh.Clear();
@@ -207,8 +207,8 @@ public class TextShadow : BaseMeshEffect
 		}
 
 		// Later triangles draw over earlier ones. The tinted copies go first, then the scaled
-		// copies appended to verts2, then the restored text on top.
-		vh.AddUIVertexTriangleStream(verts2);
+		// copies appended to shadowVerts, then the restored text on top.
+		vh.AddUIVertexTriangleStream(shadowVerts);
 		vh.AddUIVertexTriangleStream(verts);
     }
 }
