@@ -8,7 +8,6 @@ using Points = System.Collections.Generic.List<UnityEngine.Vector3>;
 using UnityEngine;
 using EventSystems = UnityEngine.EventSystems;
 
-using Character = System.Char;
 using Runtime = System.Runtime;
 using Serialization = System.Runtime.Serialization;
 using Formatters = System.Runtime.Serialization.Formatters;
@@ -255,27 +254,19 @@ public static class EldaniaExtensions
     }
     public static Vector3 GetVector3X(this Vector2 thisVal)
     {
-        Vector3 retunVal = new Vector3(0, thisVal.x, thisVal.y);
-
-        return retunVal;
+        return new Vector3(0, thisVal.x, thisVal.y);
     }
     public static Vector3 GetVector3Y(this Vector2 thisVal)
     {
-        Vector3 retunVal = new Vector3(thisVal.x, 0, thisVal.y);
-
-        return retunVal;
+        return new Vector3(thisVal.x, 0, thisVal.y);
     }
     public static Vector3 GetVector3Z(this Vector2 thisVal, float zVal = 0)
     {
-        Vector3 retunVal = new Vector3(thisVal.x, thisVal.y, zVal);
-
-        return retunVal;
+        return new Vector3(thisVal.x, thisVal.y, zVal);
     }
     public static Vector3 GetVector3Y(this Vector3 thisVal)
     {
-        Vector3 retunVal = new Vector3(thisVal.x, 0, thisVal.z);
-
-        return retunVal;
+        return new Vector3(thisVal.x, 0, thisVal.z);
     }
     public static Vector3 Random(float Random)
     {
@@ -1112,21 +1103,21 @@ public static class EldaniaExtensions
     public static bool MoveTowards(this Transform thisValue, Vector3 target, float time, float speed)
     {
         Vector3 dif = target - thisValue.position;
-        float dif2 = speed * time;
-        if (dif.sqrMagnitude < dif2 * dif2)
+        float step = speed * time;
+        if (dif.sqrMagnitude < step * step)
         {
             thisValue.position = target;
             return true;
         }
-        thisValue.position += dif.normalized * dif2;
+        thisValue.position += dif.normalized * step;
         return false;
     }
 
     public static bool WithinDistance(this Transform thisValue, Vector3 target, float time, float speed)
     {
         Vector3 dif = target - thisValue.position;
-        float dif2 = speed * time;
-        if (dif.sqrMagnitude < dif2 * dif2)
+        float step = speed * time;
+        if (dif.sqrMagnitude < step * step)
         {
             return true;
         }
@@ -1350,7 +1341,7 @@ public static class EldaniaExtensions
         {
             for (int i = 0; i < compareTo.Length; i++)
             {
-                if (Character.IsUpper(compareTo[i]) || i == 0)
+                if (char.IsUpper(compareTo[i]) || i == 0)
                 {
                     if (i + 1 == compareTo.Length)
                     {
@@ -1364,7 +1355,7 @@ public static class EldaniaExtensions
                     {
                         for (int j = i + 1; j < compareTo.Length; j++)
                         {
-                            if (Character.IsUpper(compareTo[j]) || j + 1 == compareTo.Length)
+                            if (char.IsUpper(compareTo[j]) || j + 1 == compareTo.Length)
                             {
                                 found = true;
                                 if (!Compare(value, compareTo.GetString(i, j), caseSensetive, matchFull))
@@ -1483,12 +1474,12 @@ public static class EldaniaExtensions
             {
                 for (int i = 0; i < baseString.Length - (removeSection.Length - 1); i++)
                 {
-                    if (Character.ToLower(baseString[i]) == Character.ToLower(removeSection[0]))
+                    if (char.ToLower(baseString[i]) == char.ToLower(removeSection[0]))
                     {
                         bool failed = false;
                         for (int j = 1; j < removeSection.Length; j++)
                         {
-                            if (Character.ToLower(baseString[i + j]) != Character.ToLower(removeSection[j]))
+                            if (char.ToLower(baseString[i + j]) != char.ToLower(removeSection[j]))
                             {
                                 failed = true;
                                 break;
@@ -1550,8 +1541,8 @@ public static class EldaniaExtensions
         {
             return (boldUsed ? thisVal.ToBoldString() : thisVal);
         }
-        int char85precent = (int)(maxSize * 0.7f);
-        for (int i = char85precent; i <= maxSize; i++)
+        int breakSearchStart = (int)(maxSize * 0.7f);
+        for (int i = breakSearchStart; i <= maxSize; i++)
         {
             if (i >= thisVal.Length)
             {
@@ -1568,13 +1559,13 @@ public static class EldaniaExtensions
                 return boldUsed ? newVal.ToBoldString() : newVal;
             }
         }
-        string TestValue = string.Empty;
+        string truncated = string.Empty;
         for (int i = 0; i <= maxSize; i++)
         {
-            TestValue += thisVal[i];
+            truncated += thisVal[i];
         }
-        TestValue += "...";
-        return boldUsed ? TestValue.ToBoldString() : TestValue;
+        truncated += "...";
+        return boldUsed ? truncated.ToBoldString() : truncated;
     }
 
     /// <summary>
