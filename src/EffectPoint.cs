@@ -14,11 +14,11 @@ public class EffectPoint : MonoBehaviour
 
 	public void StartEffect()
 	{
-		EffectManager.GetInstance().PlayEffect(base.transform, effectIntId);
+		EffectManager.GetInstance().PlayEffect(transform, effectIntId);
 	}
 
 	public void StopEffect()
 	{
-		EffectManager.GetInstance().StopEffect(base.transform, effectIntId);
+		EffectManager.GetInstance().StopEffect(transform, effectIntId);
 	}
 }

@@ -35,7 +35,7 @@ public class ForceWaveAndFade : MonoBehaviour
 				renderer = GetComponent<MeshRenderer>();
 			}
 			renderersMaterial = renderer.material;
-			base.transform.localScale = new Vector3(minSize, minSize, minSize);
+			transform.localScale = new Vector3(minSize, minSize, minSize);
 		}
 	}
 
@@ -44,12 +44,12 @@ public class ForceWaveAndFade : MonoBehaviour
 		// Runs one more frame past maxDuration, then disables itself until Play re-enables it.
 		if (duration > maxDuration)
 		{
-			base.enabled = false;
+			enabled = false;
 			return;
 		}
 		duration += Time.deltaTime;
 		float size = Mathf.Lerp(minSize, maxSize, duration / maxDuration);
-		base.transform.localScale = new Vector3(size, size, size);
+		transform.localScale = new Vector3(size, size, size);
 		if (duration >= fadeOutAfter)
 		{
 			// Fades linearly to zero. With fadeOutAfter 0.5, maxDuration 1 and duration 0.75, the
@@ -61,10 +61,10 @@ public class ForceWaveAndFade : MonoBehaviour
 
 	public void Play()
 	{
-		base.enabled = true;
+		enabled = true;
 		duration = 0f;
 		float size = Mathf.Lerp(minSize, maxSize, duration / maxDuration);
-		base.transform.localScale = new Vector3(size, size, size);
+		transform.localScale = new Vector3(size, size, size);
 		renderersMaterial.SetFloat("_BumpAmt", maxStrength);
 	}
 
