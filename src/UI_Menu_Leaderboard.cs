@@ -72,7 +72,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 
 	private void Awake()
 	{
-		loaderOverlay.SetActive(value: false);
+		loaderOverlay.SetActive(false);
 		// Sibling order matters: the top button is created first, then the rows, then the bottom
 		// button, so the buttons frame the list.
 		topLoadButton = UnityEngine.Object.Instantiate(loadButtonTemplate, PlayerListParent);
@@ -86,7 +86,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 		for (int i = 0; i < listMax; i++)
 		{
 			boardItems.Add(UnityEngine.Object.Instantiate(LeaderBoardItemTemplate, PlayerListParent));
-			boardItems[i].gameObject.SetActive(value: false);
+			boardItems[i].gameObject.SetActive(false);
 		}
 		botLoadButton = UnityEngine.Object.Instantiate(loadButtonTemplate, PlayerListParent);
 		botLoadButton.Setup("Menu_Leaderboard_GoToTop", "Menu_Leaderboard_LoadMore", delegate
@@ -120,7 +120,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 			}
 			else
 			{
-				boardItems[i].gameObject.SetActive(value: false);
+				boardItems[i].gameObject.SetActive(false);
 			}
 		}
 	}
@@ -144,7 +144,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 		scroller.StopMovement();
 		scroller.cancelCurrentDrag = true;
 		scroller.enabled = false;
-		loaderOverlay.SetActive(value: true);
+		loaderOverlay.SetActive(true);
 		GetLeaderboard(startPosition, delegate(GetLeaderboardResult response)
 		{
 			LeaderboardResponse(response, new Vector2(0f, 0f));
@@ -165,7 +165,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 		scroller.StopMovement();
 		scroller.cancelCurrentDrag = true;
 		scroller.enabled = false;
-		loaderOverlay.SetActive(value: true);
+		loaderOverlay.SetActive(true);
 		GetLeaderboard(startPosition, delegate(GetLeaderboardResult response)
 		{
 			LeaderboardResponse(response, new Vector2(0f, 1f));
@@ -176,7 +176,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 	private void LeaderboardResponse(GetLeaderboardResult response, Vector2 scrollNormalPos)
 	{
 		scroller.enabled = true;
-		loaderOverlay.SetActive(value: false);
+		loaderOverlay.SetActive(false);
 		scroller.StopMovement();
 		scroller.cancelCurrentDrag = false;
 		// An empty page keeps the previous list so the firstEntry and lastEntry lookups stay
@@ -219,7 +219,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 
 	public void UpdateLeaderboardPosition()
 	{
-		loaderOverlay.SetActive(value: true);
+		loaderOverlay.SetActive(true);
 		PlayFab.PlayFabClientAPI.GetLeaderboardAroundPlayer(new GetLeaderboardAroundPlayerRequest
 		{
 			StatisticName = "Trophies",
@@ -229,7 +229,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 
 	private void GetLeaderboardAroundPlayerCallback(GetLeaderboardAroundPlayerResult result)
 	{
-		loaderOverlay.SetActive(value: false);
+		loaderOverlay.SetActive(false);
 		initialList = result.Leaderboard;
 		currentList = result.Leaderboard;
 		SetupList();
@@ -243,7 +243,7 @@ public class UI_Menu_Leaderboard : FenleLio.UI.UI_PanelBase
 	{
 		scroller.enabled = true;
 		scroller.cancelCurrentDrag = false;
-		loaderOverlay.SetActive(value: false);
+		loaderOverlay.SetActive(false);
 		UnityEngine.Debug.LogError("Error getting leaderboard");
 	}
 

@@ -39,7 +39,7 @@ public class UI_Menu_NoConnection : UI_PanelBase
 	public override void OnShowStarted()
 	{
 		// Update disables the component after reconnecting, so each show turns it back on.
-		base.enabled = true;
+		enabled = true;
 		string searching = Localizer.GetString("Menu_MatchMaking_Searching");
 		SearchingText.text = "<b>" + searching + "...</b>";
 	}
@@ -89,7 +89,7 @@ public class UI_Menu_NoConnection : UI_PanelBase
 			{
 				connectionReestablished();
 			}
-			base.enabled = false;
+			enabled = false;
 		}
 	}
 }
