@@ -267,7 +267,7 @@ public class Player : MonoBehaviour
         }
         if (rageBarObj != null)
         {
-            rageBarObj.SetMaxHp(100.0f);
+            rageBarObj.SetMaxRage(100.0f);
         }
     }
 

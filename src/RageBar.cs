@@ -7,7 +7,7 @@ public class RageBar : MonoBehaviour
     public RectTransform greenBarUI;
     public Image uiImage;
     private float _rageValue = 100.0f;
-    private float _maxHp = 100.0f;
+    private float _maxRage = 100.0f;
     public float maxScale = 1.0f;
 
     public bool animateMaterial = false;
@@ -62,9 +62,9 @@ public class RageBar : MonoBehaviour
     {
         _rageValue = aValue;
 
-        // Rage is shown as a fraction of _maxHp, for example 50 rage with a max of 200 gives 0.5.
+        // Rage is shown as a fraction of _maxRage, for example 50 rage with a max of 200 gives 0.5.
         // Values under zero are clamped, values over the max are not.
-        float value = _rageValue / _maxHp;
+        float value = _rageValue / _maxRage;
         if (value < 0.0f)
         {
             value = 0.0f;
@@ -88,9 +88,9 @@ public class RageBar : MonoBehaviour
         }
     }
 
-    public void SetMaxHp(float max)
+    public void SetMaxRage(float max)
     {
-        _maxHp = max;
+        _maxRage = max;
     }
 
     public void Reset(NetworkType aCaller)
